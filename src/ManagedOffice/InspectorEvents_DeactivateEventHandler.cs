@@ -1,0 +1,7 @@
+/*
+ * Parameterless handler type behind the OnDeactivate event of InspectorEvents.
+ */
+namespace ManagedOffice
+{
+	public delegate void InspectorEvents_DeactivateEventHandler();
+}

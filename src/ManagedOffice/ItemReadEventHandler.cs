@@ -1,0 +1,7 @@
+/*
+ * Parameterless handler type behind the ItemRead event of ItemEvents.
+ */
+namespace ManagedOffice
+{
+	public delegate void ItemReadEventHandler();
+}

@@ -1,0 +1,7 @@
+/*
+ * Reply-all handler: the new response item as IDispatch, plus a by-reference Cancel flag.
+ */
+namespace ManagedOffice
+{
+	public delegate void ItemReplyAllEventHandler([System.Runtime.InteropServices.In] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object Response, [System.Runtime.InteropServices.In] ref bool Cancel);
+}

@@ -1,0 +1,21 @@
+/*
+ * Dispatch interface for button clicks, matched by DispId 1; CancelDefault is declared by value
+ * here, whereas ClickEventHandler takes it by reference.
+ */
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace ManagedOffice
+{
+	[ComImport]
+	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+	[TypeLibType(TypeLibTypeFlags.FDispatchable)]
+	[Guid("000C0351-0000-0000-C000-000000000046")]
+	public interface UCOMICommandBarButtonEvents
+	{
+		[MethodImpl(MethodImplOptions.InternalCall)]
+		[DispId(1)]
+		void Click(object Ctrl, bool CancelDefault);
+	}
+}

@@ -1,0 +1,35 @@
+/*
+ * Holds three per-message flags, all off by default: encrypt the message, compress attachments,
+ * and encrypt attachments.
+ */
+namespace MessageLock
+{
+    public class EMailSettings
+    {
+        bool bEncrytptMessage = false;      	// encrypt message             
+        public bool EncryptMessage
+        {
+            get{return bEncrytptMessage;}
+            set{bEncrytptMessage = value;}
+        }
+        bool bCompressAttachments = false;     	// compress/zip email attachments 
+        public bool CompressAttachments
+        {
+            get{return bCompressAttachments;}
+            set{bCompressAttachments = value;}
+        }
+        bool bEncrrypAttachments = false;		// encrypt email attachments       
+        public bool EncrrypAttachments
+        {
+            get {return bEncrrypAttachments;}
+            set { bEncrrypAttachments = value;}
+        }
+
+        public bool AnyOperations
+        {
+            // True when at least one flag is set, so settings that are all false mean there is
+            // nothing to do.
+            get { return bEncrytptMessage || bCompressAttachments || bEncrrypAttachments;}
+        }
+    }
+}

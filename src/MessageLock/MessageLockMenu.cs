@@ -1,0 +1,54 @@
+/*
+ * Click handlers for the add-in's menu: preferences, a purchase page opened through Process.Start,
+ * and a secure inbox download. The download runs SynchronizeInbox on a new thread, passing the
+ * shared InboxProgress form as its argument. Meanwhile the UI thread switches that form to
+ * progress mode and shows it modally over the main window.
+ */
+using System;
+using System.Diagnostics;
+using System.Threading;
+using System.Windows.Forms;
+using log4net;
+using Microsoft.Office.Interop.Outlook;
+using Microsoft.Office.Core;
+using MessageLock.Forms;
+using MessageLock.Classes.Operations; 
+using MessageLock.Classes.Data; 
+using MessageLock.Classes.Network;
+using QuickLockMail2003.Classes;
+
+namespace MessageLock
+{
+    public partial class MessageLockMenu : IDisposable
+    {
+        private Microsoft.Office.Core.CommandBarButton btnMLStandard;
+        private Microsoft.Office.Core.CommandBarButton btnMLTools;
+        private Microsoft.Office.Core.CommandBarButton btnSolterexReceiveMessages;
+
+        // IM: Buy it button
+        private Microsoft.Office.Core.CommandBarButton btnMlBuy;
+
+        // IM: connect to the site to buy MessageLock
+        private void btnMlBuy_Click(object sender, ref bool CancelDefault) 
+        {
+            System.Diagnostics.Process.Start("http://www.shop.example/ml/buy.htm");
+        }
+
+        private void btnSolterexReceiveMessages_Click(object sender, ref bool CancelDefault)
+        {
+            Thread thread = new Thread(new ParameterizedThreadStart(WelneVik.Impl.InboxLogic.Instance.SynchronizeInbox));
+            thread.Start(Connect.CurrentInstance.InboxProgress);
+            // The short pause gives the new thread time to start before the dialog opens; it does
+            // not wait for the download to finish.
+            Thread.Sleep(100);
+            Connect.CurrentInstance.InboxProgress.SwitcToProgress();
+            Connect.CurrentInstance.InboxProgress.ShowDialog(WelneVik.Impl.SolterexUtility.GetOutlookMainWindowHandle());
+        }
+        private void btnMLStandard_Click(object sender, ref bool CancelDefault)
+        {
+            MessageLock.Forms.frmPreferencesOutlook.ShowPrefs();
+        }
+
+        private static readonly ILog Log = LogManager.GetLogger(typeof(MessageLockMenu));
+    }
+}

@@ -1,0 +1,39 @@
+/*
+ * Hashes a string's UTF-16 bytes with SHA-256 through one lazily created SHA256Managed shared by
+ * all callers. ComputeHashNew returns hyphenated hex such as "3A-F1-..."; ComputeHash decodes the
+ * raw digest as UTF-8, so the two results are not interchangeable.
+ */
+using System;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace MessageLock.Utils {
+
+	static public class Hashes {
+
+		static private SHA256 mSha;
+
+		static public string ComputeHash(string value) {
+			byte[] p = Strings.StrToByteArray(value);
+			byte[] q = sha.ComputeHash(p);
+			return System.Text.Encoding.UTF8.GetString(q);
+		}
+
+		static public string ComputeHashNew(string value) {
+			byte[] p = Strings.StrToByteArray(value);
+			byte[] q = sha.ComputeHash(p);
+
+			// This is better for storing in a UserProfile
+			return BitConverter.ToString(q, 0);
+		}
+
+		public static SHA256 sha {
+			get {
+				if(mSha == null) {
+					mSha = new SHA256Managed();
+				}
+				return mSha;
+			}
+		}
+	}
+}

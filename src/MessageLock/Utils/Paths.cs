@@ -1,0 +1,154 @@
+/*
+ * Resolves the folders and files the add-in uses: the install folder from the registry, the
+ * per-user and all-users data folders under the application data paths, the data file inside the
+ * per-user folder, and a file URL built from a Windows short path. Several getters create their
+ * folder when it is missing; MessageLockFolder, GetDataFile and GetCommonDataFolder keep their
+ * first result in static fields for the life of the process.
+ */
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Text;
+
+using Microsoft.Win32;
+
+namespace MessageLock.Utils
+{
+    public static class Paths
+    {
+        /// <summary>
+        /// Gets the company folder under the common program files folder.
+        /// </summary>
+        public static string CommonSyvonixFolder
+        {
+            get
+            {
+                // A fixed vendor folder name under the machine-wide common program files folder;
+                // it is not created here.
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFiles), "Zaltenor, LLC");
+            }
+        }
+
+        /// <summary>
+        /// Holds the resolved install folder; an empty value counts as not yet resolved.
+        /// </summary>
+        static string cachedMessageLockFolder = null;
+        /// <summary>
+        /// Gets the folder where MessageLock was installed.
+        /// </summary>
+        public static string MessageLockFolder
+        {
+            get
+            {
+                if (!String.IsNullOrEmpty( cachedMessageLockFolder )) { return cachedMessageLockFolder; }
+                RegistryKey regkey = null;
+                // The Path value under this machine-wide key is used first; if the key exists
+                // without Path, GetValue returns null and ToString throws.
+                regkey = Registry.LocalMachine.OpenSubKey("Software\\Zaltenor, LLC\\MessageLock");
+                if (regkey != null)
+                {
+                    string tmp = regkey.GetValue("Path").ToString();
+                    cachedMessageLockFolder = tmp;
+                    return tmp;
+
+                }
+
+                if (regkey == null) regkey = Registry.ClassesRoot.OpenSubKey("CLSID\\{F3D6707F-ADD0-4ADA-BB1C-E320CB7F3C9F}\\InprocServer32");
+                string temp = regkey.GetValue("").ToString();
+                string temp2 = temp.Replace("MessageLock.dll", "").Replace("MLoderX64SU.dll", "").Replace("MLoderX64.dll", "").Replace("MLloader2.dll", "").Replace("MLloader2su.dll", "");
+                string ret = temp2.Replace("file:///", "");
+                cachedMessageLockFolder = ret;
+                return ret;
+            }
+        }
+
+        public static string ExecutableFolder {
+            get {
+                // Ensures the install folder exists and also stores it in cachedDataFolder, so
+                // that field holds the install folder rather than DataFolder.
+                string temp = MessageLock.Utils.Paths.MessageLockFolder;
+                if (!Directory.Exists(temp)) Directory.CreateDirectory(temp);
+                cachedDataFolder = temp;
+                return cachedDataFolder;
+			}
+        }
+        public static string cachedDataFolder = null;
+        
+        
+        /// <summary>
+        /// Gets the folder where MessageLock stores its user data (database, temp files, etc.)
+        /// </summary>
+        public static string DataFolder {
+            get {
+                // Per-user folder under the roaming application data path, created on access when
+                // missing and never cached.
+                string tmp = Path.Combine( Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MessageLock");
+                if(!Directory.Exists(tmp)) Directory.CreateDirectory(tmp);
+                return tmp;
+            }
+        }
+        /// <summary>
+        /// Gets the "Common Application Data" common directory + MessageLock.
+        /// This folder is meant as a template to create "DataFolder" per user
+        /// </summary>
+        public static string DataFolderAllUsers {
+            get {
+                // Same path as GetCommonDataFolder, but this getter neither creates nor caches the
+                // folder.
+                string tmp = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "MessageLock");
+                return tmp;
+            }
+        }
+
+        public static string GetDataFile() {
+            // The path is built once and cached, so DataFolder is consulted, and created, only on
+            // the first call.
+            if (string.IsNullOrEmpty(sDataFile)) {
+                sDataFile = Path.Combine(DataFolder, "messagelock.mdb");
+            }
+            return sDataFile;
+        }
+
+        private static string sDataFile;
+
+        public static string GetDataFileTemplate() {
+            // All-users copy of the data file, meant as the template for a new per-user data file;
+            // its existence is not checked.
+            string dataFile = Path.Combine(DataFolderAllUsers, "messagelock.mdb");
+            return dataFile;
+        }
+
+
+        #region MESSAGELOCK_COMMON_DATA
+        private static string mCommonMLDataFolder = null;
+        public static string GetCommonDataFolder() {
+            if (null == mCommonMLDataFolder) {
+                string appData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+                mCommonMLDataFolder = Path.Combine(appData, "MessageLock");
+                if (!Directory.Exists(mCommonMLDataFolder)) {
+                    Directory.CreateDirectory(mCommonMLDataFolder);
+                }
+            }
+            return mCommonMLDataFolder;
+        }
+        #endregion MESSAGELOCK_COMMON_DATA
+
+        #region STATICS_FOR_HTML_PATH
+        /// <summary>
+        /// Win32 call that writes the short (8.3) form of an existing path into shortPath.
+        /// </summary>
+        [DllImport("kernel32.dll", EntryPoint = "GetShortPathName", CharSet = CharSet.Auto)]
+        public static extern int GetShortPathName(
+            [MarshalAs(UnmanagedType.LPTStr)]
+            String path,
+            [MarshalAs(UnmanagedType.LPTStr)]StringBuilder shortPath, int shortPathLength);
+
+        public static string getValidURLforFile(string htmlFile) {
+            // A capacity of twice the input length gives the short form room.
+            StringBuilder sb = new StringBuilder(htmlFile.Length * 2);//may be little exaggerating. must work anyway
+            GetShortPathName(htmlFile, sb, sb.Capacity);
+            return @"file://localhost/" + sb.ToString();
+        }
+        #endregion STATICS_FOR_HTML_PATH
+    }
+}

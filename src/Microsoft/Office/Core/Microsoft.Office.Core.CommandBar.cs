@@ -1,0 +1,24 @@
+/*
+ * Local COM view of an Office command bar that declares only its controls, enabled state, name,
+ * visibility and id. TypeIdentifier makes the runtime treat this interface as the Office type with
+ * the same GUID, so Office objects can be cast to it.
+ */
+namespace Microsoft.Office.Core
+{
+    using System;
+    using System.Runtime.InteropServices;
+
+    [ComImport, Guid("000C0304-0000-0000-C000-000000000046"), TypeIdentifier]
+    public interface CommandBar : _IMsoOleAccDispObj, IAccessible
+    {
+        CommandBarControls Controls { [DispId(0x60040003)] [return: MarshalAs(UnmanagedType.Interface)] get; }
+
+        bool Enabled { [DispId(0x60040005)] get; [DispId(0x60040005)] [param: In] set; }
+
+        string Name { [return: MarshalAs(UnmanagedType.BStr)] [DispId(0x6004000e)] get; [param: In, MarshalAs(UnmanagedType.BStr)] [DispId(0x6004000e)] set; }
+
+        bool Visible { [DispId(0x6004001e)] get; [DispId(0x6004001e)] [param: In] set; }
+
+        int Id { [DispId(0x60040024)] get; }
+    }
+}

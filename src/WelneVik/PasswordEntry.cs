@@ -1,0 +1,11 @@
+using System;
+
+namespace WelneVik
+{
+    [Serializable]
+    public class PasswordEntry
+    {
+        public string EmailAddress { get; set; }
+        public string Password { get; set; }
+    }
+}
