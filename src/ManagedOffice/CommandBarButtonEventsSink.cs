@@ -29,7 +29,7 @@ namespace ManagedOffice
 
 			// Released as soon as RaiseEvent returns, so a handler must not keep the button object
 			// for use after the call.
-			Marshal.ReleaseComObject(cb);
+			ManagedOffice.COMWrapper.Release(cb);
 			cb=null;
 		}
 

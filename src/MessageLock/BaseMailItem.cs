@@ -2093,12 +2093,12 @@ namespace MessageLock
             {
                 if (rec != null)
                 {
-                    Marshal.ReleaseComObject(rec);
+                    ManagedOffice.COMWrapper.Release(rec);
                     rec = null;
                 }
                 if (null != rm)
                 {
-                    Marshal.ReleaseComObject(rm);
+                    ManagedOffice.COMWrapper.Release(rm);
                     rm = null;
                 }
                 GC.WaitForPendingFinalizers();
@@ -2111,7 +2111,7 @@ namespace MessageLock
                         rdo.Logoff();
                     }
                     catch { /* just nothing, because optional*/ };
-                    Marshal.ReleaseComObject(rdo);
+                    ManagedOffice.COMWrapper.Release(rdo);
                     rdo = null;
                 }
 

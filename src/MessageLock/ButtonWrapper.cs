@@ -21,7 +21,7 @@ namespace MessageLock
 		{
 			if (button != null)
 			{
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(button);
+                ManagedOffice.COMWrapper.Release(button);
 				button = null;
 				if (icons != null)
 				{

@@ -360,9 +360,9 @@ namespace MessageLock
             // released first, then the SafeMailItem's own. Members that use _safeMail must not be
             // called afterwards until Move binds a new one.
             if (null == _safeMail) return;
-            Marshal.ReleaseComObject(_safeMail.Item);
+            ManagedOffice.COMWrapper.Release(_safeMail.Item);
             _safeMail.Item = null;
-            Marshal.ReleaseComObject(_safeMail);
+            ManagedOffice.COMWrapper.Release(_safeMail);
             _safeMail = null;
         }
 

@@ -1,5 +1,6 @@
 /*
- * Encrypts an already built zip file with the password and method from EncryptionSettings, and
+ * CompressFiles zips a list of files through the Xceed zip component and these handlers, and
+ * encrypts it as EncryptionSettings says. EncryptFile encrypts an already built zip file with the password and method from EncryptionSettings, and
  * writes a new file whose extension marks the method. It also holds handlers with the Xceed Zip
  * event signatures; these manage a lightweight progress form. progForm is shared state: the status
  * handlers create and show it when needed, and the completion handler closes and disposes it.
@@ -26,6 +27,42 @@ namespace MessageLock
         public CompressionEngine()
         {
             
+        }
+
+        /// <summary>
+        /// Zips files (stored by name) into targetZip, with es's password and method when encrypt
+        /// is set, and returns the path of the archive made: MessageLockAES, MessageLockTwoFish and
+        /// AES256_ML then replace the zip with its EncryptFile layer. string.Empty on failure.
+        /// </summary>
+        public string CompressFiles(string[] files, bool encrypt, bool showProgress, EncryptionSettings es, string targetZip)
+        {
+            Log.Debug("CompressionEngine.CompressFiles");
+            this.showProgress = showProgress;
+            Interop.XceedZip.XceedZip zip = Helpers.CreateZipObject();
+            zip.ZipFilename = targetZip;
+            if (encrypt)
+                es.SetParametersToZip(zip, targetZip);
+            zip.FilesToProcess = string.Join("|", files);
+            zip.ProcessCompleted += zip_ProcessCompleted;
+            zip.FileStatus += zip_FileStatus;
+            zip.Warning += zip_Warning;
+            zip.GlobalStatus += zip_GlobalStatus;
+            zip.ZipComment += zip_ZipComment;
+            Interop.XceedZip.xcdError result = zip.Zip();
+            if (result != Interop.XceedZip.xcdError.xcdSuccess)
+            {
+                Log.Debug("CompressionEngine.CompressFiles: " + targetZip + ": " + result);
+                return string.Empty;
+            }
+            string archive = zip.ZipFilename;
+            if (encrypt && (es.Method == EncryptionMethods.MessageLockAES || es.Method == EncryptionMethods.MessageLockTwoFish
+                || es.Method == EncryptionMethods.AES256_ML))
+            {
+                string encrypted = EncryptFile(es, archive);
+                Files.Delete(archive);
+                archive = encrypted;
+            }
+            return archive;
         }
 
 

@@ -121,7 +121,6 @@ namespace MessageLock
 		Outlook.MAPIFolder oMAPIFolder = null;
 		object addInInstance = null;
 		MessageLockMenu MLockMenu = null;
-        MAPIUtils _mapiUtils = null;
         NewMailWatcher _mailWatcher = null;
         AddinCommunicationForm _AddinCommunicationForm = null;
 
@@ -332,6 +331,10 @@ namespace MessageLock
 		/// </summary>
 		private void InitSolterex()
 		{
+			// The service address can be pointed elsewhere (the stand-in server) by the environment.
+			SendParams.HOST = Environment.GetEnvironmentVariable("MESSAGELOCK_SERVICE_URL") ?? SendParams.HOST;
+			// SolterexUtility's cleanup timer ticks on the thread that first touches the class: this one.
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(SolterexUtility).TypeHandle);
 			try
 			{
                 _settings = WelneVik.Settings.Load();
@@ -491,7 +494,7 @@ namespace MessageLock
                     if (passphraseDlg.ShowDialog(SolterexUtility.GetOutlookMainWindowHandle()) == DialogResult.OK)
                     {
                         string errorMsg = null;
-                        loginSuccess = SolterexUtility.RemoveInboxPassphrase(settings.SolterexUsername, settings.SolterexUsername, passphraseDlg.InboxPassphrase, ref errorMsg);
+                        loginSuccess = SolterexUtility.RemoveInboxPassphrase(settings.SolterexUsername, settings.SolterexPassword, passphraseDlg.InboxPassphrase, ref errorMsg);
                         MessageBox.Show(SolterexUtility.GetOutlookMainWindowHandle(),
                             loginSuccess ? "Your account is successfully upgraded." : errorMsg,
                             loginSuccess ? "Success" : "Error",
@@ -561,7 +564,6 @@ namespace MessageLock
                     rec = recs[j + 1];
                     addressEntry = rec.AddressEntry;
                     string email = null;
-                    WelneVik.Impl.MAPI.MAPILogic Lm = new WelneVik.Impl.MAPI.MAPILogic();
                     // Exchange ("EX") entries carry an internal address rather than SMTP, so
                     // Redemption resolves the SMTP address from the entry ID; other types use
                     // Address directly.
@@ -571,7 +573,7 @@ namespace MessageLock
                         email = rdoAddEntry.SMTPAddress;
                         // The Redemption entry is released right away, so no COM reference
                         // outlives the iteration.
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(rdoAddEntry);
+                        ManagedOffice.COMWrapper.Release(rdoAddEntry);
                         rdoAddEntry = null;
                     }
                     else
@@ -1202,7 +1204,7 @@ namespace MessageLock
 					}
 					catch { };
 
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(sess);
+					ManagedOffice.COMWrapper.Release(sess);
 					sess = null;
 				}
 				GC.Collect();
@@ -1269,7 +1271,7 @@ namespace MessageLock
 		public void ShowErrorMessage(string error)
 		{
 			WindowWrapper wrapper = SolterexUtility.GetOutlookMainWindowHandle();
-			System.Windows.Forms.Control ctrl = System.Windows.Forms.Control.FromHandle(wrapper.Handle);
+			System.Windows.Forms.Control ctrl = wrapper == null ? null : System.Windows.Forms.Control.FromHandle(wrapper.Handle);
 			// Control.FromHandle returns null for a window that no .NET control owns, and then the
 			// box is shown on the current thread; otherwise the call is marshalled to the
 			// control's thread.

@@ -3,8 +3,8 @@
  * Zip handlers that supply passwords, ask for a new one after a wrong password, and show a
  * progress form. Shared fields tie these together. SetZipEncryptionParameters sets decrypting,
  * which selects the progress header text. zip_InvalidPassword reads sender, m_direction and
- * m_multiple for its lookup and uses currentZip to abort. encryptionPassword is given to every
- * encrypted entry.
+ * m_multiple for its lookup and uses currentZip to abort. The zip's EncryptionPassword is given to
+ * every encrypted entry.
  */
 using System;
 using System.Windows.Forms;
@@ -26,7 +26,6 @@ namespace MessageLock
         private EmailDirection m_direction;
         private frmOperationProgressLight progForm = null;
         private bool decrypting = false;
-        private string encryptionPassword = "";
         private bool progressVisible = true;
         private Interop.XceedZip.XceedZip currentZip = null;
         internal DecompressionEngine()
@@ -49,7 +48,7 @@ namespace MessageLock
             {
                 // The lookup is inbound, for a single recipient, not a send operation, with the UI
                 // direction unknown. Null settings or an empty password return string.Empty before
-                // any file is touched.
+                // any file is touched, and so does a wrong password.
                 EncryptionSettings e = Password.GetEncryptionSettings(
                             senderAddress,  //senderAddress
                             EmailDirection.Inbound,  // dbDirection
@@ -70,7 +69,7 @@ namespace MessageLock
                 {
                     decryptedFileName += ".zip";
                 }
-                encryption.Decrypt(encryptedFileName, decryptedFileName, e.Password);
+                if (!encryption.Decrypt(encryptedFileName, decryptedFileName, e.Password)) return string.Empty;
 
                 try
                 {
@@ -222,10 +221,10 @@ namespace MessageLock
                 int lDiskNumber, ref bool bExcluded, Interop.XceedZip.xcdSkippingReason xReason,
                 bool bExisting, ref Interop.XceedZip.xcdUnzipDestination xDestination)
         {
-            // Encrypted entries always receive encryptionPassword, and unencrypted entries are
-            // left as they are.
+            // Encrypted entries always receive the archive's password, the one
+            // SetZipEncryptionParameters set, and unencrypted entries are left as they are.
             if (bEncrypted)
-                sPassword = encryptionPassword;
+                sPassword = currentZip.EncryptionPassword;
 
             return;
         }

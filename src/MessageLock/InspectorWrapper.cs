@@ -205,7 +205,7 @@ namespace MessageLock
             }
             if (m_inspector != null)
             {
-                Marshal.ReleaseComObject(m_inspector);
+                ManagedOffice.COMWrapper.Release(m_inspector);
                 m_inspector = null;
             }
 
@@ -222,10 +222,10 @@ namespace MessageLock
 
                 connectionPoint.Unadvise(sinkCookie);
 
-                Marshal.ReleaseComObject(connectionPoint);
+                ManagedOffice.COMWrapper.Release(connectionPoint);
                 connectionPoint = null;
 
-                Marshal.ReleaseComObject(m_com_inspector);
+                ManagedOffice.COMWrapper.Release(m_com_inspector);
                 m_com_inspector = null;
 
                 sink = null;
@@ -375,7 +375,7 @@ namespace MessageLock
 
                 // Released and nulled here so the finally block does not release it again; if an
                 // exception skips this line, finally releases it instead.
-                Marshal.ReleaseComObject(wBars);
+                ManagedOffice.COMWrapper.Release(wBars);
                 wBars = null;
 
                 using (new ScopedStopWatch(sw, "Adding Handlers", TraceIW))
@@ -400,17 +400,17 @@ namespace MessageLock
                 // was obtained, so a failure at any step still frees what came before.
                 if (controlsMS365 != null)
                 {
-                    Marshal.ReleaseComObject(controlsMS365);
+                    ManagedOffice.COMWrapper.Release(controlsMS365);
                     controlsMS365 = null;
                 }
                 if (ctrlMS365 != null)
                 {
-                    Marshal.ReleaseComObject(ctrlMS365);
+                    ManagedOffice.COMWrapper.Release(ctrlMS365);
                     ctrlMS365 = null;
                 }
                 if (wBars != null)
                 {
-                    Marshal.ReleaseComObject(wBars);
+                    ManagedOffice.COMWrapper.Release(wBars);
                     wBars = null;
                 }
             }
@@ -454,7 +454,7 @@ namespace MessageLock
             {
                 control = controlsMessageLock["Compress Files"];
                 control.Delete(false);
-                Marshal.ReleaseComObject(control); control = null;
+                ManagedOffice.COMWrapper.Release(control); control = null;
                 buttonsFoundCount++;
             }
             catch (TargetInvocationException e)
@@ -466,7 +466,7 @@ namespace MessageLock
             {
                 control = controlsMessageLock["Encrypt Attachments"]; 
                 control.Delete(false);
-                Marshal.ReleaseComObject(control); control = null;
+                ManagedOffice.COMWrapper.Release(control); control = null;
                 buttonsFoundCount++;
             }
             catch (TargetInvocationException e)
@@ -477,7 +477,7 @@ namespace MessageLock
             {
                 control = controlsMessageLock["Encrypt Message"]; 
                 control.Delete(false);
-                Marshal.ReleaseComObject(control); control = null;
+                ManagedOffice.COMWrapper.Release(control); control = null;
                 buttonsFoundCount++;
             }
             catch (TargetInvocationException e)
@@ -489,7 +489,7 @@ namespace MessageLock
             {
                 control = controlsMessageLock["Help"]; 
                 control.Delete(false);
-                Marshal.ReleaseComObject(control); control = null;
+                ManagedOffice.COMWrapper.Release(control); control = null;
                 buttonsFoundCount++;
             }
             catch (TargetInvocationException e)
@@ -500,7 +500,7 @@ namespace MessageLock
             {
                 control = controlsMessageLock["Options"];
                 control.Delete(false);
-                Marshal.ReleaseComObject(control); control = null;
+                ManagedOffice.COMWrapper.Release(control); control = null;
                 buttonsFoundCount++;
             }
             catch (TargetInvocationException e)
@@ -510,7 +510,7 @@ namespace MessageLock
             try
             {
                 control = controlsMessageLock["Zip Viewer"]; 
-                Marshal.ReleaseComObject(control); control = null;
+                ManagedOffice.COMWrapper.Release(control); control = null;
                 buttonsFoundCount++;
             }
             catch (TargetInvocationException e)
@@ -549,7 +549,7 @@ namespace MessageLock
                         ctrlMS365.Enabled = false;
                     }
                     // Each enumerated bar is released whether it matched or not.
-                    Marshal.ReleaseComObject(ctrlMS365);
+                    ManagedOffice.COMWrapper.Release(ctrlMS365);
                 }
                 throw new BarNotFoundException();
             }

@@ -12,10 +12,6 @@ using log4net;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Core;
 using MessageLock.Forms;
-using MessageLock.Classes.Operations; 
-using MessageLock.Classes.Data; 
-using MessageLock.Classes.Network;
-using QuickLockMail2003.Classes;
 
 namespace MessageLock
 {

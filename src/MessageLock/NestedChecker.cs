@@ -1,6 +1,7 @@
 /*
- * Acts as a callback for the Xceed zip component's file listing. For each entry, it marks the
- * archive as nested when the entry is empty or when Const reports its extension as excluded.
+ * Acts as a callback for the Xceed zip component's file listing, which Check runs. For each entry,
+ * it marks the archive as nested when the entry is empty or when Const reports its extension as
+ * excluded.
  */
 namespace MessageLock
 {
@@ -17,6 +18,16 @@ namespace MessageLock
         public NestedChecker()
         {
         }
+
+        public bool Check(string zipPath)
+        {
+            XceedZip zip = MessageLock.Classes.Utility.Helpers.CreateZipObject();
+            zip.ZipFilename = zipPath;
+            zip.ListingFile += zip_ListingFile;
+            zip.ListZipContents();
+            return nested;
+        }
+
         private void zip_ListingFile(string sFilename, string sComment, int lSize, int lCompressedSize, short nCompressionRatio,
                                      xcdFileAttributes xAttributes, int lCRC, DateTime dtLastModified, DateTime dtLastAccessed,
                                      DateTime dtCreated, xcdCompressionMethod xMethod, bool bEncrypted, int lDiskNumber, bool bExcluded,

@@ -293,7 +293,7 @@ namespace MessageLock
                     items.Add(entryId);
                 // Releases each item's COM reference as soon as its ID is read, instead of waiting
                 // for garbage collection.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(pi);
+                ManagedOffice.COMWrapper.Release(pi);
             }
 
             res = new string[items.Count];

@@ -501,7 +501,7 @@ namespace MessageLock
         {
             if (null != _rdoMail)
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(_rdoMail);
+                ManagedOffice.COMWrapper.Release(_rdoMail);
                 _rdoMail = null;
                 GC.Collect();
             }

@@ -119,7 +119,7 @@ namespace MessageLock
             if (btn != null)
             {
                 new System.Runtime.InteropServices.ComAwareEventInfo(typeof(Microsoft.Office.Core._CommandBarButtonEvents_Event), "Click").RemoveEventHandler(btn, handler);
-                Marshal.ReleaseComObject(btn);
+                ManagedOffice.COMWrapper.Release(btn);
                 btn = null;
                 if (Icons != null)
                 {
@@ -262,6 +262,23 @@ namespace MessageLock
 			wrapperCompressFile.Update();
 			wrapperEncryptAttachments.Update();
 			wrapperEncryptMessage.Update();
+		}
+
+		/// <summary>
+		/// Hooks each created button's Click to its handler, once; a wrapper whose button was
+		/// never created (such as the toggles in a read window) is skipped.
+		/// </summary>
+		public void AddHandlers()
+		{
+			if (handlers_added) return;
+			if (wrapperCompressFile.button != null) wrapperCompressFile.button.Click += btnCompressFiles_Click;
+			if (wrapperEncryptAttachments.button != null) wrapperEncryptAttachments.button.Click += btnEncryptAttachments_Click;
+			if (wrapperEncryptMessage.button != null) wrapperEncryptMessage.button.Click += EncryptMessage_Click;
+			if (wrapperViewer.button != null) wrapperViewer.button.Click += btnViewer_Click;
+			if (wrapperOptions.button != null) wrapperOptions.button.Click += btnOptions_Click;
+			if (wrapperHelp.button != null) wrapperHelp.button.Click += btnHelp_Click;
+			if (wrapperBuy.button != null) wrapperBuy.button.Click += button_Click;
+			handlers_added = true;
 		}
 
 		/// <summary>

@@ -1,14 +1,14 @@
 /*
  * Local COM view of an Office command bar that declares only its controls, enabled state, name,
- * visibility and id. TypeIdentifier makes the runtime treat this interface as the Office type with
- * the same GUID, so Office objects can be cast to it.
+ * visibility and id. (Its TypeIdentifier is dropped here: the compiler ignores such embedded types in
+ * a referenced assembly, and the stand-in's command bars implement it.)
  */
 namespace Microsoft.Office.Core
 {
     using System;
     using System.Runtime.InteropServices;
 
-    [ComImport, Guid("000C0304-0000-0000-C000-000000000046"), TypeIdentifier]
+    [ComImport, Guid("000C0304-0000-0000-C000-000000000046")]
     public interface CommandBar : _IMsoOleAccDispObj, IAccessible
     {
         CommandBarControls Controls { [DispId(0x60040003)] [return: MarshalAs(UnmanagedType.Interface)] get; }

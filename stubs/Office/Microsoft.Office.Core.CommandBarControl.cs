@@ -6,7 +6,7 @@ namespace Microsoft.Office.Core
     using System;
     using System.Runtime.InteropServices;
 
-    [ComImport, Guid("000C0308-0000-0000-C000-000000000046"), TypeIdentifier]
+    [ComImport, Guid("000C0308-0000-0000-C000-000000000046")]
     public interface CommandBarControl : _IMsoOleAccDispObj, IAccessible
     {
         [DispId(0x60040007)]

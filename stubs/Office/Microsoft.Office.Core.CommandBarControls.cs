@@ -9,7 +9,7 @@ namespace Microsoft.Office.Core
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    [ComImport, Guid("000C0306-0000-0000-C000-000000000046"), TypeIdentifier]
+    [ComImport, Guid("000C0306-0000-0000-C000-000000000046")]
     public interface CommandBarControls : _IMsoDispObj, IEnumerable
     {
         /// <summary>

@@ -511,7 +511,6 @@ namespace WelneVik.Impl
             // progress display.
             lock (_lock)
             {
-                _synchInProgress = true;
                 SolterexInboxProgress progressListener = progressListenerObj as SolterexInboxProgress;
 
                 Settings globalSettings = Connect.CurrentInstance.Settings;
@@ -527,6 +526,7 @@ namespace WelneVik.Impl
 					return;
 				}
 
+                _synchInProgress = true;
                 RDOSession mapiSession = null;
                 RDOFolder destFolder = null;
                 RDOMail mapiMessage = null;
@@ -566,7 +566,7 @@ namespace WelneVik.Impl
 
                     // The stored index lists recipient IDs already handled. It is updated in
                     // memory during the loop and saved only through resyncIndex.
-                    InboxIndex clientInboxIndex = globalSettings.InboxIndex;
+                    InboxIndex clientInboxIndex = globalSettings.InboxIndex ?? new InboxIndex();
                     List<long> idsToDownload = GetMessageIdsToDownload(clientInboxIndex, indexResult.Data);
                     
                     string idsToDownloadCSV = ToCsv(idsToDownload);
@@ -780,14 +780,14 @@ namespace WelneVik.Impl
                             // the finally block does not release them a second time.
                             if (mapiMessage != null)
                             {
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(mapiMessage);
+                                ManagedOffice.COMWrapper.Release(mapiMessage);
                                 
                                 mapiMessage = null;
                             }
 
                             if (destFolder != null)
                             {
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(destFolder);
+                                ManagedOffice.COMWrapper.Release(destFolder);
                                 destFolder = null;
                             }
 
@@ -828,20 +828,20 @@ namespace WelneVik.Impl
                     // in-progress flag.
                     if (mapiSession != null)
                     {
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(mapiSession);                        
+                        ManagedOffice.COMWrapper.Release(mapiSession);                        
                         mapiSession = null;
                     }
 
                     if (mapiMessage != null)
                     {
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(mapiMessage);
+                        ManagedOffice.COMWrapper.Release(mapiMessage);
                         
                         mapiMessage = null;
                     }
 
                     if (destFolder != null)
                     {
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(destFolder);
+                        ManagedOffice.COMWrapper.Release(destFolder);
                         destFolder = null;
                     }
 

@@ -26,6 +26,7 @@ using System.Collections.Specialized;
 using System.Collections.Generic;
 using System.Diagnostics;
 using Exception = System.Exception;
+using MessageLock;
 
 
 namespace WelneVik.Impl
@@ -255,8 +256,8 @@ namespace WelneVik.Impl
                 sentMessagesFolder = rdoSession.GetFolderFromID(folderId , Missing.Value, Missing.Value);
 
                
-                // Outlook assigns an EntryID only to saved items, so the draft must have been
-                // saved before this point.
+                // Outlook assigns an EntryID only to saved items, so the draft is saved first.
+                item.Save();
                 string originalId = item.EntryID;
                 orgItem = rdoSession.GetMessageFromID(originalId, null, null);
 
@@ -309,20 +310,20 @@ namespace WelneVik.Impl
 
                 if (attachments != null)
                 {
-                    count = Marshal.ReleaseComObject(attachments);
+                    count = ManagedOffice.COMWrapper.Release(attachments);
                     attachments = null;
                     Log.Debug(count);
                 }
 
                 if (orgItem != null)
                 {
-                    count = Marshal.ReleaseComObject(orgItem);
+                    count = ManagedOffice.COMWrapper.Release(orgItem);
                     orgItem = null;
                     Log.Debug(count);
                 }
                 if (sendItem != null)
                 {
-                    count = Marshal.ReleaseComObject(sendItem);
+                    count = ManagedOffice.COMWrapper.Release(sendItem);
                     sendItem = null;
                     Log.Debug(count);
                 }
@@ -334,7 +335,7 @@ namespace WelneVik.Impl
 
                 if (rdoSession != null)
                 {
-                    count = Marshal.ReleaseComObject(rdoSession);
+                    count = ManagedOffice.COMWrapper.Release(rdoSession);
                     rdoSession = null;
                     Log.Debug(count);
                 }
@@ -877,7 +878,7 @@ namespace WelneVik.Impl
                     break;
                 }
             }
-            return new WindowWrapper(hWnd);
+            return hWnd == IntPtr.Zero ? null : new WindowWrapper(hWnd);
         }
         /// <summary>
         /// Gets the message window's handle with processname OUTLOOK and title equals caption
@@ -896,7 +897,7 @@ namespace WelneVik.Impl
                     break;
                 }
             }
-            return new WindowWrapper(hWnd);
+            return hWnd == IntPtr.Zero ? null : new WindowWrapper(hWnd);
         }
         /// <summary>
         /// Gets the main window's handle of the current process
@@ -906,11 +907,11 @@ namespace WelneVik.Impl
         {
             Process process = Process.GetCurrentProcess();
 
-            // MainWindowHandle is IntPtr.Zero when the current process has no main window, and the
-            // wrapper then holds zero.
+            // MainWindowHandle is IntPtr.Zero when the current process has no main window (always on
+            // Mono), and then there is no owner window: null.
             IntPtr hWnd = process.MainWindowHandle;
 
-            return new WindowWrapper(hWnd);
+            return hWnd == IntPtr.Zero ? null : new WindowWrapper(hWnd);
         }
 
         /// <summary>
@@ -1100,7 +1101,7 @@ namespace WelneVik.Impl
                             path = folder.EntryID;
                         }
 
-                        Marshal.ReleaseComObject(folder);
+                        ManagedOffice.COMWrapper.Release(folder);
                         folder = null;
                     }
                     if (!found)
@@ -1127,34 +1128,34 @@ namespace WelneVik.Impl
             {
                 if (outlookNamespace != null)
                 {
-                    Marshal.ReleaseComObject(outlookNamespace);
+                    ManagedOffice.COMWrapper.Release(outlookNamespace);
                     outlookNamespace = null;
                 }
 
                 if (parent != null)
                 {
-                    Marshal.ReleaseComObject(parent);
+                    ManagedOffice.COMWrapper.Release(parent);
                     parent = null;
                 }
                 if (folders != null)
                 {
-                    Marshal.ReleaseComObject(folders);
+                    ManagedOffice.COMWrapper.Release(folders);
                     folders = null;
                 }
                 if (folder != null)
                 {
-                    Marshal.ReleaseComObject(folder);
+                    ManagedOffice.COMWrapper.Release(folder);
                     folder = null;
                 }
                 if (folderToReturn != null)
                 {
-                    Marshal.ReleaseComObject(folderToReturn);
+                    ManagedOffice.COMWrapper.Release(folderToReturn);
                     folderToReturn = null;
                 }
 
                 if (store != null)
                 {
-                    Marshal.ReleaseComObject(store);
+                    ManagedOffice.COMWrapper.Release(store);
                     store = null;
                 }
             }
@@ -1187,7 +1188,7 @@ namespace WelneVik.Impl
                     }
                     // Each store wrapper is released as soon as it is checked. A later match
                     // overwrites an earlier one, so the last matching store wins.
-                    Marshal.ReleaseComObject(currStore);
+                    ManagedOffice.COMWrapper.Release(currStore);
                     currStore = null;
                 }
                 return solterexStoreId;
@@ -1201,13 +1202,13 @@ namespace WelneVik.Impl
             {
                 if (dstStores != null)
                 {
-                    Marshal.ReleaseComObject(dstStores);
+                    ManagedOffice.COMWrapper.Release(dstStores);
                     dstStores = null;
                 }
 
                 if (currStore != null)
                 {
-                    Marshal.ReleaseComObject(currStore);
+                    ManagedOffice.COMWrapper.Release(currStore);
                     currStore = null;
                 }
             }

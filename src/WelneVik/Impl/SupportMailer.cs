@@ -45,10 +45,10 @@ namespace WelneVik.Impl
                 ((_MailItem)mItem).Send();
 
                 if(attachment != null)
-                    Marshal.ReleaseComObject(attachment);
+                    ManagedOffice.COMWrapper.Release(attachment);
                 if(outAttachments != null)
-                    Marshal.ReleaseComObject(outAttachments);
-                Marshal.ReleaseComObject(mItem);
+                    ManagedOffice.COMWrapper.Release(outAttachments);
+                ManagedOffice.COMWrapper.Release(mItem);
 
             }
 			catch (System.Exception e)
@@ -59,11 +59,11 @@ namespace WelneVik.Impl
 			finally
 			{
                 
-                if (outRecip != null) Marshal.ReleaseComObject(outRecip);
-				if (outRecips != null) Marshal.ReleaseComObject(outRecips);
-				if (mItem != null) Marshal.ReleaseComObject(mItem);
-                if (attachment != null) Marshal.ReleaseComObject(attachment);
-                if (outAttachments != null) Marshal.ReleaseComObject(outAttachments);    
+                if (outRecip != null) ManagedOffice.COMWrapper.Release(outRecip);
+				if (outRecips != null) ManagedOffice.COMWrapper.Release(outRecips);
+				if (mItem != null) ManagedOffice.COMWrapper.Release(mItem);
+                if (attachment != null) ManagedOffice.COMWrapper.Release(attachment);
+                if (outAttachments != null) ManagedOffice.COMWrapper.Release(outAttachments);    
             }
 		}
     }

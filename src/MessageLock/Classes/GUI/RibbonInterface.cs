@@ -121,7 +121,7 @@ namespace MessageLock.Classes.GUI
         /// <summary>
         /// Button callbacks are told apart by control.Id; an unmatched ID does nothing.
         /// </summary>
-        public void OnRibbonAction(Microsoft.Office.Core.IRibbonControl control)
+        public void OnRibbonAction(IRibbonControl control)
         {
             if ("OptionsButton" == control.Id)
                 Forms.frmPreferencesOutlook.ShowPrefs();
@@ -157,7 +157,7 @@ namespace MessageLock.Classes.GUI
         /// the invalidate makes Office re-read Compress as unpressed. Releasing a toggle leaves all
         /// three false and sends no message.
         /// </summary>
-        public void OnRibbonToggleAction(Microsoft.Office.Core.IRibbonControl control, bool isPressed)
+        public void OnRibbonToggleAction(IRibbonControl control, bool isPressed)
         {
             InspectorWrapper InspWrapper = Context.FindInspectorByComHandler(control.Context);
             if (null == InspWrapper) return;
@@ -183,7 +183,7 @@ namespace MessageLock.Classes.GUI
         /// other control, and the zip viewer when that test fails, runs the logon call with the
         /// saved credentials on each query and is shown exactly when ConfigureLater is false.
         /// </summary>
-        public bool GetRibbonVisible(Microsoft.Office.Core.IRibbonControl control)
+        public bool GetRibbonVisible(IRibbonControl control)
         {
             bool result = false;
             InspectorWrapper InspWrapper = Context.FindInspectorByComHandler(control.Context);
@@ -211,7 +211,7 @@ namespace MessageLock.Classes.GUI
         /// reinstall message, any other error is shown generically, and the toggle then reads as
         /// unpressed.
         /// </summary>
-        public bool GetRibbonTogglePressed(Microsoft.Office.Core.IRibbonControl control)
+        public bool GetRibbonTogglePressed(IRibbonControl control)
         {
             InspectorWrapper InspWrapper = Context.FindInspectorByComHandler(control.Context);
             if (null == InspWrapper)

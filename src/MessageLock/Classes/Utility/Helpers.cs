@@ -110,6 +110,16 @@ namespace MessageLock.Classes.Utility
             return xceedZip;
         }
 
+        /// <summary>
+        /// True when the archive holds encrypted entries.
+        /// </summary>
+        public static bool isArchiveIsEncryptedAttachment(string zipPath)
+        {
+            Interop.XceedZip.XceedZip zip = CreateZipObject();
+            zip.ZipFilename = zipPath;
+            return DecompressionEngine.IsZipEncrypted(zip);
+        }
+
         public static void ShowHelpFile()
         {
             String fileName = Path.Combine(Paths.ExecutableFolder, "messagelock_help.chm");

@@ -196,7 +196,7 @@ namespace MessageLock.Forms.PreferencesTabs
                     {
                         string inValue = (e.Value.ToString());
                         EncryptionMethods algorithm = (EncryptionMethods)(Enum.Parse(typeof(EncryptionMethods), e.Value.ToString()));
-                        e.Value = algorithm.GetDescription();
+                        e.Value = EnumHelper.GetDescription(algorithm);
                     }
                 }
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using MessageLock.Classes.Utility;
-using MessageLock.Properties;
 using System.Diagnostics;
 using QLM;
 

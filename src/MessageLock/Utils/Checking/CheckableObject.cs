@@ -102,7 +102,7 @@ namespace MessageLock.Utils.Checking
                 Type m = Type.GetTypeFromCLSID(mGuid);
                 object com = Activator.CreateInstance(m);
 
-                Marshal.ReleaseComObject(com);
+                ManagedOffice.COMWrapper.Release(com);
                 result = base.Check();
             }
             catch

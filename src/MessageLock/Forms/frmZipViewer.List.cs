@@ -1,0 +1,40 @@
+/*
+ * The other part of frmZipViewer: LoadFileList finds the archive attachment, saves it into the
+ * viewer's temporary folder as compressedFilePath and lists its entries through the zip
+ * component's ListingFile event (zip_ListingFile).
+ */
+using System.IO;
+using Interop.XceedZip;
+
+namespace MessageLock.Forms
+{
+	internal partial class frmZipViewer
+	{
+        /// <summary>
+        /// Takes the first attachment from attachmentIndex on that is a protected archive, or a
+        /// .zip/.piz, and leaves attachmentIndex on it; false when there is none.
+        /// </summary>
+        private bool LoadFileList()
+        {
+            for (int i = attachmentIndex; i <= oMailItem.AttachmentCount; i++)
+            {
+                string name = Path.GetFileName(oMailItem.AttachmentName(i));
+                string ext = Path.GetExtension(name).ToLower();
+                if (ext != ".zip" && ext != ".piz" && !oMailItem.IsEncryptedMessageAttach(i))
+                    continue;
+                attachmentIndex = i;
+                compressedFilePath = Path.Combine(tempFolder, name);
+                oMailItem.AttachmentSaveAs(i, compressedFilePath);
+
+                XceedZip zip = MessageLock.Classes.Utility.Helpers.CreateZipObject();
+                zip.ListingFile += new _IXceedZipEvents_ListingFileEventHandler(zip_ListingFile);
+                zip.ZipFilename = compressedFilePath;
+                zip.ListZipContents();
+                zip.ListingFile -= new _IXceedZipEvents_ListingFileEventHandler(zip_ListingFile);
+                return true;
+            }
+            System.Windows.Forms.MessageBox.Show("This email does not contain any MessageLock attachments.");
+            return false;
+        }
+	}
+}

@@ -1,0 +1,204 @@
+/*
+ * Stand-in for Office's command bars as an Outlook window holds them: bars with controls
+ * (buttons and popups) kept in lists. Buttons keep their state and faces; CopyFace/PasteFace go
+ * through a static clipboard of the stand-in (FaceClipboard); Execute raises Click.
+ */
+namespace Microsoft.Office.Core
+{
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Reflection;
+
+    /// <summary>
+    /// Where CopyFace puts a button's face and PasteFace takes it from.
+    /// </summary>
+    public static class FaceClipboard
+    {
+        public static stdole.IPictureDisp Picture;
+        public static stdole.IPictureDisp Mask;
+    }
+
+    public class CommandBarsClass : CommandBars
+    {
+        private static int nextId = 1;
+        private readonly List<CommandBarClass> bars = new List<CommandBarClass>();
+
+        public int Count
+        {
+            get { return bars.Count; }
+        }
+
+        public CommandBar this[object Index]
+        {
+            get
+            {
+                CommandBarClass bar = Index is string ? bars.Find(b => b.Name == (string)Index)
+                    : (int)Index >= 1 && (int)Index <= bars.Count ? bars[(int)Index - 1] : null;
+                if (bar == null)
+                    throw new TargetInvocationException(new ArgumentException("No command bar " + Index));
+                return bar;
+            }
+        }
+
+        /// <summary>
+        /// The first bar added as a menu bar.
+        /// </summary>
+        public CommandBar ActiveMenuBar
+        {
+            get { return bars.Find(b => b.IsMenuBar); }
+        }
+
+        public CommandBar Add(object Name, object Position, object MenuBar, object Temporary)
+        {
+            CommandBarClass bar = new CommandBarClass((string)Name, nextId++);
+            bar.IsMenuBar = MenuBar is bool && (bool)MenuBar;
+            bars.Add(bar);
+            return bar;
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return bars.ToArray().GetEnumerator();
+        }
+    }
+
+    public class CommandBarClass : CommandBar
+    {
+        private readonly CommandBarControlsClass controls = new CommandBarControlsClass();
+        private readonly int id;
+        internal bool IsMenuBar;
+
+        internal CommandBarClass(string name, int id)
+        {
+            Name = name;
+            this.id = id;
+            Enabled = true;
+        }
+
+        public CommandBarControls Controls
+        {
+            get { return controls; }
+        }
+
+        public bool Enabled { get; set; }
+        public string Name { get; set; }
+        public bool Visible { get; set; }
+
+        public int Id
+        {
+            get { return id; }
+        }
+    }
+
+    public class CommandBarControlsClass : CommandBarControls
+    {
+        internal readonly List<CommandBarControl> list = new List<CommandBarControl>();
+
+        /// <summary>
+        /// Type msoControlPopup adds a popup, any other a button; Before is a 1-based position.
+        /// </summary>
+        public CommandBarControl Add(object Type, object Id, object Parameter, object Before, object Temporary)
+        {
+            CommandBarControl control = Type is MsoControlType && (MsoControlType)Type == MsoControlType.msoControlPopup
+                ? (CommandBarControl)new CommandBarPopupClass(this) : new CommandBarButtonClass(this);
+            int before = Before is int ? (int)Before : 0;
+            list.Insert(before >= 1 && before <= list.Count ? before - 1 : list.Count, control);
+            return control;
+        }
+
+        /// <summary>
+        /// By caption or 1-based position; a missing control throws TargetInvocationException.
+        /// </summary>
+        public CommandBarControl this[object Index]
+        {
+            get
+            {
+                CommandBarControl control = Index is string ? list.Find(c => Caption(c) == (string)Index)
+                    : (int)Index >= 1 && (int)Index <= list.Count ? list[(int)Index - 1] : null;
+                if (control == null)
+                    throw new TargetInvocationException(new ArgumentException("No control " + Index));
+                return control;
+            }
+        }
+
+        private static string Caption(CommandBarControl c)
+        {
+            return c is CommandBarButton ? ((CommandBarButton)c).Caption : ((CommandBarPopup)c).Caption;
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return list.ToArray().GetEnumerator();
+        }
+    }
+
+    public class CommandBarButtonClass : CommandBarButton
+    {
+        private readonly CommandBarControlsClass owner;
+
+        internal CommandBarButtonClass(CommandBarControlsClass owner)
+        {
+            this.owner = owner;
+        }
+
+        public event _CommandBarButtonEvents_ClickEventHandler Click;
+
+        public string Caption { get; set; }
+        public bool BeginGroup { get; set; }
+        public string TooltipText { get; set; }
+        public MsoButtonStyle Style { get; set; }
+        public MsoButtonState State { get; set; }
+        public stdole.IPictureDisp Picture { get; set; }
+        public stdole.IPictureDisp Mask { get; set; }
+        public string Tag { get; set; }
+
+        public void CopyFace()
+        {
+            FaceClipboard.Picture = Picture;
+            FaceClipboard.Mask = Mask;
+        }
+
+        public void PasteFace()
+        {
+            Picture = FaceClipboard.Picture;
+            Mask = FaceClipboard.Mask;
+        }
+
+        public void Delete(object Temporary)
+        {
+            owner.list.Remove(this);
+        }
+
+        public void Execute()
+        {
+            bool cancel = false;
+            _CommandBarButtonEvents_ClickEventHandler handler = Click;
+            if (handler != null)
+                handler(this, ref cancel);
+        }
+    }
+
+    public class CommandBarPopupClass : CommandBarPopup
+    {
+        private readonly CommandBarControlsClass owner;
+        private readonly CommandBarControlsClass controls = new CommandBarControlsClass();
+
+        internal CommandBarPopupClass(CommandBarControlsClass owner)
+        {
+            this.owner = owner;
+        }
+
+        public string Caption { get; set; }
+
+        public CommandBarControls Controls
+        {
+            get { return controls; }
+        }
+
+        public void Delete(object Temporary)
+        {
+            owner.list.Remove(this);
+        }
+    }
+}
