@@ -236,17 +236,4 @@ public class StartTests : IDisposable
         {
         }
     }
-
-    class RibbonControl : IRibbonControl
-    {
-        public RibbonControl(string id, object context)
-        {
-            Id = id;
-            Context = context;
-        }
-
-        public string Id { get; private set; }
-        public object Context { get; private set; }
-        public string Tag { get { return null; } }
-    }
 }
