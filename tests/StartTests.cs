@@ -27,7 +27,7 @@ using Application = System.Windows.Forms.Application;
 [Collection("Addin")]
 public class StartTests : IDisposable
 {
-    static readonly Control ui = UiThread();
+    static readonly UiThread ui = new UiThread();
     readonly string dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
     readonly List<string> errors = new List<string>();
     readonly Thread answerer;
@@ -202,32 +202,12 @@ public class StartTests : IDisposable
 
     static T Run<T>(Func<T> f)
     {
-        return (T)ui.Invoke(f);
+        return ui.Run(f);
     }
 
     static void Run(Action a)
     {
-        ui.Invoke(a);
-    }
-
-    /// <summary>
-    /// Outlook's UI thread: a message loop that runs the add-in.
-    /// </summary>
-    static Control UiThread()
-    {
-        Control control = null;
-        ManualResetEvent ready = new ManualResetEvent(false);
-        Thread thread = new Thread(() =>
-        {
-            control = new Control();
-            control.CreateControl();
-            ready.Set();
-            Application.Run();
-        }) { IsBackground = true };
-        thread.SetApartmentState(ApartmentState.STA);
-        thread.Start();
-        ready.WaitOne();
-        return control;
+        ui.Run(() => { a(); return 0; });
     }
 
     class Dropped : SynchronizationContext
