@@ -276,9 +276,11 @@ static class Program
                     FieldInfo box = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                     Console.WriteLine("dialog \"{0}\": {1} | fields: {2} | buttons: {3}", dialog.Text,
                         box != null ? box.GetValue(dialog) : string.Join(" ", all.OfType<Label>().Select(c => c.Text)),
-                        string.Join(" ", all.Where(c => c is TextBoxBase || c is ComboBox || c is CheckBox || c is RadioButton)
-                            .Select(c => c.Name + "=" + (c is CheckBox ? (((CheckBox)c).Checked ? "on" : "off") : c is RadioButton ? (((RadioButton)c).Checked ? "on" : "off") : c.Text))),
-                        string.Join(" ", all.OfType<Button>().Select(c => "[" + c.Text.Replace("&", "") + "]")));
+                        string.Join(" ", all.Where(c => c is TextBoxBase || c is ComboBox || c is CheckBox || c is RadioButton || c is ListView || c is TreeView)
+                            .Select(c => (c.Name != "" ? c.Name : c.GetType().Name) + "=" + (c is TreeView ? (((TreeView)c).SelectedNode ?? new TreeNode()).Tag : (c is CheckBox ? (((CheckBox)c).Checked ? "on" : "off") : c is RadioButton ? (((RadioButton)c).Checked ? "on" : "off")
+                                : c is ListView ? string.Join(";", ((ListView)c).Items.Cast<ListViewItem>().Select(i => i.Text)) : c.Text)))),
+                        string.Join(" ", all.OfType<Button>().Select(c => "[" + c.Text.Replace("&", "") + "]")
+                            .Concat(all.OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).Select(t => "[" + t.Text + "]"))));
                 });
             reported = dialog;
             return dialog != null;
@@ -301,8 +303,11 @@ static class Program
         string[] kv = arg.Split(new[] { '=' }, 2);
         dialog.Invoke((MethodInvoker)delegate
         {
-            Control c = All(dialog).FirstOrDefault(x => press ? x is Button && x.Text.Replace("&", "") == arg : x.Name == kv[0]);
-            if (c == null)
+            Control c = All(dialog).FirstOrDefault(x => press ? x is Button && x.Text.Replace("&", "") == arg : x.Name == kv[0] || x.GetType().Name == kv[0]);
+            ToolStripItem tool = All(dialog).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).FirstOrDefault(x => x.Text == arg);
+            if (c == null && press && tool != null)
+                dialog.BeginInvoke((MethodInvoker)tool.PerformClick);
+            else if (c == null)
                 Console.WriteLine("no such control: " + arg);
             else if (press)
                 ((Button)c).PerformClick();
@@ -310,9 +315,32 @@ static class Program
                 ((CheckBox)c).Checked = kv[1] == "on";
             else if (c is RadioButton)
                 ((RadioButton)c).Checked = kv[1] == "on";
+            else if (c is TreeView)
+                SelectFolder(((TreeView)c).Nodes, kv[1]);
             else
                 c.Text = kv[1];
         });
+    }
+
+    /// <summary>
+    /// The folder browser's tree: Mono tags its nodes with their paths (the roots Desktop:// and
+    /// MyComputer://); expands the nodes on the way and selects the folder.
+    /// </summary>
+    static bool SelectFolder(TreeNodeCollection nodes, string path)
+    {
+        foreach (TreeNode n in nodes)
+        {
+            string tag = n.Tag as string ?? "";
+            if (tag == path)
+                n.TreeView.SelectedNode = n;
+            else if (tag == "Desktop://" || tag == "MyComputer://" || tag != "" && path.StartsWith(tag.TrimEnd('/') + "/"))
+                n.Expand();
+            else
+                continue;
+            if (tag == path || SelectFolder(n.Nodes, path))
+                return true;
+        }
+        return false;
     }
 
     static IEnumerable<Control> All(Control parent)

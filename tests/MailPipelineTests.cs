@@ -105,6 +105,7 @@ public class MailPipelineTests : IDisposable
     [Theory]
     [InlineData("MSG", ".msg")]
     [InlineData("PDF", ".pdf")]
+    [InlineData("MHT", ".mht")]
     public void J6_EncryptMessage_ReplacesTheBodyAndSendsBodyInfoAndAttachmentsInOneEncryptedArchive(string type, string extension)
     {
         Start();

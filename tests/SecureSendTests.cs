@@ -21,17 +21,8 @@ using Xunit;
 using Application = System.Windows.Forms.Application;
 
 [Collection("Addin")]
-public class SecureSendTests : IDisposable, IClassFixture<SecureSendTests.FormsClosedAtEnd>
+public class SecureSendTests : IDisposable
 {
-    /// <summary>
-    /// After the class's last test, closes the forms the add-in opened on other threads too, or the
-    /// test host crashes at exit.
-    /// </summary>
-    public class FormsClosedAtEnd : IDisposable
-    {
-        public void Dispose() { Application.Exit(); }
-    }
-
     static readonly UiThread ui = new UiThread();
     readonly string dir = Path.Combine(Path.GetTempPath(), "securesend-" + Guid.NewGuid().ToString("N"));
     readonly Server.SecureSendServer server;
@@ -99,7 +90,7 @@ public class SecureSendTests : IDisposable, IClassFixture<SecureSendTests.FormsC
         Assert.Null(FindForm<SetupDialog>(0));
     }
 
-    [Fact(Skip = "Passes, then the Mono test host hangs at exit (the upload thread's dialogs): issue 9")]
+    [Fact]
     public void SecureSend_UploadsWithProgressKeepsASentCopyAndReceiveAllBringsItToTheRecipient()
     {
         Connect alice = StartAddin("alice@example.org", "alice-pw", "alice");
@@ -121,8 +112,8 @@ public class SecureSendTests : IDisposable, IClassFixture<SecureSendTests.FormsC
         bob.Settings.InboxIndex = null;
         ui.Post(() => bob.OnRibbonAction(new RibbonControl("SolterexReceiveAll")));
         Assert.True(WaitFor(() => SolterexItems("Inbox").Count == 1), "the message did not arrive");
-        SolterexInboxProgress inbox = FindForm<SolterexInboxProgress>();
-        ui.Invoke(inbox, () => ((Button)inbox.Controls["buttonCancel"]).PerformClick());
+        // The run saves the index after the last message and then closes its own progress window.
+        Assert.True(WaitFor(() => bob.Settings.InboxIndex != null), "the inbox index was not saved");
         string item = SolterexItems("Inbox")[0];
         Assert.Contains("Subject: Quarterly figures", item);
         Assert.Contains("Attachment: report.txt", item);

@@ -144,6 +144,9 @@ namespace MessageLock.Utils
             [MarshalAs(UnmanagedType.LPTStr)]StringBuilder shortPath, int shortPathLength);
 
         public static string getValidURLforFile(string htmlFile) {
+            // Short (8.3) names and kernel32 are Windows's; elsewhere the path is its own short form.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                return @"file://localhost" + htmlFile;
             // A capacity of twice the input length gives the short form room.
             StringBuilder sb = new StringBuilder(htmlFile.Length * 2);//may be little exaggerating. must work anyway
             GetShortPathName(htmlFile, sb, sb.Capacity);
