@@ -44,7 +44,7 @@ namespace ManagedOffice
 		}
 		public void ReplyAll(Object Response, ref bool Cancel)
 		{
-			 RaiseEvent(ItemReplyAllEvent , new Object[]{Cancel});
+			 RaiseEvent(ItemReplyAllEvent , new Object[]{Response , Cancel});
 		}
 		public void Send(ref bool Cancel)
 		{
