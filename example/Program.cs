@@ -277,10 +277,9 @@ static class Program
                     Console.WriteLine("dialog \"{0}\": {1} | fields: {2} | buttons: {3}", dialog.Text,
                         box != null ? box.GetValue(dialog) : string.Join(" ", all.OfType<Label>().Select(c => c.Text)),
                         string.Join(" ", all.Where(c => c is TextBoxBase || c is ComboBox || c is CheckBox || c is RadioButton || c is ListView || c is TreeView)
-                            .Select(c => (c.Name != "" ? c.Name : c.GetType().Name) + "=" + (c is TreeView ? (((TreeView)c).SelectedNode ?? new TreeNode()).Tag : (c is CheckBox ? (((CheckBox)c).Checked ? "on" : "off") : c is RadioButton ? (((RadioButton)c).Checked ? "on" : "off")
-                                : c is ListView ? string.Join(";", ((ListView)c).Items.Cast<ListViewItem>().Select(i => i.Text)) : c.Text)))),
+                            .Select(c => (c.Name != "" ? c.Name : c.GetType().Name) + "=" + Value(c))),
                         string.Join(" ", all.OfType<Button>().Select(c => "[" + c.Text.Replace("&", "") + "]")
-                            .Concat(all.OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).Select(t => "[" + t.Text + "]"))));
+                            .Concat(ToolItems(dialog).Select(t => "[" + t.Text + "]"))));
                 });
             reported = dialog;
             return dialog != null;
@@ -304,7 +303,7 @@ static class Program
         dialog.Invoke((MethodInvoker)delegate
         {
             Control c = All(dialog).FirstOrDefault(x => press ? x is Button && x.Text.Replace("&", "") == arg : x.Name == kv[0] || x.GetType().Name == kv[0]);
-            ToolStripItem tool = All(dialog).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).FirstOrDefault(x => x.Text == arg);
+            ToolStripItem tool = ToolItems(dialog).FirstOrDefault(x => x.Text == arg);
             if (c == null && press && tool != null)
                 dialog.BeginInvoke((MethodInvoker)tool.PerformClick);
             else if (c == null)
@@ -320,6 +319,28 @@ static class Program
             else
                 c.Text = kv[1];
         });
+    }
+
+    /// <summary>
+    /// A field's value as the dialog report shows it: on/off for boxes, the list's items, the
+    /// selected folder of a folder tree, else the text.
+    /// </summary>
+    static object Value(Control c)
+    {
+        if (c is CheckBox)
+            return ((CheckBox)c).Checked ? "on" : "off";
+        if (c is RadioButton)
+            return ((RadioButton)c).Checked ? "on" : "off";
+        if (c is ListView)
+            return string.Join(";", ((ListView)c).Items.Cast<ListViewItem>().Select(i => i.Text));
+        if (c is TreeView)
+            return (((TreeView)c).SelectedNode ?? new TreeNode()).Tag;
+        return c.Text;
+    }
+
+    static IEnumerable<ToolStripItem> ToolItems(Control dialog)
+    {
+        return All(dialog).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>());
     }
 
     /// <summary>
