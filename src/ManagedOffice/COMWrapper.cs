@@ -55,8 +55,9 @@ namespace ManagedOffice
 			object ret = null;
 			try
 			{
-				ComEventsAttribute events = (ComEventsAttribute) Attribute.GetCustomAttribute(method.DeclaringType, typeof(ComEventsAttribute));
-				if (null != events && (name.StartsWith("add_") || name.StartsWith("remove_")))
+				ComEventsAttribute events = name.StartsWith("add_") || name.StartsWith("remove_")
+					? (ComEventsAttribute) Attribute.GetCustomAttribute(method.DeclaringType, typeof(ComEventsAttribute)) : null;
+				if (null != events)
 					Subscribe(events, name, (Delegate) args[0]);
 				else if (method.DeclaringType == typeof(object))
 					ret = method.Invoke(m_target, args);

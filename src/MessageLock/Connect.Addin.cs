@@ -32,10 +32,10 @@ namespace MessageLock
 			Const.preferences.LoadPreferences();
 
 			// Shares Outlook's logged-on MAPI session instead of logging on again.
-			_rdoSession = Redemption.RedemptionLoader.new_RDOSession();
-			_rdoSession.MAPIOBJECT = app.Session.MAPIOBJECT;
-
 			oSession = app.Session;
+			_rdoSession = Redemption.RedemptionLoader.new_RDOSession();
+			_rdoSession.MAPIOBJECT = oSession.MAPIOBJECT;
+
 			oInspectors = app.Inspectors;
 			inspectorsEvents = (ManagedOffice.InspectorsEvents)ManagedOffice.COMWrapper.Wrap(oInspectors, typeof(ManagedOffice.InspectorsEvents));
 			inspectorsEvents.NewInspector += new ManagedOffice.NewInspectorEventHandler(Inspectors_NewInspector);

@@ -33,7 +33,7 @@ namespace MessageLock
         public static void SetActive(object comInspector)
         {
             lock (_lock)
-                _active = _inspectors.Find(iw => iw.comHandler == comInspector);
+                _active = FindInspectorByComHandler(comInspector);
         }
 
         public static InspectorWrapper GetActiveInspector()
