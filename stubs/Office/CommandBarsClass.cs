@@ -31,14 +31,20 @@ namespace Microsoft.Office.Core
 
         public CommandBar this[object Index]
         {
-            get
-            {
-                CommandBarClass bar = Index is string ? bars.Find(b => b.Name == (string)Index)
-                    : (int)Index >= 1 && (int)Index <= bars.Count ? bars[(int)Index - 1] : null;
-                if (bar == null)
-                    throw new TargetInvocationException(new ArgumentException("No command bar " + Index));
-                return bar;
-            }
+            get { return Find(bars, Index, b => b.Name, "No command bar "); }
+        }
+
+        /// <summary>
+        /// By name or 1-based position; a missing one throws TargetInvocationException, as COM's
+        /// late-bound indexers do.
+        /// </summary>
+        internal static T Find<T>(List<T> list, object Index, Func<T, string> name, string missing) where T : class
+        {
+            T found = Index is string ? list.Find(x => name(x) == (string)Index)
+                : (int)Index >= 1 && (int)Index <= list.Count ? list[(int)Index - 1] : null;
+            if (found == null)
+                throw new TargetInvocationException(new ArgumentException(missing + Index));
+            return found;
         }
 
         /// <summary>
@@ -112,14 +118,7 @@ namespace Microsoft.Office.Core
         /// </summary>
         public CommandBarControl this[object Index]
         {
-            get
-            {
-                CommandBarControl control = Index is string ? list.Find(c => Caption(c) == (string)Index)
-                    : (int)Index >= 1 && (int)Index <= list.Count ? list[(int)Index - 1] : null;
-                if (control == null)
-                    throw new TargetInvocationException(new ArgumentException("No control " + Index));
-                return control;
-            }
+            get { return CommandBarsClass.Find(list, Index, Caption, "No control "); }
         }
 
         private static string Caption(CommandBarControl c)

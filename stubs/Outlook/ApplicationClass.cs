@@ -12,8 +12,7 @@
  *       item Send event, then Application ItemSend (both with ref Cancel); unless cancelled the
  *       item (in its final form) is saved into "Sent Items" with Sent=true and its inspector
  *       closes (Inspector Close event). SendItem returns false when cancelled.
- *   MailItem DeliverToInbox(string fromName, string fromAddress, string[] to, string subject,
- *       string body, string[] attachmentPaths) / MailItem Deliver(MailItem sentItem)
+ *   MailItem Deliver(MailItem sentItem)
  *       a received copy in this store's Inbox (Sent=true, UnRead=true, ReceivedByName = current
  *       user): raises the Inbox Items' ItemAdd (plain event and connection point), then
  *       Application NewMail.
@@ -65,19 +64,6 @@ namespace Microsoft.Office.Interop.Outlook
         public bool SendItem(Inspector inspector)
         {
             return ((MailItem)inspector.CurrentItem).DoSend();
-        }
-
-        public MailItem DeliverToInbox(string fromName, string fromAddress, string[] to, string subject, string body, string[] attachmentPaths)
-        {
-            MailItem item = (MailItem)CreateItem(OlItemType.olMailItem);
-            item.SenderName = fromName;
-            item.SenderEmailAddress = fromAddress;
-            item.To = string.Join("; ", to ?? new string[] { CurrentUserAddress });
-            item.Subject = subject;
-            item.Body = body;
-            foreach (string path in attachmentPaths ?? new string[0])
-                item.Attachments.Add(path);
-            return Deliver(item);
         }
 
         public MailItem Deliver(MailItem sentItem)

@@ -395,12 +395,20 @@ namespace Microsoft.Office.Interop.Outlook
         }
 
         /// <summary>
-        /// Reads item.txt lines or a file SaveAs wrote as olMSG into this item.
+        /// Reads a file SaveAs wrote as olMSG (or CopyTo's lines) into this item.
         /// </summary>
         internal void ReadMsg(string[] lines)
         {
             if (lines.Length == 0 || !lines[0].StartsWith(MsgMark + ":"))
                 throw new System.Runtime.InteropServices.COMException("Cannot open file: it is not an Outlook message.");
+            ReadFields(lines);
+        }
+
+        /// <summary>
+        /// Reads "Field: value" lines (item.txt, or the lines of a .msg file) into this item.
+        /// </summary>
+        private void ReadFields(string[] lines)
+        {
             recipients.list.Clear();
             attachments.list.Clear();
             userProperties.list.Clear();
@@ -464,9 +472,7 @@ namespace Microsoft.Office.Interop.Outlook
                     return item;
                 item = new MailItem(app, folder);
                 string dir = Path.Combine(folder.DirectoryPath, entryId);
-                List<string> lines = new List<string>(File.ReadAllLines(Path.Combine(dir, ItemFile)));
-                lines.Insert(0, MsgMark + ": 1");
-                item.ReadMsg(lines.ToArray());
+                item.ReadFields(File.ReadAllLines(Path.Combine(dir, ItemFile)));
                 if (File.Exists(Path.Combine(dir, "body.html")))
                     item.HTMLBody = File.ReadAllText(Path.Combine(dir, "body.html"));
                 else

@@ -135,7 +135,7 @@ namespace Interop.Redemption
 
         public void Import(string Path, int Type)
         {
-            ((ApplicationClass)Mail.Application).LoadMsgFile(Path).CopyTo(Mail);
+            Mail.ReadMsg(System.IO.File.ReadAllLines(Path));
         }
 
         public void Send()
