@@ -190,7 +190,8 @@ static class Program
         addin.OnBeginShutdown(ref custom);
         addin.OnDisconnection(Extensibility.ext_DisconnectMode.ext_dm_HostShutdown, ref custom);
         Console.WriteLine("add-in unloaded, Outlook closed");
-        Application.Exit();
+        // Application.Exit alone may be used up by a nested modal loop.
+        Environment.Exit(0);
     }
 
     static string RibbonOf(Outlook.Inspector inspector)
@@ -280,6 +281,8 @@ static class Program
                             .Select(c => (c.Name != "" ? c.Name : c.GetType().Name) + "=" + Value(c))),
                         string.Join(" ", all.OfType<Button>().Select(c => "[" + c.Text.Replace("&", "") + "]")
                             .Concat(ToolItems(dialog).Select(t => "[" + t.Text + "]"))));
+                    // The same form shown again is reported again.
+                    dialog.VisibleChanged += delegate { if (!dialog.Visible) Interlocked.CompareExchange(ref reported, null, dialog); };
                 });
             reported = dialog;
             return dialog != null;
@@ -287,7 +290,8 @@ static class Program
     }
 
     /// <summary>
-    /// press: clicks the button with that text; set: fills the field with that name.
+    /// press: clicks the button with that text (later, so a box it opens doesn't hold up the input);
+    /// set: fills the field with that name.
     /// </summary>
     static void Answer(bool press, string arg)
     {
@@ -309,7 +313,7 @@ static class Program
             else if (c == null)
                 Console.WriteLine("no such control: " + arg);
             else if (press)
-                ((Button)c).PerformClick();
+                dialog.BeginInvoke((MethodInvoker)((Button)c).PerformClick);
             else if (c is CheckBox)
                 ((CheckBox)c).Checked = kv[1] == "on";
             else if (c is RadioButton)

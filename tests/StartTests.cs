@@ -51,14 +51,15 @@ public class StartTests : IDisposable
 
     [Theory]
     [InlineData("15.0")]
+    [InlineData("12.0")]
     [InlineData("11.0")]
     public void Start_HooksOutlookAndShutdownUnhooksIt(string version)
     {
         Start(version);
         Assert.True(File.Exists(Paths.GetDataFile()));
         Assert.NotNull(Const.preferences);
-        // Outlook 2003 has no explorer ribbon: the add-in's menu goes onto the explorer's bars.
-        Assert.Equal(version == "11.0", Run(() => MenuButtons() > 0));
+        // Before Outlook 2010 there is no explorer ribbon: the add-in's menu goes onto the explorer's bars.
+        Assert.Equal(version != "15.0", Run(() => MenuButtons() > 0));
 
         // Outlook 2003's compose toolbar copies its faces through user32's clipboard, which needs
         // Windows (README); the inspector registry is checked on the ribbon path.

@@ -55,7 +55,8 @@ namespace MessageLock
 				itemsKeepAlive.Add(rdoInbox);
 			}
 
-			if (!HasRibbon)
+			// The explorer ribbon came with Outlook 2010; Outlook 2007 has it only in inspectors.
+			if (!HasRibbon || OLVersion.OL2007 == olVersion)
 				MLockMenu = new MessageLockMenu(app.ActiveExplorer().CommandBars);
 			if (!_settings.ConfigureLater)
 				bWorkerSolterex.RunWorkerAsync();
@@ -85,6 +86,7 @@ namespace MessageLock
 				if (null != MLockMenu)
 					MLockMenu.Dispose();
 				_mailWatcher.Stop();
+				WelneVik.Impl.Scheduler.Instance.Uninitialize();
 				_AddinCommunicationForm.UnsubscribeFromCommunication(OnCommunicationMessageReceived);
 				_AddinCommunicationForm.Close();
 			}

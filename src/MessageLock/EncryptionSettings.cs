@@ -117,9 +117,9 @@ namespace MessageLock
                 {
                     Log.Debug("Cannot find sfx bin file");
                     zip.ZipFilename = zipFileName;
-                    // Writes the field directly, so Method reads AES256 afterwards but IsSFX keeps
-                    // its earlier value.
+                    // Falls back to a plain AES-256 zip, which is not self-extracting.
                     m_encryption_method = EncryptionMethods.AES256;
+                    IsSFX = false;
                     zip.EncryptionMethod = xcdEncryptionMethod.xcdEncryptionAES;
                     zip.EncryptionStrength = 256;
                 }
