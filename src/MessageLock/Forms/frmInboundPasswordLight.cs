@@ -11,27 +11,57 @@ namespace MessageLock.Forms
 {
     public class frmInboundPasswordLight : Form, IPasswordProvider
     {
-        private Label uxText = new Label { Location = new Point(12, 12), Size = new Size(360, 42) };
-        private Label uxSender = new Label { Location = new Point(12, 58), Size = new Size(360, 16), AutoEllipsis = true };
-        private Label uxPasswordLabel = new Label { Location = new Point(12, 86), Size = new Size(72, 16), Text = "Password:" };
-        private TextBox uxPassword = new TextBox { Name = "uxPassword", Location = new Point(90, 83), Size = new Size(282, 20), UseSystemPasswordChar = true };
-        private Button uxOk = new Button { Name = "uxOk", Location = new Point(216, 116), Size = new Size(75, 23), Text = "OK" };
-        private Button uxCancel = new Button { Name = "uxCancel", Location = new Point(297, 116), Size = new Size(75, 23), Text = "Cancel", DialogResult = DialogResult.Cancel };
+        private Label uxText;
+        private Label uxSender;
+        private Label uxPasswordLabel;
+        private TextBox uxPassword;
+        private Button uxOk;
+        private Button uxCancel;
 
         public frmInboundPasswordLight(string title, string text, string senderLine)
         {
-            Controls.AddRange(new Control[] { uxText, uxSender, uxPasswordLabel, uxPassword, uxOk, uxCancel });
-            uxOk.Click += uxOk_Click;
-            AcceptButton = uxOk;
-            CancelButton = uxCancel;
-            ClientSize = new Size(384, 151);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = false;
-            StartPosition = FormStartPosition.CenterScreen;
-            TopMost = true;
-            Text = title;
-            uxText.Text = text;
-            uxSender.Text = senderLine;
+            this.uxText = new Label();
+            this.uxSender = new Label();
+            this.uxPasswordLabel = new Label();
+            this.uxPassword = new TextBox();
+            this.uxOk = new Button();
+            this.uxCancel = new Button();
+            this.SuspendLayout();
+            this.uxText.Location = new Point(12, 12);
+            this.uxText.Size = new Size(360, 42);
+            this.uxText.Text = text;
+            this.uxSender.Location = new Point(12, 58);
+            this.uxSender.Size = new Size(360, 16);
+            this.uxSender.AutoEllipsis = true;
+            this.uxSender.Text = senderLine;
+            this.uxPasswordLabel.Location = new Point(12, 86);
+            this.uxPasswordLabel.Size = new Size(72, 16);
+            this.uxPasswordLabel.Text = "Password:";
+            this.uxPassword.Name = "uxPassword";
+            this.uxPassword.Location = new Point(90, 83);
+            this.uxPassword.Size = new Size(282, 20);
+            this.uxPassword.UseSystemPasswordChar = true;
+            this.uxOk.Name = "uxOk";
+            this.uxOk.Location = new Point(216, 116);
+            this.uxOk.Size = new Size(75, 23);
+            this.uxOk.Text = "OK";
+            this.uxOk.Click += new EventHandler(this.uxOk_Click);
+            this.uxCancel.Name = "uxCancel";
+            this.uxCancel.Location = new Point(297, 116);
+            this.uxCancel.Size = new Size(75, 23);
+            this.uxCancel.Text = "Cancel";
+            this.uxCancel.DialogResult = DialogResult.Cancel;
+            this.AcceptButton = this.uxOk;
+            this.CancelButton = this.uxCancel;
+            this.ClientSize = new Size(384, 151);
+            this.Controls.AddRange(new Control[] { this.uxText, this.uxSender, this.uxPasswordLabel, this.uxPassword, this.uxOk, this.uxCancel });
+            this.FormBorderStyle = FormBorderStyle.FixedDialog;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.StartPosition = FormStartPosition.CenterScreen;
+            this.TopMost = true;
+            this.Text = title;
+            this.ResumeLayout(false);
         }
 
         public EncryptionSettings GetPassword()

@@ -9,19 +9,32 @@ namespace MessageLock.Forms
 {
     public class frmOperationProgressLight : Form
     {
-        private Label uxHeader = new Label { Location = new Point(12, 12), Size = new Size(360, 16), Font = new Font(SystemFonts.DefaultFont, FontStyle.Bold) };
-        private Label uxText = new Label { Location = new Point(12, 34), Size = new Size(360, 16), AutoEllipsis = true };
-        private ProgressBar uxProgress = new ProgressBar { Location = new Point(12, 58), Size = new Size(360, 16) };
+        private Label uxHeader;
+        private Label uxText;
+        private ProgressBar uxProgress;
 
         public frmOperationProgressLight()
         {
-            Controls.AddRange(new Control[] { uxHeader, uxText, uxProgress });
-            ClientSize = new Size(384, 86);
-            FormBorderStyle = FormBorderStyle.FixedToolWindow;
-            StartPosition = FormStartPosition.CenterScreen;
-            ShowInTaskbar = false;
-            TopMost = true;
-            Text = Resources.strPleaseWait;
+            this.uxHeader = new Label();
+            this.uxText = new Label();
+            this.uxProgress = new ProgressBar();
+            this.SuspendLayout();
+            this.uxHeader.Location = new Point(12, 12);
+            this.uxHeader.Size = new Size(360, 16);
+            this.uxHeader.Font = new Font(SystemFonts.DefaultFont, FontStyle.Bold);
+            this.uxText.Location = new Point(12, 34);
+            this.uxText.Size = new Size(360, 16);
+            this.uxText.AutoEllipsis = true;
+            this.uxProgress.Location = new Point(12, 58);
+            this.uxProgress.Size = new Size(360, 16);
+            this.ClientSize = new Size(384, 86);
+            this.Controls.AddRange(new Control[] { this.uxHeader, this.uxText, this.uxProgress });
+            this.FormBorderStyle = FormBorderStyle.FixedToolWindow;
+            this.StartPosition = FormStartPosition.CenterScreen;
+            this.ShowInTaskbar = false;
+            this.TopMost = true;
+            this.Text = Resources.strPleaseWait;
+            this.ResumeLayout(false);
         }
 
         public void UpdateProgressForm(string header, string text, int percent)

@@ -10,19 +10,31 @@ namespace MessageLock.Forms
 {
     public class frmZipProgressLight : Form
     {
-        private Label uxFile = new Label { Location = new Point(12, 12), Size = new Size(360, 16), AutoEllipsis = true };
-        private ProgressBar uxFileProgress = new ProgressBar { Location = new Point(12, 34), Size = new Size(360, 16) };
-        private ProgressBar uxTotalProgress = new ProgressBar { Location = new Point(12, 58), Size = new Size(360, 16) };
+        private Label uxFile;
+        private ProgressBar uxFileProgress;
+        private ProgressBar uxTotalProgress;
 
         public frmZipProgressLight()
         {
-            Controls.AddRange(new Control[] { uxFile, uxFileProgress, uxTotalProgress });
-            ClientSize = new Size(384, 86);
-            FormBorderStyle = FormBorderStyle.FixedToolWindow;
-            StartPosition = FormStartPosition.CenterScreen;
-            ShowInTaskbar = false;
-            TopMost = true;
-            Text = Resources.COMPRESSION_HEADER_TEXT;
+            this.uxFile = new Label();
+            this.uxFileProgress = new ProgressBar();
+            this.uxTotalProgress = new ProgressBar();
+            this.SuspendLayout();
+            this.uxFile.Location = new Point(12, 12);
+            this.uxFile.Size = new Size(360, 16);
+            this.uxFile.AutoEllipsis = true;
+            this.uxFileProgress.Location = new Point(12, 34);
+            this.uxFileProgress.Size = new Size(360, 16);
+            this.uxTotalProgress.Location = new Point(12, 58);
+            this.uxTotalProgress.Size = new Size(360, 16);
+            this.ClientSize = new Size(384, 86);
+            this.Controls.AddRange(new Control[] { this.uxFile, this.uxFileProgress, this.uxTotalProgress });
+            this.FormBorderStyle = FormBorderStyle.FixedToolWindow;
+            this.StartPosition = FormStartPosition.CenterScreen;
+            this.ShowInTaskbar = false;
+            this.TopMost = true;
+            this.Text = Resources.COMPRESSION_HEADER_TEXT;
+            this.ResumeLayout(false);
         }
 
         public string currentFile
