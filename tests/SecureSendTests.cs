@@ -34,7 +34,8 @@ public class SecureSendTests : IDisposable
         File.WriteAllLines(Path.Combine(dir, "accounts.txt"), new[] {
             "alice@example.org alice-pw ProUser True alice-phrase",
             "bob@example.org bob-pw ProUser True -",
-            "free@example.org free-pw FreeUser False -" });
+            "free@example.org free-pw FreeUser False -",
+            "carol@example.org p+ss&w%rd ProUser True -" });
         TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -64,6 +65,7 @@ public class SecureSendTests : IDisposable
         int profileVersion = -1;
         Assert.True(SolterexUtility.Logon("bob@example.org", "bob-pw", ref status, ref message, ref role, ref messaging, ref profileVersion));
         Assert.Equal(new object[] { "ProUser", true, 1 }, new object[] { role, messaging, profileVersion });
+        Assert.True(SolterexUtility.Logon("carol@example.org", "p+ss&w%rd", ref status, ref message, ref role, ref messaging, ref profileVersion), message);
         Assert.False(SolterexUtility.Logon("bob@example.org", "wrong", ref status, ref message, ref role, ref messaging, ref profileVersion));
         Assert.Equal("Invalid username or password.", message);
         server.Stop();
@@ -119,6 +121,27 @@ public class SecureSendTests : IDisposable
         Assert.Contains("Attachment: report.txt", item);
         Assert.Contains("Attachment: data.bin", item);
         Assert.Equal(new List<long> { 2 }, bob.Settings.InboxIndex.IDs);
+    }
+
+    [Fact]
+    public void ReceiveAll_WindowEndsWithItsOutcomeWhenNothingIsNewAndWhenTheServiceIsDown()
+    {
+        Connect bob = StartAddin("bob@example.org", "bob-pw", "bob");
+        // The start's trial countdown is modal: a window opened under it can't be opened again until it ends.
+        Form trial = FindForm<MessageLock.Forms.frmTrialTimer>();
+        WaitFor(() => !trial.Visible);
+        foreach (bool up in new[] { true, false })
+        {
+            if (!up)
+                server.Stop();
+            ui.Post(() => bob.OnRibbonAction(new RibbonControl("SolterexReceiveAll")));
+            SolterexInboxProgress progress = FindForm<SolterexInboxProgress>();
+            Assert.NotNull(progress);
+            Assert.True(WaitFor(() => progress.Controls["buttonCancel"].Text == "Close" && progress.Controls["labelStatus"].Text != ""
+                && (!up || progress.Controls["labelStatus"].Text == "No new messages.")), progress.Controls["labelStatus"].Text);
+            ui.Invoke(progress, () => ((Button)progress.Controls["buttonCancel"]).PerformClick());
+            WaitFor(() => !progress.Visible);
+        }
     }
 
     [Fact]

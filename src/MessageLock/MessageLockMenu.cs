@@ -1,8 +1,8 @@
 /*
  * Click handlers for the add-in's menu: preferences, a purchase page opened through Process.Start,
- * and a secure inbox download. The download runs SynchronizeInbox on a new thread, passing the
- * shared InboxProgress form as its argument. Meanwhile the UI thread switches that form to
- * progress mode and shows it modally over the main window.
+ * and a secure inbox download. The UI thread switches the shared InboxProgress form to progress
+ * mode, runs SynchronizeInbox on a new thread with that form as its argument, and shows the form
+ * modally over the main window.
  */
 using System;
 using System.Diagnostics;
@@ -32,12 +32,9 @@ namespace MessageLock
 
         private void btnSolterexReceiveMessages_Click(object sender, ref bool CancelDefault)
         {
+            Connect.CurrentInstance.InboxProgress.SwitcToProgress();
             Thread thread = new Thread(new ParameterizedThreadStart(WelneVik.Impl.InboxLogic.Instance.SynchronizeInbox));
             thread.Start(Connect.CurrentInstance.InboxProgress);
-            // The short pause gives the new thread time to start before the dialog opens; it does
-            // not wait for the download to finish.
-            Thread.Sleep(100);
-            Connect.CurrentInstance.InboxProgress.SwitcToProgress();
             Connect.CurrentInstance.InboxProgress.ShowDialog(WelneVik.Impl.SolterexUtility.GetOutlookMainWindowHandle());
         }
         private void btnMLStandard_Click(object sender, ref bool CancelDefault)

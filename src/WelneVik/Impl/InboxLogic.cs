@@ -108,7 +108,7 @@ namespace WelneVik.Impl
         /// Percent-encodes a form value so that characters such as &amp; and = cannot split fields;
         /// for example "a&amp;b" becomes "a%26b". A null value is sent as an empty string.
         /// </summary>
-        private static string UrlEncode(string value)
+        internal static string UrlEncode(string value)
         {
             return Uri.EscapeDataString(value ?? String.Empty);
         }
@@ -541,13 +541,12 @@ namespace WelneVik.Impl
                     
                     ClientRequestResult<InboxIndex> indexResult = GetInboxIndex(globalSettings.SolterexUsername, globalSettings.SolterexPassword);
                     // A null result, or a successful one with no IDs, ends the run as "No new
-                    // messages", and a failed result shows the server's message. In both cases
-                    // status is shown only when the listener window is visible.
+                    // messages", and a failed result shows the server's message.
                     if ((indexResult != null && indexResult.Success && 
                         (indexResult.Data == null || indexResult.Data.IDs == null || indexResult.Data.IDs.Count() <= 0)) ||
                         indexResult == null)
                     {
-                        if (progressListener != null && progressListener.Visible)
+                        if (progressListener != null)
                         {
                             progressListener.SetStatusString("No new messages.");
                             progressListener.SwitcToFinish();
@@ -556,7 +555,7 @@ namespace WelneVik.Impl
                     }
                     else if (indexResult != null && !indexResult.Success)
                     {                    
-                        if (progressListener != null && progressListener.Visible)
+                        if (progressListener != null)
                         {
                             progressListener.SetStatusString(indexResult.Message);
                             progressListener.SwitcToFinish();
@@ -579,7 +578,7 @@ namespace WelneVik.Impl
                     
                     if (unreadIdsResponse == null)
                     {
-                        if (progressListener != null && progressListener.Visible)
+                        if (progressListener != null)
                         {
                             progressListener.SetStatusString("No new messages.");
                             progressListener.SwitcToFinish();
@@ -588,7 +587,7 @@ namespace WelneVik.Impl
                     }
                     else if (!unreadIdsResponse.Success)
                     {
-                        if (progressListener != null && progressListener.Visible)
+                        if (progressListener != null)
                         {
                             progressListener.SetStatusString(unreadIdsResponse.Message);
                             progressListener.SwitcToFinish();
@@ -824,7 +823,7 @@ namespace WelneVik.Impl
                 finally
                 {
                     // Releases any COM objects still held, including those left mid-message by an
-                    // exception, closes the progress window when it is visible, and clears the
+                    // exception, switches the progress window to finished, and clears the
                     // in-progress flag.
                     if (mapiSession != null)
                     {
@@ -845,7 +844,7 @@ namespace WelneVik.Impl
                         destFolder = null;
                     }
 
-                    if (progressListener != null && progressListener.Visible)
+                    if (progressListener != null)
                         progressListener.SwitcToFinish();
 
                     this._synchInProgress = false;

@@ -126,9 +126,8 @@ namespace WelneVik.Impl
             else
                 fireCleanup = false;
             bool succeeded = false;
-            // Repeats passes until one completes. If a pass throws, it is retried from the start,
-            // unless Connect.version_2 is "14" or "15"; in that case the failure is logged and the
-            // loop ends.
+            // One pass: if it throws, the failure is logged and the loop ends, as a retry would
+            // find _inspector already cleared by the finally block.
             while (!succeeded)
             {
                 Microsoft.Office.Interop.Outlook._Application _App = null;
@@ -192,14 +191,16 @@ namespace WelneVik.Impl
                             Log.Error("(inspector.CurrentItem as MailItem).Delete(); failed", x);
                         }
 
-                        _inspector.Close(false);
+                        // The item's Close above may already have closed the window and disposed
+                        // the wrapper.
+                        if (_inspector.MInspector != null)
+                            _inspector.Close(false);
 
                         succeeded = true;
                     }
                     catch (Exception x)
                     {
-                        if (MessageLock.Connect.version_2 == "14" || MessageLock.Connect.version_2 == "15")
-                            succeeded = true;
+                        succeeded = true;
 
                         Log.Error("Cleanup failed", x);
                     }
@@ -411,7 +412,7 @@ namespace WelneVik.Impl
             {
                 WebRequest wr = WebRequest.Create(SendParams.HOST + "Service/ValidateUserEx");
                 wr.Method = "POST";
-                string postData = string.Format("Username={0}&Password={1}", username, password);
+                string postData = string.Format("Username={0}&Password={1}", InboxLogic.UrlEncode(username), InboxLogic.UrlEncode(password));
                 byte[] byteArray = Encoding.UTF8.GetBytes(postData);
                 wr.ContentType = "application/x-www-form-urlencoded";
                 wr.ContentLength = byteArray.Length;
@@ -469,7 +470,7 @@ namespace WelneVik.Impl
             {
                 WebRequest wr = WebRequest.Create(SendParams.HOST + "Service/ValidateInboxPassphrase");
                 wr.Method = "POST";
-                string postData = string.Format("Username={0}&Password={1}&InboxPassphrase={2}", username, password, inboxPassphrase);
+                string postData = string.Format("Username={0}&Password={1}&InboxPassphrase={2}", InboxLogic.UrlEncode(username), InboxLogic.UrlEncode(password), InboxLogic.UrlEncode(inboxPassphrase));
                 byte[] byteArray = Encoding.UTF8.GetBytes(postData);
                 wr.ContentType = "application/x-www-form-urlencoded";
                 wr.ContentLength = byteArray.Length;
@@ -518,10 +519,10 @@ namespace WelneVik.Impl
             StringBuilder postParams = new StringBuilder();
             for (int i = 0; i < recps.Count; i++)
             {
-                postParams.Append(string.Format("recipientEmail={0}&", recps[i].Address)); 
+                postParams.Append(string.Format("recipientEmail={0}&", InboxLogic.UrlEncode(recps[i].Address))); 
             }
 
-            string postData = string.Format(postParams.ToString() + "acctUsername={0}&acctPassword={1}", acctUsername, acctPassword);
+            string postData = string.Format(postParams.ToString() + "acctUsername={0}&acctPassword={1}", InboxLogic.UrlEncode(acctUsername), InboxLogic.UrlEncode(acctPassword));
             byte[] byteArray = Encoding.UTF8.GetBytes(postData);
             wr.ContentType = "application/x-www-form-urlencoded";
             wr.ContentLength = byteArray.Length;
@@ -962,7 +963,7 @@ namespace WelneVik.Impl
             {
                 WebRequest wr = WebRequest.Create(SendParams.HOST + "Service/RemoveInboxPassphrase");
                 wr.Method = "POST";
-                string postData = string.Format("Username={0}&Password={1}&InboxPassphrase={2}", username, password, inboxPassphrase);
+                string postData = string.Format("Username={0}&Password={1}&InboxPassphrase={2}", InboxLogic.UrlEncode(username), InboxLogic.UrlEncode(password), InboxLogic.UrlEncode(inboxPassphrase));
                 byte[] byteArray = Encoding.UTF8.GetBytes(postData);
                 wr.ContentType = "application/x-www-form-urlencoded";
                 wr.ContentLength = byteArray.Length;
@@ -1007,7 +1008,7 @@ namespace WelneVik.Impl
             {
                 WebRequest wr = WebRequest.Create(SendParams.HOST + "Service/EnableMessagingProfile1");
                 wr.Method = "POST";
-                string postData = string.Format("Username={0}&Password={1}", username, password);
+                string postData = string.Format("Username={0}&Password={1}", InboxLogic.UrlEncode(username), InboxLogic.UrlEncode(password));
                 byte[] byteArray = Encoding.UTF8.GetBytes(postData);
                 wr.ContentType = "application/x-www-form-urlencoded";
                 wr.ContentLength = byteArray.Length;

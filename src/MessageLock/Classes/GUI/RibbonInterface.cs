@@ -130,13 +130,11 @@ namespace MessageLock.Classes.GUI
             else if ("SolterexReceiveAll" == control.Id)
             {
                 // The sync runs on a worker thread because ShowDialog blocks this thread until the
-                // progress form closes; the form itself is passed as the thread parameter.
+                // progress form closes; the form itself is passed as the thread parameter. It is
+                // switched to progress mode before the worker starts, so a quick run's outcome stays.
+                Connect.CurrentInstance.InboxProgress.SwitcToProgress();
                 System.Threading.Thread InboxSyncThread = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(WelneVik.Impl.InboxLogic.Instance.SynchronizeInbox));
                 InboxSyncThread.Start(Connect.CurrentInstance.InboxProgress);
-                // The short sleep gives the worker a head start before the form switches to
-                // progress mode and is shown modally over the Outlook main window.
-                System.Threading.Thread.Sleep(100);
-                Connect.CurrentInstance.InboxProgress.SwitcToProgress();
                 Connect.CurrentInstance.InboxProgress.ShowDialog(WelneVik.Impl.SolterexUtility.GetOutlookMainWindowHandle());
             }
             else if ("ZipViewerButton" == control.Id)
