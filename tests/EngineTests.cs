@@ -111,10 +111,10 @@ namespace MessageLock.Tests
             var es = new EncryptionSettings { Password = "right", Method = EncryptionMethods.AES128 };
             string zip = new CompressionEngine().CompressFiles(new[] { Write("a.txt", "a") }, true, false, es, Path.Combine(dir, "a.zip"));
 
-            // A wrong password is asked again with the invalid-password text; cancelling aborts.
+            // A wrong password is asked again with the invalid-password text; cancelling cancels.
             answers.Enqueue(Type("wrong"));
             answers.Enqueue(Cancel);
-            Assert.Null(new DecompressionEngine().DecompressFiles(ref zip, "carol@example.org", false, false, EmailDirection.Inbound));
+            Assert.Throws<BaseMailItem.CancelPassException>(() => new DecompressionEngine().DecompressFiles(ref zip, "carol@example.org", false, false, EmailDirection.Inbound));
             Assert.Equal(new[] { Resources.strInboundPassRequired, Resources.strInvalidPassword }, prompts);
 
             // An outer layer tried with the wrong password now stored for carol: nothing, and the

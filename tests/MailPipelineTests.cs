@@ -156,32 +156,54 @@ public class MailPipelineTests : IDisposable
     }
 
     [Fact]
-    public void J9_ZipViewer_ListsTheArchiveAndExtractsItInTheMail()
+    public void J8_CancelAtInvalidPassword_LeavesTheReceivedMailAsItWasWithNoSecondPrompt()
+    {
+        Start();
+        string sent = SendEncryptedMessage("MSG");
+        Task<MailItem> delivering = ui.Begin(() => app.Deliver(app.FindItem(Path.GetFileName(sent))));
+        Answer<frmInboundPasswordLight>(f => { f.Controls["uxPassword"].Text = "wrong"; Press(f, "uxOk"); });
+        Answer<frmInboundPasswordLight>(f => Press(f, "uxCancel"), f => f.Text == MessageLock.Resources.strInvalidPassword);
+        Assert.True(Done(delivering));
+
+        string item = Single("Inbox");
+        Assert.Equal(File.ReadAllText(Path.Combine(sent, "body.html")), File.ReadAllText(Path.Combine(item, "body.html")));
+        Assert.Equal(File.ReadAllBytes(Single(Attachments(sent), ".zip")), File.ReadAllBytes(Single(Attachments(item), ".zip")));
+    }
+
+    [Theory]
+    [InlineData(EncryptionMethods.AES256)]
+    [InlineData(EncryptionMethods.MessageLockAES)]
+    public void J9_ZipViewer_ListsTheArchiveAndExtractsItInTheMail(EncryptionMethods method)
     {
         Start();
         ui.Run(() => Const.preferences.DecryptMessages = Const.preferences.ExtractAttachments = false);
         Inspector inspector = Compose("bob@example.org");
         Toggle(inspector, "EncryptAttachment");
         Task<bool> sending = Send(inspector);
-        Answer<frmOutboundPasswordLight>(f => { f.Controls["uxPassword"].Text = "pw-bob"; Press(f, "uxOk"); });
+        Answer<frmOutboundPasswordLight>(f => { f.Controls["uxPassword"].Text = "pw-bob"; ((ComboBox)f.Controls["uxMethod"]).SelectedItem = method; Press(f, "uxOk"); });
         Assert.True(Done(sending));
         string sent = Single("Sent Items");
         ui.Run(() => app.Deliver(app.FindItem(Path.GetFileName(sent))));
         ui.Run(() => app.Deliver(app.FindItem(Path.GetFileName(sent))));
         List<string> inbox = Items("Inbox");
 
+        // A MessageLock layer (.aes) is decrypted to be listed, so its password is asked for there.
+        bool layered = method == EncryptionMethods.MessageLockAES;
         Task viewing = OpenViewer(inbox[0]);
+        if (layered)
+            Answer<frmInboundPasswordLight>(f => { f.Controls["uxPassword"].Text = "pw-bob"; Press(f, "uxOk"); });
         Answer<Form>(f =>
         {
             Assert.Equal(new[] { "1__report.txt", "2__data.bin" }, f.Controls.Find("listView1", true).Cast<ListView>().Single().Items.Cast<ListViewItem>().Select(i => i.Text).OrderBy(n => n));
             f.Close();
-        }, f => f.Name == "frmZipViewer");
+        }, f => f.Name == "frmZipViewer" && f.Text.StartsWith("MessageLock Viewer"));
         Assert.True(Done(viewing));
 
         // Extract In Email: the archive attachment is replaced by its files.
         viewing = OpenViewer(inbox[1]);
         Answer<Form>(f => Click(f, "toolStripButtonEmail"), f => f.Name == "frmZipViewer");
-        Answer<frmInboundPasswordLight>(f => { f.Controls["uxPassword"].Text = "pw-bob"; Press(f, "uxOk"); });
+        if (!layered)
+            Answer<frmInboundPasswordLight>(f => { f.Controls["uxPassword"].Text = "pw-bob"; Press(f, "uxOk"); });
         Assert.True(Done(viewing));
         Assert.Equal(new[] { "data.bin", "report.txt" }, Attachments(inbox[1]).Select(Path.GetFileName).OrderBy(n => n));
     }
@@ -212,30 +234,28 @@ public class MailPipelineTests : IDisposable
     }
 
     /// <summary>
-    /// Outlook 2003: the compose window's MessageLock toolbar. Painting the button faces goes
-    /// through the Windows clipboard (user32), which Mono lacks, so each face fails with an error
-    /// box; the buttons themselves and their clicks work.
+    /// Outlook 2003: the compose window's MessageLock toolbar. Building it shows no error box (an
+    /// error box, modal, keeps the action from finishing), and a second click switches the option
+    /// off again.
     /// </summary>
     [Fact]
     public void Toolbar_EncryptMessageClickOnOutlook2003_SetsTheItemsOption()
     {
         Start("11.0");
         Task<Inspector> composing = ui.Begin(() => app.ComposeMail(new[] { "bob@example.org" }, "Quarterly figures", "Secret words", files));
-        while (!composing.IsCompleted)
-            Answer<Form>(f => Press(f, "uxOK"), f => f.Name == "frmErrorLight" && Texts(f).Contains("Clipboard"), 3000, false);
+        Done(composing);
         Inspector inspector = composing.Result;
 
-        ui.Run(() =>
-        {
-            CommandBarButton button = inspector.CommandBars.Cast<CommandBar>().Where(b => b.Name.StartsWith("MessageLock"))
-                .SelectMany(b => b.Controls.Cast<CommandBarControl>()).OfType<CommandBarButton>().Single(b => b.Caption == "Encrypt Message");
-            button.Execute();
-            return 0;
-        });
+        CommandBarButton button = ui.Run(() => inspector.CommandBars.Cast<CommandBar>().Where(b => b.Name.StartsWith("MessageLock"))
+            .SelectMany(b => b.Controls.Cast<CommandBarControl>()).OfType<CommandBarButton>().Single(b => b.Caption == "Encrypt Message"));
+        Done(ui.Begin(() => { button.Execute(); return 0; }));
 
         BaseMailItem item = ui.Run(() => Context.FindInspectorByComHandler(inspector).mailItem);
         Assert.True(item.EncryptMessageP);
         Assert.False(item.CompressAttachmentsP);
+
+        Done(ui.Begin(() => { button.Execute(); return 0; }));
+        Assert.False(item.EncryptMessageP);
     }
 
     void Start(string version = "15.0")

@@ -106,36 +106,72 @@ namespace MessageLock.Tests
         public void OkWritesTheDatabaseWithTheRowStillInEditAndCancelLeavesItAsItWas()
         {
             FreshUser();
+            typeof(Connect).GetField("_settings", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(new Connect(), new WelneVik.Settings());
             Const.preferences.ExcludedDomains.ExcludedDomains.Rows.Add("example.net", "before");
             Const.preferences.SavePreferencesAndDataBases();
             LoadPreferences();
             bool compress = Const.preferences.CompressAttachments;
+            string csv = Path.Combine(Path.GetTempPath(), "passwords-" + Guid.NewGuid() + ".csv");
+            DataTable imported = new MessageLock.DataSets.dsEmailPasswords().EmailPasswords;
+            imported.Rows.Add("amy@example.org", "amy-in-pass", null, "AES256", false, "MSG");
+            imported.Rows.Add("bob@example.org", "bob-in-pass", null, "AES256", false, "MSG");
+            CSVConvertor.SaveCsv(imported, csv, false);
             string button = "uxOk";
             Action<Form> user = f =>
             {
-                var compressAll = Find<CheckBox>(f, "checkBoxCompressAll");
-                compressAll.Checked = !compressAll.Checked;
-                Find<TabControl>(f, "tabControl1").SelectedIndex = 3; // Excluded Domains
-                var grid = Find<DataGridView>(f, "dataGridViewExcludedDomains");
-                grid.CurrentCell = grid.Rows[0].Cells[1];
-                grid.BeginEdit(true);
-                grid.EditingControl.Text = button;
-                grid.NotifyCurrentCellDirty(true);
-                if (button == "uxCancel") // this time the row is done and in the table when Cancel is clicked
+                if (f is frmImportExpordPwdDlg)
                 {
-                    grid.EndEdit();
-                    ((BindingSource)grid.DataSource).EndEdit();
+                    Find<TextBox>(f, "uxPath").Text = csv;
+                    Click(f, "uxOk");
+                    return;
                 }
-                Click(f, button);
+                if (!(f is frmPreferencesOutlook))
+                {
+                    f.DialogResult = DialogResult.OK; // "imported successfully", the refused account
+                    return;
+                }
+                Find<TabControl>(f, "uxTabs").SelectedIndex = 1; // Encryption: the empty passwords grid
+                f.BeginInvoke((Action)(() =>
+                {
+                    if (button == "uxOk") // two addresses imported into the empty table
+                    {
+                        Find<TabControl>(f, "tabControlEncryption").SelectedIndex = 1;
+                        Click(f, "importPwdBtn");
+                    }
+                    else // a service account the service refuses (here no service answers at the test address)
+                    {
+                        Find<TabControl>(f, "tabControlEncryption").SelectedIndex = 2;
+                        Find<TextBox>(f, "textBoxUsername").Text = "bob@example.org";
+                        Find<TextBox>(f, "textBoxPassword").Text = "wrong";
+                    }
+                    Find<TabControl>(f, "uxTabs").SelectedIndex = 0;
+                    var compressAll = Find<CheckBox>(f, "checkBoxCompressAll");
+                    compressAll.Checked = !compressAll.Checked;
+                    Find<TabControl>(f, "tabControl1").SelectedIndex = 3; // Excluded Domains
+                    var grid = Find<DataGridView>(f, "dataGridViewExcludedDomains");
+                    grid.CurrentCell = grid.Rows[0].Cells[1];
+                    grid.BeginEdit(true);
+                    grid.EditingControl.Text = button;
+                    grid.NotifyCurrentCellDirty(true);
+                    if (button == "uxCancel") // this time the row is done and in the table, and OK is refused, when Cancel is clicked
+                    {
+                        grid.EndEdit();
+                        ((BindingSource)grid.DataSource).EndEdit();
+                        Click(f, "uxOk");
+                    }
+                    Click(f, button);
+                }));
             };
 
-            Assert.Equal(new[] { "frmPreferencesOutlook" }, Answer(frmPreferencesOutlook.ShowPrefs, user));
+            Assert.Equal(new[] { "frmPreferencesOutlook", "frmImportExpordPwdDlg", "MessageBoxForm" }, Answer(frmPreferencesOutlook.ShowPrefs, user));
+            File.Delete(csv);
             LoadPreferences();
             Assert.Equal(!compress, Const.preferences.CompressAttachments);
             Assert.Equal("uxOk", Const.preferences.ExcludedDomains.ExcludedDomains.Rows[0]["Description"]);
+            Assert.Equal(2, Const.preferences.EmailPasswords.EmailPasswords.Rows.Count);
 
             button = "uxCancel";
-            Answer(frmPreferencesOutlook.ShowPrefs, user);
+            Assert.Equal(new[] { "frmPreferencesOutlook", "MessageBoxForm" }, Answer(frmPreferencesOutlook.ShowPrefs, user));
             Assert.Equal(!compress, Const.preferences.CompressAttachments);
             Assert.Equal("uxOk", Const.preferences.ExcludedDomains.ExcludedDomains.Rows[0]["Description"]);
             LoadPreferences();

@@ -61,17 +61,12 @@ public class StartTests : IDisposable
         // Before Outlook 2010 there is no explorer ribbon: the add-in's menu goes onto the explorer's bars.
         Assert.Equal(version != "15.0", Run(() => MenuButtons() > 0));
 
-        // Outlook 2003's compose toolbar copies its faces through user32's clipboard, which needs
-        // Windows (README); the inspector registry is checked on the ribbon path.
-        if (version != "11.0")
-        {
-            Inspector composed = Run(() => app.ComposeMail(new[] { "bob@example.net" }, "Report", "Text", null));
-            InspectorWrapper wrapper = Context.FindInspectorByComHandler(composed);
-            Assert.NotNull(wrapper);
-            Assert.Same(wrapper, Context.GetActiveInspector());
-            Run(() => composed.Close(OlInspectorClose.olDiscard));
-            Assert.Null(Context.FindInspectorByComHandler(composed));
-        }
+        Inspector composed = Run(() => app.ComposeMail(new[] { "bob@example.net" }, "Report", "Text", null));
+        InspectorWrapper wrapper = Context.FindInspectorByComHandler(composed);
+        Assert.NotNull(wrapper);
+        Assert.Same(wrapper, Context.GetActiveInspector());
+        Run(() => composed.Close(OlInspectorClose.olDiscard));
+        Assert.Null(Context.FindInspectorByComHandler(composed));
 
         Run(() => { Array custom = new object[0]; connect.OnBeginShutdown(ref custom); connect.OnDisconnection(Extensibility.ext_DisconnectMode.ext_dm_HostShutdown, ref custom); });
         Assert.Equal(0, Run(() => MenuButtons()));
@@ -184,13 +179,18 @@ public class StartTests : IDisposable
         while (!done)
         {
             Thread.Sleep(100);
-            Form form;
-            try { form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && (f is frmFirstRun || f is frmErrorLight)); }
-            catch (InvalidOperationException) { continue; }
-            if (form is frmErrorLight)
-                errors.Add(form.Controls.Cast<Control>().First(c => c is TextBox).Text);
-            if (form != null)
-                form.Invoke((Action)form.Close);
+            // The test host drops an exception that ends this thread, and the notice, unanswered, then
+            // holds the test until the run times out: a form that closes or a list that changes while
+            // it is looked at is looked at again.
+            try
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && (f is frmFirstRun || f is frmErrorLight));
+                if (form is frmErrorLight)
+                    errors.Add(form.Controls.Cast<Control>().First(c => c is TextBox).Text);
+                if (form != null)
+                    form.Invoke((Action)form.Close);
+            }
+            catch (Exception) { }
         }
     }
 

@@ -16,8 +16,8 @@ namespace MessageLock
         /// Returns the folder holding the archive's files (MessageLockInfo.txt left out), or null
         /// when nothing could be opened. file is renamed from .piz to .zip and, once an outer layer
         /// is decrypted, names the decrypted zip. Passwords come from counterpartAddr's entry or a
-        /// prompt; a cancelled first prompt passes BaseMailItem.CancelPassException on, a cancelled
-        /// retry after a wrong password aborts the unzip.
+        /// prompt; a cancelled first prompt passes BaseMailItem.CancelPassException on, and so does
+        /// a cancelled retry after a wrong password, once the unzip is aborted.
         /// </summary>
         public string DecompressFiles(ref string file, string counterpartAddr, bool multipleRecipients, bool showProgress, EmailDirection dir)
         {
@@ -61,6 +61,7 @@ namespace MessageLock
             {
                 Log.Debug("DecompressionEngine.DecompressFiles: " + file + ": " + result);
                 Files.DeleteTempFolder(folder);
+                if (result == xcdError.xcdErrorUserAbort) throw new BaseMailItem.CancelPassException();
                 return null;
             }
             // The information file of a whole-message archive is not part of the message.

@@ -1,7 +1,8 @@
 /*
  * Stand-in for Office's command bars as an Outlook window holds them: bars with controls
  * (buttons and popups) kept in lists. Buttons keep their state and faces; CopyFace/PasteFace go
- * through a static clipboard of the stand-in (FaceClipboard); Execute raises Click.
+ * through the system clipboard (System.Windows.Forms.Clipboard), as Office's do; Execute raises
+ * Click.
  */
 namespace Microsoft.Office.Core
 {
@@ -9,15 +10,6 @@ namespace Microsoft.Office.Core
     using System.Collections;
     using System.Collections.Generic;
     using System.Reflection;
-
-    /// <summary>
-    /// Where CopyFace puts a button's face and PasteFace takes it from.
-    /// </summary>
-    public static class FaceClipboard
-    {
-        public static stdole.IPictureDisp Picture;
-        public static stdole.IPictureDisp Mask;
-    }
 
     public class CommandBarsClass : CommandBars
     {
@@ -152,16 +144,22 @@ namespace Microsoft.Office.Core
         public stdole.IPictureDisp Mask { get; set; }
         public string Tag { get; set; }
 
+        /// <summary>
+        /// The face that CopyFace puts on the clipboard and PasteFace takes from it.
+        /// </summary>
+        public System.Drawing.Image Face { get; set; }
+
         public void CopyFace()
         {
-            FaceClipboard.Picture = Picture;
-            FaceClipboard.Mask = Mask;
+            if (Face != null)
+                System.Windows.Forms.Clipboard.SetImage(Face);
+            else
+                System.Windows.Forms.Clipboard.Clear();
         }
 
         public void PasteFace()
         {
-            Picture = FaceClipboard.Picture;
-            Mask = FaceClipboard.Mask;
+            Face = System.Windows.Forms.Clipboard.GetImage();
         }
 
         public void Delete(object Temporary)

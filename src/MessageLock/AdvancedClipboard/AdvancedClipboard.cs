@@ -235,8 +235,9 @@ namespace MessageLock.AdvancedClipboard
     }
 
     /// <summary>
-    /// Use it in a using block. If saving fails with an I/O or access error, isSuccess stays false
-    /// and Dispose does nothing, so whatever the block put on the clipboard stays there. Other
+    /// Use it in a using block. If saving fails with an I/O or access error, or there is no Win32
+    /// clipboard (user32's entry points are missing, as under Mono), isSuccess stays false and
+    /// Dispose does nothing, so whatever the block put on the clipboard stays there. Other
     /// exception types escape from the constructor.
     /// </summary>
     public class ClipboardSaver : IDisposable
@@ -259,6 +260,9 @@ namespace MessageLock.AdvancedClipboard
             {
             }
             catch (UnauthorizedAccessException)
+            {
+            }
+            catch (TypeLoadException)
             {
             }
         }

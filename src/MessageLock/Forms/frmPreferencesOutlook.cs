@@ -93,11 +93,13 @@ namespace MessageLock.Forms
             if (!Validate() || !EndGridEdits(this))
                 return;
 
+            // The service account is checked before any page is applied, so after a refused
+            // one Cancel leaves the preferences as they were.
             bool cancelClosing = false;
-            tabsCompression1.Save();
             tabsEncryption1.Save(ref cancelClosing);
             if (cancelClosing)
                 return;
+            tabsCompression1.Save();
 
             Const.preferences.SavePreferencesAndDataBases();
             DialogResult = DialogResult.OK;
@@ -112,7 +114,9 @@ namespace MessageLock.Forms
                 {
                     if (!grid.EndEdit())
                         return false;
-                    grid.BindingContext[grid.DataSource, grid.DataMember].EndCurrentEdit();
+                    // The grid's new row only once typed in (Mono's grid never reports a dirty row).
+                    if (grid.IsCurrentRowDirty || grid.CurrentRow != null && !grid.CurrentRow.IsNewRow)
+                        grid.BindingContext[grid.DataSource, grid.DataMember].EndCurrentEdit();
                 }
                 else if (!EndGridEdits(control))
                     return false;

@@ -26,11 +26,21 @@ namespace MessageLock.Forms
                 compressedFilePath = Path.Combine(tempFolder, name);
                 oMailItem.AttachmentSaveAs(i, compressedFilePath);
 
+                // A MessageLock layer is taken off a copy, whose zip is listed and then removed;
+                // a wrong password leaves nothing to list.
+                string listed = compressedFilePath;
+                if (ext == ".aes" || ext == ".ml256" || ext == ".twofish")
+                {
+                    listed = Path.Combine(tempFolder, "list-" + name);
+                    File.Copy(compressedFilePath, listed);
+                    listed = new DecompressionEngine().DecryptFile(listed, oMailItem.SenderEmailAddress, false, ext == ".twofish" ? EncryptionType.Twofish : EncryptionType.AES);
+                }
                 XceedZip zip = MessageLock.Classes.Utility.Helpers.CreateZipObject();
                 zip.ListingFile += new _IXceedZipEvents_ListingFileEventHandler(zip_ListingFile);
-                zip.ZipFilename = compressedFilePath;
+                zip.ZipFilename = listed;
                 zip.ListZipContents();
                 zip.ListingFile -= new _IXceedZipEvents_ListingFileEventHandler(zip_ListingFile);
+                if (listed != compressedFilePath && File.Exists(listed)) MessageLock.Utils.Files.Delete(listed);
                 return true;
             }
             System.Windows.Forms.MessageBox.Show("This email does not contain any MessageLock attachments.");

@@ -49,15 +49,17 @@ namespace MessageLock.Forms.PreferencesTabs
 
         /// <summary>
         /// cancelClosing is passed by reference to the Solterex tab so it can ask the host to keep
-        /// the window open; the remaining steps here run whatever it sets.
+        /// the window open; then nothing here is applied.
         /// </summary>
         public void Save(ref bool cancelClosing)
         {
             if (!loaded)
                 return;
 
-            this.tabEncryptionSettings.Save();
             this.tabSolterex1.Save(ref cancelClosing);
+            if (cancelClosing)
+                return;
+            this.tabEncryptionSettings.Save();
 
             //save the settings back to disk
             Connect.CurrentInstance.Settings.Save();
