@@ -11,7 +11,7 @@
  *   click <control id or toolbar caption>      toggle <control id> on|off
  *   send                                       deliver <sent item folder or .msg file>
  *   open <Inbox index or EntryID>              list <folder name>
- *   press <button text>                        set <control name>=<value> (on/off for boxes)
+ *   press <button text>                        set <control name>=<value> (on/off for boxes, a tab's index)
  *   wait <ms>                                  quit
  */
 using System;
@@ -320,6 +320,8 @@ static class Program
                 ((RadioButton)c).Checked = kv[1] == "on";
             else if (c is TreeView)
                 SelectFolder(((TreeView)c).Nodes, kv[1]);
+            else if (c is TabControl)
+                ((TabControl)c).SelectedIndex = int.Parse(kv[1]);
             else
                 c.Text = kv[1];
         });

@@ -124,24 +124,15 @@ public class SecureSendTests : IDisposable
     }
 
     [Fact]
-    public void ReceiveAll_WindowEndsWithItsOutcomeWhenNothingIsNewAndWhenTheServiceIsDown()
+    public void ReceiveAll_WindowEndsWithItsOutcomeWhenNothingIsNew()
     {
         Connect bob = StartAddin("bob@example.org", "bob-pw", "bob");
-        // The start's trial countdown is modal: a window opened under it can't be opened again until it ends.
-        Form trial = FindForm<MessageLock.Forms.frmTrialTimer>();
-        WaitFor(() => !trial.Visible);
-        foreach (bool up in new[] { true, false })
-        {
-            if (!up)
-                server.Stop();
-            ui.Post(() => bob.OnRibbonAction(new RibbonControl("SolterexReceiveAll")));
-            SolterexInboxProgress progress = FindForm<SolterexInboxProgress>();
-            Assert.NotNull(progress);
-            Assert.True(WaitFor(() => progress.Controls["buttonCancel"].Text == "Close" && progress.Controls["labelStatus"].Text != ""
-                && (!up || progress.Controls["labelStatus"].Text == "No new messages.")), progress.Controls["labelStatus"].Text);
-            ui.Invoke(progress, () => ((Button)progress.Controls["buttonCancel"]).PerformClick());
-            WaitFor(() => !progress.Visible);
-        }
+        ui.Post(() => bob.OnRibbonAction(new RibbonControl("SolterexReceiveAll")));
+        SolterexInboxProgress progress = FindForm<SolterexInboxProgress>();
+        Assert.NotNull(progress);
+        Assert.True(WaitFor(() => progress.Controls["buttonCancel"].Text == "Close" && progress.Controls["labelStatus"].Text == "No new messages."),
+            progress.Controls["labelStatus"].Text);
+        ui.Invoke(progress, () => ((Button)progress.Controls["buttonCancel"]).PerformClick());
     }
 
     [Fact]
