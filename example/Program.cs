@@ -37,6 +37,7 @@ static class Program
     static readonly Dictionary<string, XElement> ribbons = new Dictionary<string, XElement>();
     static readonly object reportLock = new object();
     static Form reported;
+    static string reportedTitle;
     static int refreshPending;
 
     [STAThread]
@@ -263,15 +264,18 @@ static class Program
     }
 
     /// <summary>
-    /// Prints a dialog once: its title, texts, fields (name=value) and buttons.
+    /// Prints a dialog once, and again when its title has changed: its title, texts, fields
+    /// (name=value) and buttons.
     /// </summary>
     static bool Report(Form dialog)
     {
         lock (reportLock)
         {
-            if (dialog != null && dialog != reported)
+            if (dialog != null)
                 dialog.Invoke((MethodInvoker)delegate
                 {
+                    if (dialog == reported && dialog.Text == reportedTitle)
+                        return;
                     List<Control> all = All(dialog).Where(c => c.Visible).ToList();
                     // Mono's message box draws its text itself.
                     FieldInfo box = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -282,7 +286,9 @@ static class Program
                         string.Join(" ", all.OfType<Button>().Select(c => "[" + c.Text.Replace("&", "") + "]")
                             .Concat(ToolItems(dialog).Select(t => "[" + t.Text + "]"))));
                     // The same form shown again is reported again.
-                    dialog.VisibleChanged += delegate { if (!dialog.Visible) Interlocked.CompareExchange(ref reported, null, dialog); };
+                    if (dialog != reported)
+                        dialog.VisibleChanged += delegate { if (!dialog.Visible) Interlocked.CompareExchange(ref reported, null, dialog); };
+                    reportedTitle = dialog.Text;
                 });
             reported = dialog;
             return dialog != null;
@@ -290,8 +296,9 @@ static class Program
     }
 
     /// <summary>
-    /// press: clicks the button with that text (later, so a box it opens doesn't hold up the input);
-    /// set: fills the field with that name.
+    /// press: clicks the button with that text (later, so a box it opens doesn't hold up the input)
+    /// and returns once the dialog has closed or another has opened over it; set: fills the field
+    /// with that name. The dialog is printed first if it hasn't been.
     /// </summary>
     static void Answer(bool press, string arg)
     {
@@ -303,6 +310,7 @@ static class Program
             Console.WriteLine("no dialog open");
             return;
         }
+        Report(dialog);
         string[] kv = arg.Split(new[] { '=' }, 2);
         dialog.Invoke((MethodInvoker)delegate
         {
@@ -325,6 +333,8 @@ static class Program
             else
                 c.Text = kv[1];
         });
+        for (int i = 0; press && i < 100 && Dialog() == dialog; i++)
+            Thread.Sleep(100);
     }
 
     /// <summary>

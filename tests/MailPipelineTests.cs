@@ -206,6 +206,15 @@ public class MailPipelineTests : IDisposable
             Answer<frmInboundPasswordLight>(f => { f.Controls["uxPassword"].Text = "pw-bob"; Press(f, "uxOk"); });
         Assert.True(Done(viewing));
         Assert.Equal(new[] { "data.bin", "report.txt" }, Attachments(inbox[1]).Select(Path.GetFileName).OrderBy(n => n));
+
+        // A stored password that doesn't open the layer leaves nothing to list, and no error box.
+        if (!layered)
+            return;
+        ui.Run(() => { foreach (System.Data.DataRow row in Const.preferences.EmailPasswords.EmailPasswords.Rows) row["InboundPassword"] = "wrong"; return 0; });
+        viewing = OpenViewer(inbox[0]);
+        Answer<Form>(f => { Assert.Empty(f.Controls.Find("listView1", true).Cast<ListView>().Single().Items); f.Close(); },
+            f => f.Name == "frmZipViewer" && f.Text.StartsWith("MessageLock Viewer"));
+        Assert.True(Done(viewing));
     }
 
     [Fact]

@@ -27,13 +27,14 @@ namespace MessageLock.Forms
                 oMailItem.AttachmentSaveAs(i, compressedFilePath);
 
                 // A MessageLock layer is taken off a copy, whose zip is listed and then removed;
-                // a wrong password leaves nothing to list.
+                // a wrong password leaves nothing to list (the copy goes with the viewer's folder).
                 string listed = compressedFilePath;
                 if (ext == ".aes" || ext == ".ml256" || ext == ".twofish")
                 {
                     listed = Path.Combine(tempFolder, "list-" + name);
                     File.Copy(compressedFilePath, listed);
                     listed = new DecompressionEngine().DecryptFile(listed, oMailItem.SenderEmailAddress, false, ext == ".twofish" ? EncryptionType.Twofish : EncryptionType.AES);
+                    if (listed == string.Empty) return true;
                 }
                 XceedZip zip = MessageLock.Classes.Utility.Helpers.CreateZipObject();
                 zip.ListingFile += new _IXceedZipEvents_ListingFileEventHandler(zip_ListingFile);
