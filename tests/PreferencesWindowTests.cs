@@ -223,6 +223,30 @@ namespace MessageLock.Tests
         }
 
         [Fact]
+        public void CsvImportReportsAHeaderOfAnotherLengthAndLoadsALineWithFieldsMissing()
+        {
+            DataTable table = new Preferences().EmailPasswords.EmailPasswords;
+            string header = string.Join("\t", table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            string path = Path.Combine(Path.GetTempPath(), "passwords-" + Guid.NewGuid() + ".csv");
+            try
+            {
+                File.WriteAllLines(path, new[] { "EmailAddress\tInboundPassword", "bob@example.org\tbob-in-pass" }, System.Text.Encoding.Unicode);
+                var mismatch = Assert.Throws<CSVConvertor.CSVConvertorException>(() => CSVConvertor.LoadCsv(ref table, path, false, true, null));
+                Assert.Contains("OutboundPassword", mismatch.Message);
+                Assert.Equal(0, table.Rows.Count);
+
+                File.WriteAllLines(path, new[] { header, "bob@example.org\tbob-in-pass" }, System.Text.Encoding.Unicode);
+                CSVConvertor.LoadCsv(ref table, path, false, true, null);
+                Assert.Equal("bob-in-pass", table.Rows.Find("bob@example.org")["InboundPassword"]);
+                Assert.Equal(DBNull.Value, table.Rows.Find("bob@example.org")["OutboundPassword"]);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void WithoutALicenceTheTrialCountsDownThenExpiresAndASetBackClockEndsIt()
         {
             File.WriteAllLines(QlmLicenseLib.QlmLicense.KeysFile, new[] { "ANY-KEY-AT-ALL", Environment.MachineName });

@@ -144,6 +144,16 @@ public class SecureSendTests : IDisposable
         Assert.Contains("securely send 1 file attachment up to 15 MB to 1 person", text);
         Assert.Contains("send a message to 1 person", text);
         Assert.False(Directory.Exists(Path.Combine(dir, "data", "messages")));
+
+        // An image shown inline in the body (cid:) is not counted, whatever the case of its name.
+        string logo = Path.Combine(dir, "files", "Logo.PNG");
+        File.WriteAllBytes(logo, new byte[] { 137, 80, 78, 71 });
+        Send(free, new[] { "bob@example.org" }, "One file", new[] { WriteAttachments()[0], logo }, "<img src=\"cid:Logo.PNG\"> Figures attached.");
+        SolterexProgress progress = FindForm<SolterexProgress>();
+        Assert.NotNull(progress);
+        Assert.True(WaitFor(() => progress.Controls["buttonCancel"].Text == "Close"
+            && progress.Controls["labelStatus"].Text.StartsWith("Your message has been sent successfully")), progress.Controls["labelStatus"].Text);
+        ui.Invoke(progress, () => ((Button)progress.Controls["buttonCancel"]).PerformClick());
     }
 
     [Fact]
@@ -192,11 +202,11 @@ public class SecureSendTests : IDisposable
         return connect;
     }
 
-    void Send(Connect connect, string[] to, string subject, string[] files)
+    void Send(Connect connect, string[] to, string subject, string[] files, string body = "Please find the figures attached.")
     {
         ui.Run(() =>
         {
-            Inspector inspector = apps.Last().ComposeMail(to, subject, "Please find the figures attached.", files);
+            Inspector inspector = apps.Last().ComposeMail(to, subject, body, files);
             connect.ProcessSend(new CDOMailItem(inspector.CurrentItem), new EncryptionSettings());
             return 0;
         });

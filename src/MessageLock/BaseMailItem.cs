@@ -1198,10 +1198,11 @@ namespace MessageLock
             {
                 if (null != e_settings && null != settings)
                 {
-                    // An empty password returns without cancelling; null settings or no recipients
-                    // set cancelSend and return.
+                    // An empty password, null settings or no recipients set cancelSend and
+                    // return, so nothing is sent unencrypted.
                     if (String.IsNullOrEmpty(e_settings.Password))
                     {
+                        cancelSend = true;
                         return;
                     }
                     else if (0 == RecipientCount)
@@ -1384,8 +1385,9 @@ namespace MessageLock
                     catch (Exception AttEx)
                     {
                         Helpers.ShowException(AttEx, false);
-                        // A failed export shows the error and skips that attachment in the sort.
-                        continue;
+                        // A failed export ends the sort before any attachment is removed, and the
+                        // catch below shows it and cancels the send.
+                        throw;
                     }
                     // Example with encryption off: a preference-ignored .jpg and a small .txt stay
                     // unchanged while a large .docx goes into the archive. With encryption on,
@@ -1843,6 +1845,8 @@ namespace MessageLock
                     }
 
                     EncryptMessage(ref Cancel, Settings, e_settings);
+                    // A cancelled pass leaves the item unstamped, so the next send processes it.
+                    if (Cancel) return;
                 }
                 else if (Settings.EncrrypAttachments)
                 {
@@ -1899,19 +1903,23 @@ namespace MessageLock
             }
             catch (FileNotFoundException zipFileEx)
             {
-                // Missing files and COM errors ask the user to reinstall; the send is not
-                // cancelled for these or for any other exception.
+                // Missing files and COM errors ask the user to reinstall; these and any other
+                // exception cancel the send, so the mail never goes out without the processing
+                // chosen for it.
                 MessageBox.Show(Resources.strReinstall, Resources.strMessageLock, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Helpers.ShowException(zipFileEx, false);
+                Cancel = true;
             }
             catch (COMException cEx)
             {
                 MessageBox.Show(Resources.strReinstall, Resources.strMessageLock, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Helpers.ShowException(cEx, false);
+                Cancel = true;
             }
             catch (Exception ex)
             {
                 Helpers.ShowException(ex, true);
+                Cancel = true;
             }
             finally
             {

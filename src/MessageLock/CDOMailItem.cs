@@ -185,10 +185,11 @@ namespace MessageLock
         public override string Recipient(int index)
         {
             string to = "";
-            // Only index 1 falls back to the To property when the SMTP address is null, and
-            // leading semicolons are trimmed from that value; for example, ";;Name" becomes
-            // "Name".
-            to = _safeMail.Recipients[index].AddressEntry.SMTPAddress;
+            // Only index 1 falls back to the To property when the SMTP address is null (or the
+            // recipient is not resolved yet and has no address entry), and leading semicolons are
+            // trimmed from that value; for example, ";;Name" becomes "Name".
+            SafeRecipient recipient = _safeMail.Recipients[index];
+            to = null == recipient.AddressEntry ? null : recipient.AddressEntry.SMTPAddress;
 
             if (to == null && 1 == index)
             {

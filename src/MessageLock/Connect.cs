@@ -374,8 +374,8 @@ namespace MessageLock
         System.Timers.Timer _timer;
 
         /// <summary>
-        /// The item waiting to be sent, handed from ProcessSend to processSendEx through the timer
-        /// and cleared in processSendEx's finally block.
+        /// The item waiting to be sent, handed from ProcessSend to processSendEx through the timer;
+        /// processSendEx takes it into a local of its own as it starts.
         /// </summary>
         Outlook.MailItem _mitem;
         EncryptionSettings currESettings;
@@ -425,10 +425,12 @@ namespace MessageLock
         /// Runs on the timer's pool thread. Order: log in, handle a zero account status, enforce
         /// free-account limits, collect SMTP addresses, get the password, save attachments, extract
         /// the body, then start the upload thread and block on the progress dialog. Any failure
-        /// after the early returns is only logged.
+        /// after the early returns is logged and shown with the offer of a support mail.
         /// </summary>
         private void processSendEx()
         {
+            // This send's own item: a later ProcessSend replaces the field while this one still runs.
+            Outlook.MailItem _mitem = this._mitem;
             InspectorWrapper iw = null;
             Outlook.Attachments attachments = null;
             Outlook.Attachment curAttach = null;
@@ -515,12 +517,12 @@ namespace MessageLock
                 {
                     int totalAttachments = attachments.Count;
                     // The body is lowercased once, so every attachment is tested against the same
-                    // copy.
+                    // copy, with its file name lowercased too.
                     string body = string.IsNullOrEmpty(_mitem.HTMLBody) ? string.Empty : _mitem.HTMLBody.ToLower();
                     for (int j = 1; j <= attachments.Count; j++)
                     {
                         curAttach = attachments[j];
-                        if (body.IndexOf(string.Format("cid:{0}", curAttach.FileName)) >= 0)
+                        if (body.IndexOf(string.Format("cid:{0}", curAttach.FileName.ToLower())) >= 0)
                         {
                             totalAttachments--;
                         }
@@ -682,12 +684,13 @@ namespace MessageLock
             catch (System.Exception ex)
             {
                 Log.Error(ex.Message, ex);
+                ShowErrorMessage(ex.Message);
             }
             finally
             {
                 if (_mitem != null)
                 {
-                    // Clearing the field drops the reference to the sent item; the other locals
+                    // Clearing the local drops the reference to the sent item; the other locals
                     // are cleared the same way.
                     _mitem = null;
                 }

@@ -285,9 +285,10 @@ namespace MessageLock
             MAPIFolder defaultFolder = Connect.app.Session.GetDefaultFolder(folder);
             foreach ( Object o in defaultFolder.Items)
             {
-                // The cast throws for any inbox item that does not expose PostItem; that ends the
-                // whole scan, and ScanAndProccessInboundItems reports it.
-                PostItem pi = (PostItem)o;
+                // An inbox item that does not expose PostItem, such as a delivery report, is
+                // passed over.
+                PostItem pi = o as PostItem;
+                if (null == pi) continue;
                 string entryId = pi.EntryID;
                 if (!string.IsNullOrEmpty(entryId))
                     items.Add(entryId);

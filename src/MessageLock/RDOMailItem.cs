@@ -248,11 +248,12 @@ namespace MessageLock
         public override string To
         {
             // Returns the first recipient's SMTP address, resolving the recipient once if it has
-            // no address entry. If that yields no SMTP address, the raw To string is returned.
+            // no address entry. If there is no recipient, or that yields no SMTP address, the raw
+            // To string is returned.
             get
             {
                 string res = null;
-                RDORecipient item = _rdoMail.Recipients[1];
+                RDORecipient item = 0 < _rdoMail.Recipients.Count ? _rdoMail.Recipients[1] : null;
                 if (null != item)
                 {
                     if (null == item.AddressEntry)

@@ -4,7 +4,7 @@
  * messaging inbox-passphrase, "-" for none; the file is written back when a call changes an account).
  * Messages are kept under DATADIR: messages/<id>/ (message.txt, body.html, <attachment id>/<file name>) and
  * inbox/<recipient>/<recipient id> (message id and read flag). Free accounts may send one file of up to
- * 15 MB to one person.
+ * 15 MB (besides images shown inline) to one person.
  * Usage: mono Server.exe PORT ACCOUNTS DATADIR
  */
 using System;
@@ -237,7 +237,9 @@ namespace Server
             if (a == null) return "ERROR\r\nInvalid username or password.\r\n";
             string[] recipients = fields["RecipientEmailAddress"].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(r => r.Trim()).ToArray();
             if (recipients.Length == 0) return "ERROR\r\nNo recipients.\r\n";
-            if (a.Role == "FreeUser" && (recipients.Length > 1 || files.Count > 1 || files.Any(x => x.Value.Length > FreeMaxFileSize)))
+            // Files the message shows inline (cid:<name>) are not counted, as the add-in counts them.
+            int attached = files.Count(x => fields["Message"].IndexOf("cid:" + x.Key, StringComparison.OrdinalIgnoreCase) < 0);
+            if (a.Role == "FreeUser" && (recipients.Length > 1 || attached > 1 || files.Any(x => x.Value.Length > FreeMaxFileSize)))
                 return "ERROR\r\nYour Free Solterex account lets you securely send 1 file attachment up to 15 MB to 1 person.\r\n";
             long mid = NextId();
             string dir = MessageDir(mid);

@@ -184,7 +184,7 @@ namespace MessageLock.AdvancedClipboard
                 if (format > 14)
                 {
 
-                    StringBuilder name = new StringBuilder();
+                    StringBuilder name = new StringBuilder(100);
                     if (Win32ClipboardAPI.GetClipboardFormatName(format, name, 100) > 0)
                     {
 

@@ -429,6 +429,8 @@ namespace MessageLock.Forms
                     {
                         eng = new DecompressionEngine();
                         String tempFolderResult = eng.DecompressFiles(ref filesResult[i], sender, this.oMailItem.MultipleRecipients, true, this.oMailItem.Direction);
+                        // An inner archive that opens to nothing stays in tempFolder as it is.
+                        if (string.IsNullOrEmpty(tempFolderResult)) continue;
                         Utils.Files.MoveFoldersContent(tempFolderResult, targetFolder);
                         try
                         {

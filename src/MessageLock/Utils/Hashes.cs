@@ -1,6 +1,6 @@
 /*
- * Hashes a string's UTF-16 bytes with SHA-256 through one lazily created SHA256Managed shared by
- * all callers. ComputeHashNew returns hyphenated hex such as "3A-F1-..."; ComputeHash decodes the
+ * Hashes a string's UTF-16 bytes with SHA-256 through a SHA256Managed created lazily for each
+ * thread, since one instance can't hash on two threads at once. ComputeHashNew returns hyphenated hex such as "3A-F1-..."; ComputeHash decodes the
  * raw digest as UTF-8, so the two results are not interchangeable.
  */
 using System;
@@ -11,6 +11,7 @@ namespace MessageLock.Utils {
 
 	static public class Hashes {
 
+		[ThreadStatic]
 		static private SHA256 mSha;
 
 		static public string ComputeHash(string value) {

@@ -95,16 +95,19 @@ namespace MessageLock.Classes.Utility
                 int HeadersCount = (headerField.Length > dTable.Columns.Count) ? headerField.Length : dTable.Columns.Count;
 
                 // Names are compared position by position with CompareTo, which is
-                // culture-sensitive. Every mismatch adds a message, and all of them are reported
-                // together in one exception.
+                // culture-sensitive; a position past the end of the shorter list compares as an
+                // empty name. Every mismatch adds a message, and all of them are reported together
+                // in one exception.
                 if (!isIgnoreHeader)
                 {
                     StringBuilder sb = new StringBuilder();
                     for (int i = 0; i < HeadersCount; i++)
                     {
-                        if (headerField[i].CompareTo(dTable.Columns[i].ColumnName) != 0)
+                        string fileName = i < headerField.Length ? headerField[i] : "";
+                        string tableName = i < dTable.Columns.Count ? dTable.Columns[i].ColumnName : "";
+                        if (fileName.CompareTo(tableName) != 0)
                         {
-                            sb.Append(String.Format(Resources.strCsvDataColumnTable, headerField[i], dTable.Columns[i].ColumnName));
+                            sb.Append(String.Format(Resources.strCsvDataColumnTable, fileName, tableName));
                         }
                     }
                     string error = sb.ToString();
@@ -135,8 +138,8 @@ namespace MessageLock.Classes.Utility
                     foreach (DataColumn c in dTable.Columns)
                     {
                         // Fields map to columns by position. Auto-increment and read-only columns,
-                        // and empty fields, keep the column's default value.
-                        if (!c.AutoIncrement && !c.ReadOnly && !String.IsNullOrEmpty(field[i]))
+                        // and empty or missing fields, keep the column's default value.
+                        if (!c.AutoIncrement && !c.ReadOnly && i < field.Length && !String.IsNullOrEmpty(field[i]))
                             row[c] = field[i];
                         i++;
                     }
