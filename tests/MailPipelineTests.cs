@@ -218,6 +218,49 @@ public class MailPipelineTests : IDisposable
     }
 
     [Fact]
+    public void J9_ZipViewer_SaveToDiskKeepsAnInnerArchiveThatDoesNotOpenAndSavesTheRest()
+    {
+        Start();
+        ui.Run(() => Const.preferences.DecryptMessages = Const.preferences.ExtractAttachments = false);
+        string layer = Path.Combine(dir, "files", "old.zip.aes");
+        File.WriteAllText(layer, "made with another password");
+        Inspector inspector = Compose("bob@example.org", new[] { files[0], layer });
+        Toggle(inspector, "EncryptAttachment");
+        Task<bool> sending = Send(inspector);
+        Answer<frmOutboundPasswordLight>(f => { f.Controls["uxPassword"].Text = "pw-bob"; Press(f, "uxOk"); });
+        Assert.True(Done(sending));
+        ui.Run(() => app.Deliver(app.FindItem(Path.GetFileName(Single("Sent Items")))));
+
+        string target = Directory.CreateDirectory(Path.Combine(dir, "saved")).FullName;
+        Task viewing = OpenViewer(Single("Inbox"));
+        Answer<Form>(f => Click(f, "btnExtern"), f => f.Name == "frmZipViewer" && f.Text.StartsWith("MessageLock Viewer"));
+        Answer<Form>(f => { SelectFolder(f.Controls.OfType<TreeView>().Single().Nodes, target); f.AcceptButton.PerformClick(); }, f => f.Controls.OfType<TreeView>().Any());
+        Answer<frmInboundPasswordLight>(f => { f.Controls["uxPassword"].Text = "pw-bob"; Press(f, "uxOk"); });
+        Assert.True(Done(viewing));
+        Assert.Equal(new[] { "1__report.txt", "2__old.zip.aes" }, Directory.GetFiles(target).Select(Path.GetFileName).OrderBy(n => n));
+    }
+
+    /// <summary>
+    /// Mono's folder browser tags its nodes with their paths: expands the nodes on the way and selects the folder.
+    /// </summary>
+    static bool SelectFolder(TreeNodeCollection nodes, string path)
+    {
+        foreach (TreeNode n in nodes)
+        {
+            string tag = n.Tag as string ?? "";
+            if (tag == path)
+                n.TreeView.SelectedNode = n;
+            else if (tag == "Desktop://" || tag == "MyComputer://" || tag != "" && path.StartsWith(tag.TrimEnd('/') + "/"))
+                n.Expand();
+            else
+                continue;
+            if (tag == path || SelectFolder(n.Nodes, path))
+                return true;
+        }
+        return false;
+    }
+
+    [Fact]
     public void AlreadyProcessedItem_CarryingXEncryptedBy_IsSentUnchanged()
     {
         Start();
@@ -295,11 +338,11 @@ public class MailPipelineTests : IDisposable
     /// <summary>
     /// A new mail in its window; the window's ribbon reads its toggles, as Office does.
     /// </summary>
-    Inspector Compose(string to)
+    Inspector Compose(string to, string[] attachments = null)
     {
         return ui.Run(() =>
         {
-            Inspector inspector = app.ComposeMail(to.Split(';'), "Quarterly figures", "Secret words", files);
+            Inspector inspector = app.ComposeMail(to.Split(';'), "Quarterly figures", "Secret words", attachments ?? files);
             foreach (string id in new[] { "CompressAttachment", "EncryptAttachment", "EncryptMessage" })
                 connect.GetRibbonTogglePressed(new RibbonControl(id, inspector));
             return inspector;
