@@ -222,6 +222,26 @@ namespace MessageLock.Tests
             Assert.Equal("PDF", amy["MessageType"]);
         }
 
+        /// <summary>
+        /// The table-to-CSV writer keeps a name or value holding a comma, a quote or a line break in
+        /// one field.
+        /// </summary>
+        [Fact]
+        public void TableWrittenToCsvKeepsCommasQuotesAndLineBreaksInTheirFields()
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add("Address");
+            table.Columns.Add("Name, Note");
+            table.Rows.Add("amy@example.org", "Smith, Amy");
+            table.Rows.Add("bob@example.org", "says \"hi\"\nat home");
+            string path = new ExportDemo.Libraries.CSVConvertor().Convert(table, Path.GetTempPath(), "table-" + Guid.NewGuid() + ".csv");
+            string text = File.ReadAllText(path);
+            File.Delete(path);
+
+            string nl = Environment.NewLine;
+            Assert.Equal("Address,\"Name, Note\"" + nl + "amy@example.org,\"Smith, Amy\"" + nl + "bob@example.org,\"says \"\"hi\"\"\nat home\"" + nl, text);
+        }
+
         [Fact]
         public void CsvImportReportsAHeaderOfAnotherLengthAndLoadsALineWithFieldsMissing()
         {
