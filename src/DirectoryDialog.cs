@@ -1,7 +1,6 @@
 /*
- * Folder picker: the shell's SHBrowseForFolder with the BROWSEINFO layout where that layout fits
- * (32-bit Windows, its pointer fields are int), else the framework's FolderBrowserDialog. Selected
- * stays empty when the user cancels.
+ * Folder picker: the shell's SHBrowseForFolder with the BROWSEINFO layout on 32-bit Windows, else
+ * the framework's FolderBrowserDialog. Selected stays empty when the user cancels.
  */
 using System;
 using System.Runtime.InteropServices;
