@@ -286,6 +286,29 @@ public class MailPipelineTests : IDisposable
     }
 
     /// <summary>
+    /// A handler that sets Cancel on an item's Open or ReplyAll event cancels it in Outlook: the
+    /// item's window is not shown, and the reply to all goes no further.
+    /// </summary>
+    [Fact]
+    public void ItemEvents_CancelSetByAHandlerOnOpenOrReplyAll_ReachesOutlook()
+    {
+        Start();
+        Inspector inspector = Compose("bob@example.org");
+        MailItem item = ui.Run(() => (MailItem)inspector.CurrentItem);
+        ui.Run(() =>
+        {
+            inspector.Close(OlInspectorClose.olSave);
+            var events = (ManagedOffice.ItemEvents)ManagedOffice.COMWrapper.Wrap(item, typeof(ManagedOffice.ItemEvents));
+            events.ItemOpen += (ref bool cancel) => cancel = true;
+            events.ItemReplyAll += (object response, ref bool cancel) => cancel = true;
+            return 0;
+        });
+
+        Assert.Null(ui.Run(() => app.OpenItem(item)));
+        Assert.True(ui.Run(() => (bool)item.RaiseComEvent(MailItem.EventsIID, 0xf467, app.CreateItem(OlItemType.olMailItem), false)[1]));
+    }
+
+    /// <summary>
     /// Outlook 2003: the compose window's MessageLock toolbar. Building it shows no error box (an
     /// error box, modal, keeps the action from finishing), and a second click switches the option
     /// off again.
@@ -308,6 +331,30 @@ public class MailPipelineTests : IDisposable
 
         Done(ui.Begin(() => { button.Execute(); return 0; }));
         Assert.False(item.EncryptMessageP);
+    }
+
+    /// <summary>
+    /// Outlook 2003 toolbar: CancelDefault set by one click handler comes back to Office, which
+    /// hands it on to the next handler, as the button's default action is cancelled.
+    /// </summary>
+    [Fact]
+    public void Toolbar_CancelDefaultSetByAClickHandler_ReachesOffice()
+    {
+        Start("11.0");
+        Task<Inspector> composing = ui.Begin(() => app.ComposeMail(new[] { "bob@example.org" }, "Quarterly figures", "Secret words", files));
+        Done(composing);
+        CommandBarButton button = ui.Run(() => composing.Result.CommandBars.Cast<CommandBar>().Where(b => b.Name.StartsWith("MessageLock"))
+            .SelectMany(b => b.Controls.Cast<CommandBarControl>()).OfType<CommandBarButton>().Single(b => b.Caption == "Encrypt Message"));
+        bool seen = false;
+        ui.Run(() =>
+        {
+            ((ManagedOffice.ICommandBarButtonEvents)ManagedOffice.COMWrapper.Wrap(button, typeof(ManagedOffice.ICommandBarButtonEvents))).Click += (object ctrl, ref bool cancel) => cancel = true;
+            ((ManagedOffice.ICommandBarButtonEvents)ManagedOffice.COMWrapper.Wrap(button, typeof(ManagedOffice.ICommandBarButtonEvents))).Click += (object ctrl, ref bool cancel) => seen = cancel;
+            return 0;
+        });
+        Done(ui.Begin(() => { button.Execute(); return 0; }));
+
+        Assert.True(seen);
     }
 
     void Start(string version = "15.0")

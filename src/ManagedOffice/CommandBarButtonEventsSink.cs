@@ -1,8 +1,9 @@
 /*
  * Receives toolbar button clicks from Office and passes them on to the handlers registered with
  * the ComEventSink base. Click wraps the raw COM sender as a typed CommandBarButton and raises the
- * event stored under ClickEvent, with the button and the cancel flag as arguments. It then
- * releases the wrapper's COM reference.
+ * event stored under ClickEvent, with the button and the cancel flag as arguments, and copies the
+ * flag back, so a handler can cancel the button's default action. It then releases the wrapper's
+ * COM reference.
  */
 namespace ManagedOffice
 {
@@ -21,11 +22,12 @@ namespace ManagedOffice
 		internal const string InterfaceID = "000C0351-0000-0000-C000-000000000046";
 
 		//defining the very same events as defined by interfaces
-		public void Click(object commandBarButton, bool CancelDefault)
+		public void Click(object commandBarButton, ref bool CancelDefault)
 		{
 			Microsoft.Office.Core.CommandBarButton cb = (Microsoft.Office.Core.CommandBarButton) COMWrapper.Wrap(commandBarButton, typeof(Microsoft.Office.Core.CommandBarButton));
 
-			RaiseEvent( ClickEvent, new object[]{ cb , CancelDefault });
+			object[] eventContainer = RaiseEvent( ClickEvent, new object[]{ cb , CancelDefault });
+			CancelDefault = (bool) eventContainer[1];
 
 			// Released as soon as RaiseEvent returns, so a handler must not keep the button object
 			// for use after the call.

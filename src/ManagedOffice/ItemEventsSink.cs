@@ -1,8 +1,8 @@
 /*
  * Relays per-item Outlook events (open, read, close, reply, reply all, forward, send) to the
  * handlers registered on the ComEventSink base, each under its own static key object. Events that
- * can be cancelled hand the cancel flag to handlers inside the argument array. Send copies the
- * flag back, so a handler can stop the item from being sent.
+ * can be cancelled hand the cancel flag to handlers inside the argument array and copy it back, so
+ * a handler can stop the item from being opened, closed, replied to, forwarded or sent.
  */
 namespace ManagedOffice
 {
@@ -21,18 +21,21 @@ namespace ManagedOffice
 		internal const string InterfaceID = "0006303A-0000-0000-C000-000000000046";
 
 		//defining the very same events as defined by interfaces
-		public void Open([InAttribute] ref  bool Cancel)
+		public void Open(ref  bool Cancel)
 		{
-			 RaiseEvent( ItemOpenEvent , new Object[] { Cancel });
+			 object [] eventContainer = RaiseEvent( ItemOpenEvent , new Object[] { Cancel });
+			 Cancel = (bool) eventContainer[0];
 		}
 		public void Forward([InAttribute] [MarshalAs(UnmanagedType.IDispatch)] Object Forward, ref  bool Cancel)
 		{
 			 // Handlers get the new forward item at index 0 and the cancel flag at index 1.
-			 RaiseEvent(ItemForwardEvent , new Object[]{ Forward , Cancel });
+			 object [] eventContainer = RaiseEvent(ItemForwardEvent , new Object[]{ Forward , Cancel });
+			 Cancel = (bool) eventContainer[1];
 		}
 		public void Close(ref bool Cancel)
 		{
-			 RaiseEvent(ItemCloseEvent , new Object[]{Cancel});
+			 object [] eventContainer = RaiseEvent(ItemCloseEvent , new Object[]{Cancel});
+			 Cancel = (bool) eventContainer[0];
 		}
 		public void Read()
 		{
@@ -40,11 +43,13 @@ namespace ManagedOffice
 		}
 		public void Reply(Object Response, ref bool Cancel)
 		{
-			 RaiseEvent(ItemReplyEvent , new Object[]{Response , Cancel});
+			 object [] eventContainer = RaiseEvent(ItemReplyEvent , new Object[]{Response , Cancel});
+			 Cancel = (bool) eventContainer[1];
 		}
 		public void ReplyAll(Object Response, ref bool Cancel)
 		{
-			 RaiseEvent(ItemReplyAllEvent , new Object[]{Response , Cancel});
+			 object [] eventContainer = RaiseEvent(ItemReplyAllEvent , new Object[]{Response , Cancel});
+			 Cancel = (bool) eventContainer[1];
 		}
 		public void Send(ref bool Cancel)
 		{

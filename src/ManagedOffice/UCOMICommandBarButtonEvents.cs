@@ -1,6 +1,6 @@
 /*
- * Dispatch interface for button clicks, matched by DispId 1; CancelDefault is declared by value
- * here, whereas ClickEventHandler takes it by reference.
+ * Dispatch interface for button clicks, matched by DispId 1; CancelDefault is by reference, as in
+ * ClickEventHandler.
  */
 using System;
 using System.Runtime.CompilerServices;
@@ -16,6 +16,6 @@ namespace ManagedOffice
 	{
 		[MethodImpl(MethodImplOptions.InternalCall)]
 		[DispId(1)]
-		void Click(object Ctrl, bool CancelDefault);
+		void Click(object Ctrl, ref bool CancelDefault);
 	}
 }

@@ -15,7 +15,7 @@ namespace ManagedOffice
     public interface UCOMItemEvents
     {
         [MethodImpl(MethodImplOptions.InternalCall | MethodImplOptions.PreserveSig, MethodCodeType=MethodCodeType.Runtime), DispId(0xf003)]
-        void Open([In] ref bool Cancel);
+        void Open(ref bool Cancel);
         [DispId(0xf468), MethodImpl(MethodImplOptions.InternalCall | MethodImplOptions.PreserveSig, MethodCodeType=MethodCodeType.Runtime)]
         void Forward([In, MarshalAs(UnmanagedType.IDispatch)] object Forward, ref bool Cancel);
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(0xf004)]
@@ -28,7 +28,7 @@ namespace ManagedOffice
         [DispId(0xf466), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         void Reply(object Response, ref bool Cancel);
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(0xf467)]
-        void ReplyAll(object Response, [In] ref bool Cancel);
+        void ReplyAll(object Response, ref bool Cancel);
         /// <summary>
         /// Send fires before the item is sent, and setting Cancel to true keeps it from being sent.
         /// </summary>

@@ -2,7 +2,8 @@
  * Stand-in for Office's command bars as an Outlook window holds them: bars with controls
  * (buttons and popups) kept in lists. Buttons keep their state and faces; CopyFace/PasteFace go
  * through the system clipboard (System.Windows.Forms.Clipboard), as Office's do; Execute raises
- * Click.
+ * Click, then calls the sinks advised on the button's connection point (as a COM button does),
+ * handing the CancelDefault flag on from one to the next.
  */
 namespace Microsoft.Office.Core
 {
@@ -124,8 +125,9 @@ namespace Microsoft.Office.Core
         }
     }
 
-    public class CommandBarButtonClass : CommandBarButton
+    public class CommandBarButtonClass : Microsoft.Office.Interop.Outlook.ConnectionPointContainer, CommandBarButton
     {
+        public const string EventsIID = "000C0351-0000-0000-C000-000000000046";
         private readonly CommandBarControlsClass owner;
 
         internal CommandBarButtonClass(CommandBarControlsClass owner)
@@ -173,6 +175,7 @@ namespace Microsoft.Office.Core
             _CommandBarButtonEvents_ClickEventHandler handler = Click;
             if (handler != null)
                 handler(this, ref cancel);
+            RaiseComEvent(EventsIID, 1, this, cancel);
         }
     }
 

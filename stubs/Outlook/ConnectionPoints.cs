@@ -3,7 +3,8 @@
  * IConnectionPoint, also as the obsolete UCOMI* interfaces). A sink advised on a connection point
  * is called the way IDispatch::Invoke calls it: the method of the sink's interface whose [Guid] is
  * the point's IID and whose [DispId] is the event's DispId, with the arguments in an object[]
- * that comes back with the ref arguments (Cancel) the sink wrote.
+ * that comes back with the ref arguments (Cancel) the sink wrote; as COM marshals them, a ref
+ * argument the interface marks [In] only is not copied back.
  */
 namespace Microsoft.Office.Interop.Outlook
 {
@@ -103,6 +104,7 @@ namespace Microsoft.Office.Interop.Outlook
                         DispIdAttribute id = (DispIdAttribute)Attribute.GetCustomAttribute(map.InterfaceMethods[i], typeof(DispIdAttribute));
                         if (id != null && id.Value == dispId)
                         {
+                            object[] given = (object[])args.Clone();
                             try
                             {
                                 map.TargetMethods[i].Invoke(sink, args);
@@ -113,6 +115,10 @@ namespace Microsoft.Office.Interop.Outlook
                                 // next sink; the error is only written out.
                                 Console.Error.WriteLine("Outlook stand-in: event sink failed: " + e.InnerException);
                             }
+                            ParameterInfo[] parameters = map.InterfaceMethods[i].GetParameters();
+                            for (int p = 0; p < parameters.Length; p++)
+                                if (parameters[p].ParameterType.IsByRef && parameters[p].IsIn && !parameters[p].IsOut)
+                                    args[p] = given[p];
                         }
                     }
                 }
