@@ -124,6 +124,25 @@ public class SecureSendTests : IDisposable
     }
 
     [Fact]
+    public void SecureSend_UploadsEachOfTwoAttachmentsOfTheSameName()
+    {
+        Connect bob = StartAddin("bob@example.org", "bob-pw", "bob");
+        string[] files = { Path.Combine(dir, "a", "image001.png"), Path.Combine(dir, "b", "image001.png") };
+        for (int i = 0; i < files.Length; i++)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(files[i]));
+            File.WriteAllText(files[i], "image " + i);
+        }
+        Send(bob, new[] { "alice@example.org" }, "Two images", files);
+        SolterexProgress progress = FindForm<SolterexProgress>();
+        Assert.NotNull(progress);
+        Assert.True(WaitFor(() => progress.Controls["buttonCancel"].Text == "Close"), progress.Controls["labelStatus"].Text);
+        ui.Invoke(progress, () => ((Button)progress.Controls["buttonCancel"]).PerformClick());
+        Assert.Equal(new[] { "image 0", "image 1" }, Directory.GetFiles(Path.Combine(dir, "data", "messages"), "image001.png", SearchOption.AllDirectories)
+            .OrderBy(f => f).Select(File.ReadAllText));
+    }
+
+    [Fact]
     public void ReceiveAll_WindowEndsWithItsOutcomeWhenNothingIsNew()
     {
         Connect bob = StartAddin("bob@example.org", "bob-pw", "bob");

@@ -777,8 +777,8 @@ namespace WelneVik.Impl
             return length;
         }
         /// <summary>
-        /// Saves each attachment of item into a new random temp folder and returns the paths
-        /// written. Outlook collections are 1-based, so the index runs from 1 to Count. A path is
+        /// Saves each attachment of item into a new random temp folder (a repeated file name into
+        /// a subfolder of its own) and returns the paths written. Outlook collections are 1-based, so the index runs from 1 to Count. A path is
         /// added before saving and removed again if SaveAsFile throws, so a failed attachment is
         /// logged and left out.
         /// </summary>
@@ -797,6 +797,10 @@ namespace WelneVik.Impl
                     // Only the file-name part of the attachment's FileName is kept, combined with
                     // the new folder.
                     string attachFileName = Path.Combine(folderName, Path.GetFileName(attachment.FileName));
+                    // A name already saved, such as a second embedded image001.png, goes into a
+                    // subfolder named by its index, so it keeps its name and overwrites nothing.
+                    if (File.Exists(attachFileName))
+                        attachFileName = Path.Combine(Directory.CreateDirectory(Path.Combine(folderName, i.ToString())).FullName, Path.GetFileName(attachment.FileName));
                     tempAttachments.Add(attachFileName);
                     try
                     {
