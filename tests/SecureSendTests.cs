@@ -143,6 +143,16 @@ public class SecureSendTests : IDisposable
     }
 
     [Fact]
+    public void SavedPassword_IsFoundForTheSameRecipientsWrittenWithSpacesOrInOtherCase()
+    {
+        WelneVik.Settings settings = new WelneVik.Settings { Entries = new List<WelneVik.PasswordEntry> {
+            new WelneVik.PasswordEntry { EmailAddress = "alice@example.org,bob@example.org", Password = "shared-pw" } } };
+        Assert.Equal("shared-pw", settings.FindEntryForEmail("alice@example.org, Bob@example.org")?.Password);
+        Assert.Equal("shared-pw", settings.FindEntryForEmail("bob@example.org,alice@example.org")?.Password);
+        Assert.Null(settings.FindEntryForEmail("alice@example.org"));
+    }
+
+    [Fact]
     public void ReceiveAll_WindowEndsWithItsOutcomeWhenNothingIsNew()
     {
         Connect bob = StartAddin("bob@example.org", "bob-pw", "bob");

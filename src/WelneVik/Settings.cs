@@ -161,14 +161,15 @@ namespace WelneVik
 
         public PasswordEntry FindEntryForEmail(string emailAddress)
         {
+            // Each address is trimmed and lowered before the sort, so both lists sort alike.
             string[] emailsFromMessage = emailAddress.Split(new string[] { "," },
-            StringSplitOptions.RemoveEmptyEntries);
+            StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim().ToLower()).ToArray();
             Array.Sort(emailsFromMessage);
 
             foreach (PasswordEntry pe in Entries)
             {
                 string[] emails = pe.EmailAddress.Split(new string[] { "," },
-                    StringSplitOptions.RemoveEmptyEntries);
+                    StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim().ToLower()).ToArray();
                 Array.Sort(emails);
                 if (emailsFromMessage.Length != emails.Length)
                     continue;
