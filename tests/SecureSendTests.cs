@@ -93,6 +93,25 @@ public class SecureSendTests : IDisposable
     }
 
     [Fact]
+    public void Settings_KeepThePasswordsOutOfTheFileAndReadAFileWrittenWithoutProtection()
+    {
+        WelneVik.Settings settings = new WelneVik.Settings { SolterexUsername = "bob@example.org", SolterexPassword = "bob-pw", ProxyPassword = "proxy-pw",
+            Entries = new List<WelneVik.PasswordEntry> { new WelneVik.PasswordEntry { EmailAddress = "alice@example.org", Password = "entry-pw" } } };
+        settings.Save();
+        string file = Directory.GetFiles(Path.Combine(dir, "config"), "*settings_ml.dat", SearchOption.AllDirectories).Single();
+        string text = System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(file));
+        Assert.DoesNotContain("bob-pw", text);
+        Assert.DoesNotContain("proxy-pw", text);
+        Assert.DoesNotContain("entry-pw", text);
+        WelneVik.Settings loaded = WelneVik.Settings.Load();
+        Assert.Equal(new[] { "bob-pw", "proxy-pw", "entry-pw" }, new[] { loaded.SolterexPassword, loaded.ProxyPassword, loaded.Entries[0].Password });
+        // A file of the earlier form, the formatter's output as it is, is still read.
+        using (FileStream fs = new FileStream(file, FileMode.Create))
+            new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(fs, settings);
+        Assert.Equal("bob-pw", WelneVik.Settings.Load().SolterexPassword);
+    }
+
+    [Fact]
     public void SecureSend_UploadsWithProgressKeepsASentCopyAndReceiveAllBringsItToTheRecipient()
     {
         Connect alice = StartAddin("alice@example.org", "alice-pw", "alice");

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Security.Cryptography;
 
 using log4net;
 using Solterex.Net.Shared.Data;
@@ -17,6 +18,10 @@ namespace WelneVik
 		private static readonly ILog Log = LogManager.GetLogger(typeof(SolterexUtility));
 		
 		private object _lock = new object();
+
+		// The first bytes the formatter writes; a settings file written before the passwords
+		// were protected starts with them.
+		private static readonly byte[] FormatterHeader = { 0, 1, 0, 0, 0, 0xFF, 0xFF, 0xFF, 0xFF };
 
 		private bool _displayInMainInspector = true;
 		public bool DisplayInMainInspector { 
@@ -47,7 +52,12 @@ namespace WelneVik
 					FileMode.Create, FileAccess.Write, FileShare.None))
 				{
                     BinaryFormatter bf = new BinaryFormatter();
-                    bf.Serialize(fs, this);
+                    // The passwords are kept out of the file: it holds the formatter's output
+                    // protected for the current user (DPAPI).
+                    MemoryStream ms = new MemoryStream();
+                    bf.Serialize(ms, this);
+                    byte[] data = ProtectedData.Protect(ms.ToArray(), null, DataProtectionScope.CurrentUser);
+                    fs.Write(data, 0, data.Length);
 					fs.Flush();
 					fs.Close();
 				}
@@ -111,7 +121,13 @@ namespace WelneVik
 					FileMode.Open, FileAccess.Read, FileShare.Read))
 				{
                     BinaryFormatter bf = new BinaryFormatter();
-                    value = (Settings)bf.Deserialize(fs);
+                    MemoryStream ms = new MemoryStream();
+                    fs.CopyTo(ms);
+                    byte[] data = ms.ToArray();
+                    // A file written before the protection is the formatter's output as it is.
+                    if (!data.Take(FormatterHeader.Length).SequenceEqual(FormatterHeader))
+                        data = ProtectedData.Unprotect(data, null, DataProtectionScope.CurrentUser);
+                    value = (Settings)bf.Deserialize(new MemoryStream(data));
 					fs.Flush();
 					fs.Close();
 
