@@ -668,6 +668,7 @@ namespace WelneVik.Impl
                     Stream stream2 = response.GetResponseStream();
                     StreamReader reader2 = new StreamReader(stream2);
                     string responseData = reader2.ReadToEnd();
+                    response.Close();
              
                     // A reply starting with ERROR marks failure and takes its second non-empty
                     // line as the text: ERROR / Bad key gives "Error: Bad key". A single-line
@@ -678,7 +679,6 @@ namespace WelneVik.Impl
                         error = true;
                         _statusString = "Error: " + responseData.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries)[1];
                     }
-                    response.Close();
                     request = null;
                     response = null;
                 }
@@ -708,8 +708,10 @@ namespace WelneVik.Impl
                     if (!error && !sendParams.Canceled)
                     {
                         Log.Debug("Message sent success. Starting cleanup task.");
-                        fireCleanup = true;
+                        // The listener is stored first: the timer may tick on the UI thread as
+                        // soon as the flag is set.
                         _progressListener = sendParams.ProgressListener;
+                        fireCleanup = true;
 
                     }
                     else if (error)

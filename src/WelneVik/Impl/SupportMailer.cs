@@ -39,7 +39,9 @@ namespace WelneVik.Impl
 				string logfile = fileAppender != null ? fileAppender.File : string.Empty;
 
                 outAttachments = mItem.Attachments;
-                attachment = outAttachments.Add(logfile, OlAttachmentType.olByValue, 1, "LogFile");
+                // Without a file appender there is no log to attach; the report goes without it.
+                if (!string.IsNullOrEmpty(logfile))
+                    attachment = outAttachments.Add(logfile, OlAttachmentType.olByValue, 1, "LogFile");
 				
 				mItem.Save();
                 ((_MailItem)mItem).Send();
@@ -49,6 +51,8 @@ namespace WelneVik.Impl
                 if(outAttachments != null)
                     ManagedOffice.COMWrapper.Release(outAttachments);
                 ManagedOffice.COMWrapper.Release(mItem);
+                // Released already: the finally block must not release them again.
+                attachment = null; outAttachments = null; mItem = null;
 
             }
 			catch (System.Exception e)
