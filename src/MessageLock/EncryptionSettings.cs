@@ -103,9 +103,8 @@ namespace MessageLock
                 zip.EncryptionPassword = m_password;
                 if (File.Exists(SFXBinFile))
                 {
-                    // Replace changes every ".zip" in the path, not only the extension;
-                    // C:\out\mail.zip becomes C:\out\mail.exe.
-                    zip.ZipFilename = zipFileName.Replace(".zip", ".exe");
+                    // Only the extension changes; C:\out\mail.zip becomes C:\out\mail.exe.
+                    zip.ZipFilename = Path.ChangeExtension(zipFileName, ".exe");
                     zip.SfxBinaryModule = SFXBinFile;
                     zip.SfxIconFilename = IconFile;
                     zip.set_SfxStrings(xcdSfxStrings.xcdSfxCaption, "MessageLock Self-Extractor");
@@ -122,6 +121,7 @@ namespace MessageLock
                     IsSFX = false;
                     zip.EncryptionMethod = xcdEncryptionMethod.xcdEncryptionAES;
                     zip.EncryptionStrength = 256;
+                    zip.CompressionMethod = xcdCompressionMethod.xcdDeflated;
                 }
             }
             else
