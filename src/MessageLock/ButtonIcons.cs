@@ -47,6 +47,9 @@ namespace MessageLock
 			{
 				btn = null;
 			}
+			if (on != null) on.Dispose();
+			if (off != null) off.Dispose();
+			if (backgroud != null) backgroud.Dispose();
 		}
 
 		public ButtonIcons(CommandBarButton Ctrl, 

@@ -208,21 +208,24 @@ namespace MessageLock
                 foreach (string item in items)
                 {
                     Log.Debug("NewMailWatcher.ProccessItems: item - " + item);
+                    BaseMailItem mailItem = null;
                     try
                     {
-                        BaseMailItem mailItem = Connect.CreateMailItem(item, BaseMailItem.MailItemReason.New);
+                        mailItem = Connect.CreateMailItem(item, BaseMailItem.MailItemReason.New);
                         if (null == folder && flick_folder && mailItem.IsEncryptedMessage())
                         {
                             folder = Connect.FlikFolder(OlDefaultFolders.olFolderInbox);
                         }
                         Connect.DoProcessInboundMessage(mailItem);
-                        // If processing throws, Dispose is skipped and control goes to the catch
-                        // below.
-                        mailItem.Dispose();
                     }
                     catch (System.Exception e)
                     {
                         Classes.Utility.Helpers.ShowException(e, false);
+                    }
+                    finally
+                    {
+                        // Runs after a failed processing too, so the item is released either way.
+                        if (null != mailItem) mailItem.Dispose();
                     }
 
                     // Marked processed even after a failure, which also keeps a message that

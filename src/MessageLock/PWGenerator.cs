@@ -272,6 +272,7 @@ namespace MessageLock
                         lastLeftGroupsOrderIdx--;
                     }
                 }
+                rng.Dispose();
                 // Convert password characters into a string and return the result.
                 return new string(password);
             }

@@ -107,6 +107,7 @@ namespace MessageLock
             wrapperViewer.DeleteButtonAndIcons();
             wrapperOptions.DeleteButtonAndIcons();
             wrapperHelp.DeleteButtonAndIcons();
+            wrapperBuy.DeleteButtonAndIcons();
         }
 
         /// <summary>

@@ -217,6 +217,7 @@ namespace MessageLock.AdvancedClipboard
                     buffer = new byte[0];
 
                 }
+                Win32MemoryAPI.GlobalUnlock(handle);
 
                 // The format name is stored with the clip but is not used by SetClipboard, which
                 // restores by the format number alone.

@@ -48,6 +48,7 @@ namespace MessageLock.Utils
                 if (regkey != null)
                 {
                     string tmp = regkey.GetValue("Path").ToString();
+                    regkey.Close();
                     cachedMessageLockFolder = tmp;
                     return tmp;
 
@@ -55,6 +56,7 @@ namespace MessageLock.Utils
 
                 if (regkey == null) regkey = Registry.ClassesRoot.OpenSubKey("CLSID\\{F3D6707F-ADD0-4ADA-BB1C-E320CB7F3C9F}\\InprocServer32");
                 string temp = regkey.GetValue("").ToString();
+                regkey.Close();
                 string temp2 = temp.Replace("MessageLock.dll", "").Replace("MLoderX64SU.dll", "").Replace("MLoderX64.dll", "").Replace("MLloader2.dll", "").Replace("MLloader2su.dll", "");
                 string ret = temp2.Replace("file:///", "");
                 cachedMessageLockFolder = ret;
@@ -149,7 +151,9 @@ namespace MessageLock.Utils
                 return @"file://localhost" + htmlFile;
             // A capacity of twice the input length gives the short form room.
             StringBuilder sb = new StringBuilder(htmlFile.Length * 2);//may be little exaggerating. must work anyway
-            GetShortPathName(htmlFile, sb, sb.Capacity);
+            // A file that does not exist yet has no short form; its own path is used then.
+            if (0 == GetShortPathName(htmlFile, sb, sb.Capacity))
+                return @"file://localhost/" + htmlFile;
             return @"file://localhost/" + sb.ToString();
         }
         #endregion STATICS_FOR_HTML_PATH

@@ -118,6 +118,7 @@ namespace MessageLock.Forms.PreferencesTabs
             {
                 this.userdefinedsignfile.Text = openFileDialog.FileName;
             }
+            openFileDialog.Dispose();
         }
 
 		#region Component Designer generated code

@@ -211,11 +211,11 @@ namespace MessageLock.Forms.PreferencesTabs
                 dlg.dlgGroupBox.Text = Resources.strExportSettings;
                 if (dlg.ShowDialog() == DialogResult.Cancel)
                 {
-                    dlg.Dispose();
+                    openFileDlg.Dispose();
                     return;
                 } // Canceled
                 path = dlg.FilePath;
-                dlg.Dispose();
+                openFileDlg.Dispose();
                 if (String.IsNullOrEmpty(path))
                 {
                     return;

@@ -136,6 +136,7 @@ namespace MessageLock.Utils.Checking
             p.StartInfo.Arguments = "/s \"" + FileName + "\"";
             p.Start();
             p.WaitForExit();
+            p.Dispose();
 
             Log.Debug("OK");
 
