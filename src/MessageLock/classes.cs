@@ -817,7 +817,8 @@ namespace MessageLock
             { }
             finally
             {
-                dbConn.Close();
+                // Close throws on a connection that never opened.
+                try { dbConn.Close(); } catch { }
             }
         }
         /// <summary>
@@ -852,7 +853,8 @@ namespace MessageLock
             { }
             finally
             {
-                dbConn.Close();
+                // Close throws on a connection that never opened.
+                try { dbConn.Close(); } catch { }
             }
         }
         /// <summary>

@@ -412,6 +412,7 @@ namespace MessageLock.Forms
                     if (Utils.Strings.ValidateSFXName(fileName))
                     {
                         string extractFolder = eng.DecompressFiles(ref path, sender, this.oMailItem.MultipleRecipients, false, this.oMailItem.Direction);
+                        if (string.IsNullOrEmpty(extractFolder)) return; // cancelled; finally deletes tempFolder
                         filesResult = Directory.GetFiles(extractFolder);
                         Directory.Delete(tempFolder, true);
                         tempFolder = extractFolder;

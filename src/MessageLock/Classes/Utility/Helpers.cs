@@ -27,8 +27,8 @@ namespace MessageLock.Classes.Utility
     {
         internal const int SWP_NOSIZE = 1;
         internal const int SWP_NOMOVE = 2;
-        internal const int SWP_NOACTIVATE = 10;
-        internal const int SWP_SHOWWINDOW = 40;
+        internal const int SWP_NOACTIVATE = 0x10;
+        internal const int SWP_SHOWWINDOW = 0x40;
         internal const int HWND_TOPMOST = -1;
         internal const int HWND_NOTOPMOST = -2;
 
