@@ -691,7 +691,7 @@ namespace MessageLock
                 string newpath = path;
                 DecompressionEngine de = new DecompressionEngine();
                 string output_folder = de.DecompressFiles(ref newpath, sender, MultipleRecipients, false, Direction);
-                string[] outfiles = System.IO.Directory.GetFiles(output_folder);
+                string[] outfiles = string.IsNullOrEmpty(output_folder) ? new string[0] : System.IO.Directory.GetFiles(output_folder);
                 // When exactly one file comes out, the original is deleted (failures are ignored)
                 // and that file's path is returned. Callers compare the result with their input to
                 // tell whether unwrapping happened.
@@ -703,6 +703,7 @@ namespace MessageLock
                     }
                     path = outfiles[0]; // return encrypted msg file
                 }
+                else Files.DeleteTempFolder(output_folder); // not unwrapped, so its output is not used
             }
 
             return path;
@@ -818,10 +819,12 @@ namespace MessageLock
                 if (!string.IsNullOrEmpty(outfolder = de.DecompressFiles(ref filename, "", false, false, Direction)))
                 {
                     // decompress OK without detecting owner
+                    Files.DeleteTempFolder(outfolder);
                 }
                 else if (!string.IsNullOrEmpty(outfolder = de.DecompressFiles(ref filename, SenderEmail, MultipleRecipients, false, Direction)))
                 {
                     // decompress OK with sender as owner
+                    Files.DeleteTempFolder(outfolder);
                 } else  {
                     isEncryptedMail = true;
                 }

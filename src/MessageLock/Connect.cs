@@ -503,6 +503,7 @@ namespace MessageLock
                             MessageBoxButtons.OK,
                             loginSuccess ? MessageBoxIcon.Information : MessageBoxIcon.Error);
                     }
+                    passphraseDlg.Dispose();
                 }
 
                 //Validating number of attachments
@@ -648,7 +649,7 @@ namespace MessageLock
                 }
                 // Captures the markup between <body...> and </body> so only the body content is
                 // sent; without a match the whole HTMLBody is used.
-                System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("(?'startTag'<body[a-zA-Z\\s=-]*>)(?'msg'.*)(?'endTag'</body>)");
+                System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("(?'startTag'<body[^>]*>)(?'msg'.*)(?'endTag'</body>)", System.Text.RegularExpressions.RegexOptions.Singleline);
                 System.Text.RegularExpressions.Match match = regex.Match(((Outlook.MailItem)_mitem).HTMLBody);
                 string message = string.Empty;
                 if (match.Success && match.Groups.Count > 1)
