@@ -780,9 +780,9 @@ namespace WelneVik.Impl
         }
         /// <summary>
         /// Saves each attachment of item into a new random temp folder (a repeated file name into
-        /// a subfolder of its own) and returns the paths written. Outlook collections are 1-based, so the index runs from 1 to Count. A path is
-        /// added before saving and removed again if SaveAsFile throws, so a failed attachment is
-        /// logged and left out.
+        /// a subfolder of its own) and returns the paths written. Outlook collections are 1-based,
+        /// so the index runs from 1 to Count. A path is added before saving and removed again if
+        /// SaveAsFile throws, so a failed attachment is logged and left out.
         /// </summary>
         public static string[] SaveAttachmentsTemp(MailItem item)
         {
