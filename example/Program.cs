@@ -28,7 +28,7 @@ using MessageLock.Classes.GUI;
 using Microsoft.Office.Core;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
-static class Program
+public static class Program
 {
     static Outlook.ApplicationClass app;
     static Connect addin;
@@ -363,7 +363,7 @@ static class Program
     /// The folder browser's tree: Mono tags its nodes with their paths (the roots Desktop:// and
     /// MyComputer://); expands the nodes on the way and selects the folder.
     /// </summary>
-    static bool SelectFolder(TreeNodeCollection nodes, string path)
+    public static bool SelectFolder(TreeNodeCollection nodes, string path)
     {
         foreach (TreeNode n in nodes)
         {

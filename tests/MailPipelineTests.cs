@@ -234,30 +234,10 @@ public class MailPipelineTests : IDisposable
         string target = Directory.CreateDirectory(Path.Combine(dir, "saved")).FullName;
         Task viewing = OpenViewer(Single("Inbox"));
         Answer<Form>(f => Click(f, "btnExtern"), f => f.Name == "frmZipViewer" && f.Text.StartsWith("MessageLock Viewer"));
-        Answer<Form>(f => { SelectFolder(f.Controls.OfType<TreeView>().Single().Nodes, target); f.AcceptButton.PerformClick(); }, f => f.Controls.OfType<TreeView>().Any());
+        Answer<Form>(f => { Program.SelectFolder(f.Controls.OfType<TreeView>().Single().Nodes, target); f.AcceptButton.PerformClick(); }, f => f.Controls.OfType<TreeView>().Any());
         Answer<frmInboundPasswordLight>(f => { f.Controls["uxPassword"].Text = "pw-bob"; Press(f, "uxOk"); });
         Assert.True(Done(viewing));
         Assert.Equal(new[] { "1__report.txt", "2__old.zip.aes" }, Directory.GetFiles(target).Select(Path.GetFileName).OrderBy(n => n));
-    }
-
-    /// <summary>
-    /// Mono's folder browser tags its nodes with their paths: expands the nodes on the way and selects the folder.
-    /// </summary>
-    static bool SelectFolder(TreeNodeCollection nodes, string path)
-    {
-        foreach (TreeNode n in nodes)
-        {
-            string tag = n.Tag as string ?? "";
-            if (tag == path)
-                n.TreeView.SelectedNode = n;
-            else if (tag == "Desktop://" || tag == "MyComputer://" || tag != "" && path.StartsWith(tag.TrimEnd('/') + "/"))
-                n.Expand();
-            else
-                continue;
-            if (tag == path || SelectFolder(n.Nodes, path))
-                return true;
-        }
-        return false;
     }
 
     [Fact]

@@ -1,7 +1,8 @@
 /*
  * Hashes a string's UTF-16 bytes with SHA-256 through a SHA256Managed created lazily for each
- * thread, since one instance can't hash on two threads at once. ComputeHashNew returns hyphenated hex such as "3A-F1-..."; ComputeHash decodes the
- * raw digest as UTF-8, so the two results are not interchangeable.
+ * thread, since one instance can't hash on two threads at once. ComputeHashNew returns hyphenated
+ * hex such as "3A-F1-..."; ComputeHash decodes the raw digest as UTF-8, so the two results are not
+ * interchangeable.
  */
 using System;
 using System.Security.Cryptography;
