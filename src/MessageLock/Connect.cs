@@ -375,7 +375,8 @@ namespace MessageLock
 
         /// <summary>
         /// The item waiting to be sent, handed from ProcessSend to processSendEx through the timer;
-        /// processSendEx takes it into a local of its own as it starts.
+        /// processSendEx takes it into a local of its own as it starts and clears the field in its
+        /// finally block unless a later ProcessSend has replaced it.
         /// </summary>
         Outlook.MailItem _mitem;
         EncryptionSettings currESettings;
@@ -691,8 +692,9 @@ namespace MessageLock
             {
                 if (_mitem != null)
                 {
-                    // Clearing the local drops the reference to the sent item; the other locals
-                    // are cleared the same way.
+                    // Clearing the field, unless a later ProcessSend has replaced it, drops the
+                    // reference to the sent item; the locals are cleared the same way.
+                    Interlocked.CompareExchange(ref this._mitem, null, _mitem);
                     _mitem = null;
                 }
                 if (iw != null)
