@@ -1,5 +1,5 @@
 /*
- * Stand-in for the secure-send web service the add-in calls at SendParams.HOST (GAPS.md E §2, P1-P13).
+ * Stand-in for the secure-send web service the add-in calls at SendParams.HOST.
  * An HttpListener on 127.0.0.1:PORT. Accounts come from a text file (one per line: username password role
  * messaging inbox-passphrase, "-" for none; the file is written back when a call changes an account).
  * Messages are kept under DATADIR: messages/<id>/ (message.txt, body.html, <attachment id>/<file name>) and
