@@ -1,5 +1,5 @@
 /*
- * The mail pipeline (J4-J9) through Connect and BaseMailItem on the Outlook stand-in: mails are
+ * The mail pipeline through Connect and BaseMailItem on the Outlook stand-in: mails are
  * composed, optioned from the ribbon (or the Outlook 2003 toolbar), sent and delivered as Outlook
  * does, the add-in's dialogs are answered from the test thread as a user would, and the results
  * are read from the stand-in store's files.

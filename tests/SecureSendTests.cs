@@ -1,5 +1,5 @@
 /*
- * Secure send and receive through the service (J1's login, J11, J12) against the stand-in server, started
+ * Secure send and receive through the service, and the login to it, against the stand-in server, started
  * in-process on a free port. The add-in runs on one thread with a message loop, as in Outlook; dialogs are
  * answered from the test thread as a user would.
  */

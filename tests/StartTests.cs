@@ -1,7 +1,7 @@
 /*
- * Start and shutdown of the add-in in the Outlook stand-in (J1), the compose toggles of the ribbon
- * (J3) and the ribbon XML served per ribbon id. The add-in runs on a thread with a message loop, as
- * in Outlook; the first-run notice is answered as a user would, and an error box fails the test.
+ * Start and shutdown of the add-in in the Outlook stand-in, the compose toggles of the ribbon and
+ * the ribbon XML served per ribbon id. The add-in runs on a thread with a message loop, as in
+ * Outlook; the first-run notice is answered as a user would, and an error box fails the test.
  */
 using System;
 using System.Collections.Generic;
