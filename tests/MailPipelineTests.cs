@@ -64,7 +64,7 @@ public class MailPipelineTests : IDisposable
     }
 
     [Fact]
-    public void J4_SendCompressed_PacksTheAttachmentsIntoOnePlainZip()
+    public void SendCompressed_PacksTheAttachmentsIntoOnePlainZip()
     {
         Start();
         Inspector inspector = Compose("bob@example.org");
@@ -82,7 +82,7 @@ public class MailPipelineTests : IDisposable
     }
 
     [Fact]
-    public void J5_EncryptAttachmentsForTwoRecipients_SendsOneMailEachWithItsOwnStoredPassword()
+    public void EncryptAttachmentsForTwoRecipients_SendsOneMailEachWithItsOwnStoredPassword()
     {
         Start();
         Inspector inspector = Compose("bob@example.org; carol@example.org");
@@ -106,7 +106,7 @@ public class MailPipelineTests : IDisposable
     [InlineData("MSG", ".msg")]
     [InlineData("PDF", ".pdf")]
     [InlineData("MHT", ".mht")]
-    public void J6_EncryptMessage_ReplacesTheBodyAndSendsBodyInfoAndAttachmentsInOneEncryptedArchive(string type, string extension)
+    public void EncryptMessage_ReplacesTheBodyAndSendsBodyInfoAndAttachmentsInOneEncryptedArchive(string type, string extension)
     {
         Start();
         string item = SendEncryptedMessage(type);
@@ -123,7 +123,7 @@ public class MailPipelineTests : IDisposable
     }
 
     [Fact]
-    public void J7_ExcludedRecipient_IsSentUnchanged()
+    public void ExcludedRecipient_IsSentUnchanged()
     {
         Start();
         ui.Run(() =>
@@ -141,7 +141,7 @@ public class MailPipelineTests : IDisposable
     }
 
     [Fact]
-    public void J8_ReceivedEncryptedMessage_IsDecryptedWithTheSendersPassword()
+    public void ReceivedEncryptedMessage_IsDecryptedWithTheSendersPassword()
     {
         Start();
         string sent = SendEncryptedMessage("MSG");
@@ -156,7 +156,7 @@ public class MailPipelineTests : IDisposable
     }
 
     [Fact]
-    public void J8_CancelAtInvalidPassword_LeavesTheReceivedMailAsItWasWithNoSecondPrompt()
+    public void CancelAtInvalidPassword_LeavesTheReceivedMailAsItWasWithNoSecondPrompt()
     {
         Start();
         string sent = SendEncryptedMessage("MSG");
@@ -173,7 +173,7 @@ public class MailPipelineTests : IDisposable
     [Theory]
     [InlineData(EncryptionMethods.AES256)]
     [InlineData(EncryptionMethods.MessageLockAES)]
-    public void J9_ZipViewer_ListsTheArchiveAndExtractsItInTheMail(EncryptionMethods method)
+    public void ZipViewer_ListsTheArchiveAndExtractsItInTheMail(EncryptionMethods method)
     {
         Start();
         ui.Run(() => Const.preferences.DecryptMessages = Const.preferences.ExtractAttachments = false);
@@ -218,7 +218,7 @@ public class MailPipelineTests : IDisposable
     }
 
     [Fact]
-    public void J9_ZipViewer_SaveToDiskKeepsAnInnerArchiveThatDoesNotOpenAndSavesTheRest()
+    public void ZipViewer_SaveToDiskKeepsAnInnerArchiveThatDoesNotOpenAndSavesTheRest()
     {
         Start();
         ui.Run(() => Const.preferences.DecryptMessages = Const.preferences.ExtractAttachments = false);
