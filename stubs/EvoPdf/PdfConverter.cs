@@ -61,13 +61,13 @@ namespace EvoPdf
     {
         private const float FontSize = 10, Leading = 13;
         private readonly List<List<string>> _pages = new List<List<string>>();
-        private readonly PdfDocumentOptions _o;
+        private readonly PdfDocumentOptions _options;
 
-        internal Document(string text, PdfDocumentOptions o)
+        internal Document(string text, PdfDocumentOptions options)
         {
-            _o = o;
-            int perLine = Math.Max(20, (int)((o.PdfPageSize.Width - o.LeftMargin - o.RightMargin) / (FontSize * 0.5f)));
-            int perPage = Math.Max(1, (int)((o.PdfPageSize.Height - o.TopMargin - o.BottomMargin) / Leading));
+            _options = options;
+            int perLine = Math.Max(20, (int)((options.PdfPageSize.Width - options.LeftMargin - options.RightMargin) / (FontSize * 0.5f)));
+            int perPage = Math.Max(1, (int)((options.PdfPageSize.Height - options.TopMargin - options.BottomMargin) / Leading));
             List<string> lines = new List<string>();
             foreach (string para in text.Split('\n'))
             {
@@ -94,11 +94,11 @@ namespace EvoPdf
             for (int p = 0; p < _pages.Count; p++) kids.Append(4 + 2 * p).Append(" 0 R ");
             objs.Add("<< /Type /Pages /Kids [" + kids + "] /Count " + _pages.Count + " >>");
             objs.Add("<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding /WinAnsiEncoding >>");
-            string box = string.Format(System.Globalization.CultureInfo.InvariantCulture, "[0 0 {0} {1}]", _o.PdfPageSize.Width, _o.PdfPageSize.Height);
+            string box = string.Format(System.Globalization.CultureInfo.InvariantCulture, "[0 0 {0} {1}]", _options.PdfPageSize.Width, _options.PdfPageSize.Height);
             for (int p = 0; p < _pages.Count; p++)
             {
                 StringBuilder s = new StringBuilder();
-                s.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "BT /F1 {0} Tf {1} TL {2} {3} Td\n", FontSize, Leading, _o.LeftMargin, _o.PdfPageSize.Height - _o.TopMargin - FontSize);
+                s.AppendFormat(System.Globalization.CultureInfo.InvariantCulture, "BT /F1 {0} Tf {1} TL {2} {3} Td\n", FontSize, Leading, _options.LeftMargin, _options.PdfPageSize.Height - _options.TopMargin - FontSize);
                 foreach (string line in _pages[p])
                     s.Append('(').Append(line.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)")).Append(") Tj T*\n");
                 s.Append("ET");
