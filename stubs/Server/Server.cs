@@ -56,9 +56,9 @@ namespace Server
             accounts = new Dictionary<string, Account>(StringComparer.OrdinalIgnoreCase);
             foreach (string line in File.ReadAllLines(accountsFile))
             {
-                string[] f = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                if (f.Length < 5 || f[0].StartsWith("#")) continue;
-                accounts[f[0]] = new Account { User = f[0], Password = f[1], Role = f[2], Messaging = bool.Parse(f[3]), Passphrase = f[4] == "-" ? "" : f[4] };
+                string[] fields = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                if (fields.Length < 5 || fields[0].StartsWith("#")) continue;
+                accounts[fields[0]] = new Account { User = fields[0], Password = fields[1], Role = fields[2], Messaging = bool.Parse(fields[3]), Passphrase = fields[4] == "-" ? "" : fields[4] };
             }
         }
 
@@ -106,78 +106,78 @@ namespace Server
 
         Account Auth(string user, string password)
         {
-            Account a;
-            return accounts.TryGetValue(user ?? "", out a) && a.Password == password ? a : null;
+            Account account;
+            return accounts.TryGetValue(user ?? "", out account) && account.Password == password ? account : null;
         }
 
-        void Dispatch(HttpListenerContext ctx, string path, List<KeyValuePair<string, string>> f)
+        void Dispatch(HttpListenerContext ctx, string path, List<KeyValuePair<string, string>> form)
         {
-            Account a;
+            Account account;
             const string invalid = "Invalid username or password.";
             switch (path)
             {
                 case "Service/ValidateUserEx":
-                    a = Auth(Get(f, "Username"), Get(f, "Password"));
-                    Text(ctx, a == null ? invalid : string.Format("OK\r\n{0}\r\n{1}\r\n{2}\r\n", a.Role, a.Messaging, a.Passphrase == "" ? 1 : 0));
+                    account = Auth(Get(form, "Username"), Get(form, "Password"));
+                    Text(ctx, account == null ? invalid : string.Format("OK\r\n{0}\r\n{1}\r\n{2}\r\n", account.Role, account.Messaging, account.Passphrase == "" ? 1 : 0));
                     break;
                 case "Service/ValidateInboxPassphrase":
                 case "Service/RemoveInboxPassphrase":
-                    a = Auth(Get(f, "Username"), Get(f, "Password"));
-                    if (a == null) { Text(ctx, invalid); break; }
-                    if (a.Passphrase == "" || a.Passphrase != Get(f, "InboxPassphrase")) { Text(ctx, "Invalid inbox passphrase."); break; }
-                    if (path.EndsWith("RemoveInboxPassphrase")) { a.Passphrase = ""; SaveAccounts(); }
+                    account = Auth(Get(form, "Username"), Get(form, "Password"));
+                    if (account == null) { Text(ctx, invalid); break; }
+                    if (account.Passphrase == "" || account.Passphrase != Get(form, "InboxPassphrase")) { Text(ctx, "Invalid inbox passphrase."); break; }
+                    if (path.EndsWith("RemoveInboxPassphrase")) { account.Passphrase = ""; SaveAccounts(); }
                     Text(ctx, "OK\r\n");
                     break;
                 case "Service/EnableMessagingProfile1":
                 case "Service/EnableMessaging":
                     bool profile1 = path.EndsWith("Profile1");
-                    a = profile1 ? Auth(Get(f, "Username"), Get(f, "Password")) : Auth(Get(f, "acctUsername"), Get(f, "acctPassword"));
-                    if (a == null) { Text(ctx, profile1 ? invalid : "ERROR\r\n" + invalid); break; }
-                    a.Messaging = true;
-                    if (!profile1) a.Passphrase = Get(f, "inboxPassphrase");
+                    account = profile1 ? Auth(Get(form, "Username"), Get(form, "Password")) : Auth(Get(form, "acctUsername"), Get(form, "acctPassword"));
+                    if (account == null) { Text(ctx, profile1 ? invalid : "ERROR\r\n" + invalid); break; }
+                    account.Messaging = true;
+                    if (!profile1) account.Passphrase = Get(form, "inboxPassphrase");
                     SaveAccounts();
                     Text(ctx, "OK\r\nMessaging enabled.\r\n");
                     break;
                 case "Service/CheckMessagingEnabled":
-                    bool all = Auth(Get(f, "acctUsername"), Get(f, "acctPassword")) != null;
-                    foreach (var kv in f.Where(kv => kv.Key == "recipientEmail"))
-                        all &= accounts.TryGetValue(kv.Value, out a) && a.Messaging;
+                    bool all = Auth(Get(form, "acctUsername"), Get(form, "acctPassword")) != null;
+                    foreach (var kv in form.Where(kv => kv.Key == "recipientEmail"))
+                        all &= accounts.TryGetValue(kv.Value, out account) && account.Messaging;
                     Text(ctx, all.ToString());
                     break;
                 case "Service/SolterexOLAddInUpgrade":
                     int version;
-                    Text(ctx, int.TryParse(Get(f, "Version"), out version) && version < LatestVersion
+                    Text(ctx, int.TryParse(Get(form, "Version"), out version) && version < LatestVersion
                         ? string.Format("TRUE\r\n{0}\r\nhttp://127.0.0.1/update\r\n", LatestVersion) : "FALSE\r\n");
                     break;
                 case "Service/SendInfoRequest":
-                    a = Auth(Get(f, "username"), Get(f, "password"));
-                    if (a == null) { Text(ctx, "ERROR\r\n" + invalid); break; }
-                    File.AppendAllText(Path.Combine(Dir(), "requests.txt"), string.Join("\t", a.User, Get(f, "RecipientEmail"), Get(f, "SendEmail"), Get(f, "Info").Replace("\r\n", " ")) + "\r\n");
-                    Text(ctx, "OK\r\nRequest sent to " + Get(f, "RecipientEmail") + ".\r\n");
+                    account = Auth(Get(form, "username"), Get(form, "password"));
+                    if (account == null) { Text(ctx, "ERROR\r\n" + invalid); break; }
+                    File.AppendAllText(Path.Combine(Dir(), "requests.txt"), string.Join("\t", account.User, Get(form, "RecipientEmail"), Get(form, "SendEmail"), Get(form, "Info").Replace("\r\n", " ")) + "\r\n");
+                    Text(ctx, "OK\r\nRequest sent to " + Get(form, "RecipientEmail") + ".\r\n");
                     break;
                 case "ServiceEx/GetInboxIndex":
-                    a = Auth(Get(f, "acctUsername"), Get(f, "acctPassword"));
-                    Xml(ctx, "ClientRequestResultOfInboxIndex", a == null ? null : new XElement("Data", Longs("IDs", RecipientIds(a.User))), a != null, a == null ? invalid : "");
+                    account = Auth(Get(form, "acctUsername"), Get(form, "acctPassword"));
+                    Xml(ctx, "ClientRequestResultOfInboxIndex", account == null ? null : new XElement("Data", Longs("IDs", RecipientIds(account.User))), account != null, account == null ? invalid : "");
                     break;
                 case "Service/GetUnreadRecipientIds":
-                    a = Auth(Get(f, "acctUsername"), Get(f, "acctPassword"));
-                    if (a == null) { Xml(ctx, "ClientRequestResultOfObject", null, false, invalid); break; }
-                    List<long> mine = RecipientIds(a.User);
-                    List<long> unread = Get(f, "idsCSV").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(long.Parse)
-                        .Where(id => mine.Contains(id) && !Entry(a.User, id)[1].Equals("1")).Distinct().ToList();
-                    long size = unread.Sum(id => Attachments(long.Parse(Entry(a.User, id)[0])).Sum(file => new FileInfo(file).Length));
+                    account = Auth(Get(form, "acctUsername"), Get(form, "acctPassword"));
+                    if (account == null) { Xml(ctx, "ClientRequestResultOfObject", null, false, invalid); break; }
+                    List<long> mine = RecipientIds(account.User);
+                    List<long> unread = Get(form, "idsCSV").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(long.Parse)
+                        .Where(id => mine.Contains(id) && !Entry(account.User, id)[1].Equals("1")).Distinct().ToList();
+                    long size = unread.Sum(id => Attachments(long.Parse(Entry(account.User, id)[0])).Sum(file => new FileInfo(file).Length));
                     Xml(ctx, "ClientRequestResultOfMessagesList", new XElement("Data", Longs("RecipientIds", unread), new XElement("TotalSize", size)), true, "");
                     break;
                 case "Service/GetClientMessage":
-                    a = Auth(Get(f, "acctUsername"), Get(f, "acctPassword"));
+                    account = Auth(Get(form, "acctUsername"), Get(form, "acctPassword"));
                     long rid;
-                    if (a == null || !long.TryParse(Get(f, "recipientID"), out rid) || !RecipientIds(a.User).Contains(rid))
+                    if (account == null || !long.TryParse(Get(form, "recipientID"), out rid) || !RecipientIds(account.User).Contains(rid))
                     {
-                        Xml(ctx, "ClientRequestResultOfMessageClientWrapper", null, false, a == null ? invalid : "Message not found.");
+                        Xml(ctx, "ClientRequestResultOfMessageClientWrapper", null, false, account == null ? invalid : "Message not found.");
                         break;
                     }
-                    long mid = long.Parse(Entry(a.User, rid)[0]);
-                    File.WriteAllText(InboxFile(a.User, rid), mid + "\r\n1");
+                    long mid = long.Parse(Entry(account.User, rid)[0]);
+                    File.WriteAllText(InboxFile(account.User, rid), mid + "\r\n1");
                     Dictionary<string, string> m = MessageFields(mid);
                     Xml(ctx, "ClientRequestResultOfMessageClientWrapper", new XElement("Data",
                         new XElement("MessageID", mid), new XElement("Subject", m["Subject"]),
@@ -187,11 +187,11 @@ namespace Server
                         new XElement("FromEmail", m["From"]), new XElement("To", m["To"])), true, "");
                     break;
                 case "ServiceEx/GetAttachmentEx":
-                    a = Auth(Get(f, "acctUsername"), Get(f, "acctPassword"));
+                    account = Auth(Get(form, "acctUsername"), Get(form, "acctPassword"));
                     long msg;
-                    string file = a != null && long.TryParse(Get(f, "messageID"), out msg)
-                        && RecipientIds(a.User).Any(id => Entry(a.User, id)[0] == msg.ToString())
-                        ? Attachments(msg).FirstOrDefault(p => Path.GetFileName(Path.GetDirectoryName(p)) == Get(f, "attachmentID")) : null;
+                    string file = account != null && long.TryParse(Get(form, "messageID"), out msg)
+                        && RecipientIds(account.User).Any(id => Entry(account.User, id)[0] == msg.ToString())
+                        ? Attachments(msg).FirstOrDefault(p => Path.GetFileName(Path.GetDirectoryName(p)) == Get(form, "attachmentID")) : null;
                     if (file == null) { ctx.Response.StatusCode = 404; ctx.Response.Close(); break; }
                     ctx.Response.AddHeader("Content-Disposition", "attachment; filename=" + Path.GetFileName(file));
                     ctx.Response.ContentType = "application/octet-stream";
@@ -233,19 +233,19 @@ namespace Server
                 pos = next + delimiter.Length;
             }
             string field;
-            Account a = Auth(fields.TryGetValue("Username", out field) ? field : "", fields.TryGetValue("Password", out field) ? field : "");
-            if (a == null) return "ERROR\r\nInvalid username or password.\r\n";
+            Account account = Auth(fields.TryGetValue("Username", out field) ? field : "", fields.TryGetValue("Password", out field) ? field : "");
+            if (account == null) return "ERROR\r\nInvalid username or password.\r\n";
             string[] recipients = fields["RecipientEmailAddress"].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(r => r.Trim()).ToArray();
             if (recipients.Length == 0) return "ERROR\r\nNo recipients.\r\n";
             // Files the message shows inline (cid:<name>) are not counted, as the add-in counts them.
             int attached = files.Count(x => fields["Message"].IndexOf("cid:" + x.Key, StringComparison.OrdinalIgnoreCase) < 0);
-            if (a.Role == "FreeUser" && (recipients.Length > 1 || attached > 1 || files.Any(x => x.Value.Length > FreeMaxFileSize)))
+            if (account.Role == "FreeUser" && (recipients.Length > 1 || attached > 1 || files.Any(x => x.Value.Length > FreeMaxFileSize)))
                 return "ERROR\r\nYour Free Solterex account lets you securely send 1 file attachment up to 15 MB to 1 person.\r\n";
             long mid = NextId();
             string dir = MessageDir(mid);
             Directory.CreateDirectory(dir);
             File.WriteAllLines(Path.Combine(dir, "message.txt"), new[] {
-                "From: " + a.User, "FromName: " + fields["SenderName"], "To: " + string.Join(",", recipients), "Subject: " + fields["Subject"],
+                "From: " + account.User, "FromName: " + fields["SenderName"], "To: " + string.Join(",", recipients), "Subject: " + fields["Subject"],
                 "Date: " + XmlConvert.ToString(DateTime.UtcNow, XmlDateTimeSerializationMode.Utc), "Passphrase: " + fields["Passphrase"],
                 "Key: " + fields["Key"], "ReturnReceipt: " + fields["returnRecpt"], "Invite: " + fields["Invite"] });
             File.WriteAllText(Path.Combine(dir, "body.html"), fields["Message"]);
