@@ -99,29 +99,29 @@ public static class Program
         switch (verb)
         {
             case "compose":
-                Dictionary<string, string> f = Regex.Matches(arg, @"(\w+)=(.*?)(?=\s+\w+=|$)").Cast<Match>()
+                Dictionary<string, string> fields = Regex.Matches(arg, @"(\w+)=(.*?)(?=\s+\w+=|$)").Cast<Match>()
                     .ToDictionary(x => x.Groups[1].Value, x => x.Groups[2].Value);
-                Func<string, string[]> list = k => f.ContainsKey(k) ? f[k].Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
-                current = app.ComposeMail(list("to"), f.ContainsKey("subject") ? f["subject"] : "", f.ContainsKey("body") ? f["body"] : "", list("attach"));
+                Func<string, string[]> list = k => fields.ContainsKey(k) ? fields[k].Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
+                current = app.ComposeMail(list("to"), fields.ContainsKey("subject") ? fields["subject"] : "", fields.ContainsKey("body") ? fields["body"] : "", list("attach"));
                 Console.WriteLine("inspector: " + current.Caption);
                 ShowRibbon();
                 break;
             case "click":
             case "toggle":
-                string[] a = arg.Split(' ');
+                string[] words = arg.Split(' ');
                 // The current window's ribbon first, then the explorer's.
                 object context = current;
-                XElement c = Find(RibbonOf(current), a[0]);
-                if (c == null && current != null && (c = Find("Microsoft.Outlook.Explorer", a[0])) != null)
+                XElement element = Find(RibbonOf(current), words[0]);
+                if (element == null && current != null && (element = Find("Microsoft.Outlook.Explorer", words[0])) != null)
                     context = app.ActiveExplorer();
-                if (c == null && verb == "click" && ClickToolbar(arg))
+                if (element == null && verb == "click" && ClickToolbar(arg))
                     break;
-                if (c == null)
-                    throw new ArgumentException("no control " + a[0]);
+                if (element == null)
+                    throw new ArgumentException("no control " + words[0]);
                 if (verb == "toggle")
-                    Call((string)c.Attribute("onAction"), new RibbonControl(a[0], context), a.Length < 2 || a[1] == "on");
+                    Call((string)element.Attribute("onAction"), new RibbonControl(words[0], context), words.Length < 2 || words[1] == "on");
                 else
-                    Call((string)c.Attribute("onAction"), new RibbonControl(a[0], context));
+                    Call((string)element.Attribute("onAction"), new RibbonControl(words[0], context));
                 break;
             case "send":
                 bool sent = app.SendItem(current);
