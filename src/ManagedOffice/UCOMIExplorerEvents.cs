@@ -11,7 +11,7 @@ namespace ManagedOffice
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    [Guid("0006304F-0000-0000-C000-000000000046"), TypeLibType(0x1000), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), ComImport]
+    [Guid("0006304F-0000-0000-C000-000000000046"), TypeLibType(TypeLibTypeFlags.FDispatchable), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), ComImport]
     public interface UCOMIExplorerEvents
     {
         [DispId(0xf001), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]

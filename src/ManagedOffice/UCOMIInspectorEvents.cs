@@ -9,7 +9,7 @@ namespace ManagedOffice
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    [Guid("0006307D-0000-0000-C000-000000000046"), InterfaceType((short) 2), TypeLibType(0x1000), ComImport]
+    [Guid("0006307D-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), TypeLibType(TypeLibTypeFlags.FDispatchable), ComImport]
     public interface UCOMIInspectorEvents
     {
         [DispId(0xf001), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]

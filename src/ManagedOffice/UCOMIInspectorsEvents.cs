@@ -9,7 +9,7 @@ namespace ManagedOffice
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    [ComImport, Guid("00063079-0000-0000-C000-000000000046"), TypeLibType((short) 0x1000), InterfaceType((short) 2)]
+    [ComImport, Guid("00063079-0000-0000-C000-000000000046"), TypeLibType(TypeLibTypeFlags.FDispatchable), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface UCOMIInspectorsEvents
     {
         [DispId(0xf001), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]

@@ -9,7 +9,7 @@ namespace ManagedOffice
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    [Guid("00063077-0000-0000-C000-000000000046"), ComImport, TypeLibType((short) 0x1000), InterfaceType((short) 2)]
+    [Guid("00063077-0000-0000-C000-000000000046"), ComImport, TypeLibType(TypeLibTypeFlags.FDispatchable), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface UCOMIItemsEvents
     {
         [DispId(0xf001), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]

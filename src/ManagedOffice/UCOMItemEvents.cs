@@ -11,7 +11,7 @@ namespace ManagedOffice
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    [Guid("0006303A-0000-0000-C000-000000000046"), TypeLibType(0x1000), InterfaceType((short) 2), ComImport]
+    [Guid("0006303A-0000-0000-C000-000000000046"), TypeLibType(TypeLibTypeFlags.FDispatchable), InterfaceType(ComInterfaceType.InterfaceIsIDispatch), ComImport]
     public interface UCOMItemEvents
     {
         [MethodImpl(MethodImplOptions.InternalCall | MethodImplOptions.PreserveSig, MethodCodeType=MethodCodeType.Runtime), DispId(0xf003)]
