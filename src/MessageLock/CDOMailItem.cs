@@ -53,7 +53,7 @@ namespace MessageLock
         public override void SetCID(int index, string CID)
         {
             // Writes the attachment field that AttachmentCID reads back.
-            _safeMail.Attachments[index].Fields[0x3712001E] = CID;
+            _safeMail.Attachments[index].Fields[FieldsId.AttachmentContentId] = CID;
         }
         public override EmailDirection Direction
         {
@@ -225,7 +225,7 @@ namespace MessageLock
             {
                 // Uses the same field tag as SetCID. The as-cast turns a non-string value into
                 // null, and the line below turns null into an empty string.
-                cid = _safeMail.Attachments[index].Fields[0x3712001E] as string;
+                cid = _safeMail.Attachments[index].Fields[FieldsId.AttachmentContentId] as string;
             }
             catch (System.Exception exc)
             {
