@@ -87,7 +87,7 @@ namespace MessageLock
 
         public void Update(bool state)
         {
-            btn.State = (MsoButtonState)(state ? (int)MsoButtonState.msoButtonDown : (int)MsoButtonState.msoButtonUp);
+            btn.State = state ? MsoButtonState.msoButtonDown : MsoButtonState.msoButtonUp;
 
             // These versions take the source and mask bitmaps directly; the composites are used
             // only on the clipboard path.

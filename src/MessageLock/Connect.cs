@@ -511,7 +511,7 @@ namespace MessageLock
                 //Validating number of recipients
                 StringBuilder sbFinalMessage = new StringBuilder();
                 bool moreThan1Attachment = false;
-                attachments = ((Outlook.MailItem)_mitem).Attachments;
+                attachments = _mitem.Attachments;
                 // Pro and ProOffice licences skip the limit; for others, attachments referenced
                 // inline in the HTML do not count. Example: 3 attachments with 2 of them
                 // referenced as "cid:name" leaves totalAttachments at 1, which passes.
@@ -646,12 +646,12 @@ namespace MessageLock
                 {
                     // Attachments are written to temporary files, and their paths go to the upload
                     // thread; with none, an empty array is passed.
-                    filesCreated = SolterexUtility.SaveAttachmentsTemp((Outlook.MailItem)_mitem);
+                    filesCreated = SolterexUtility.SaveAttachmentsTemp(_mitem);
                 }
                 // Captures the markup between <body...> and </body> so only the body content is
                 // sent; without a match the whole HTMLBody is used.
                 System.Text.RegularExpressions.Regex regex = new System.Text.RegularExpressions.Regex("(?'startTag'<body[^>]*>)(?'msg'.*)(?'endTag'</body>)", System.Text.RegularExpressions.RegexOptions.Singleline);
-                System.Text.RegularExpressions.Match match = regex.Match(((Outlook.MailItem)_mitem).HTMLBody);
+                System.Text.RegularExpressions.Match match = regex.Match(_mitem.HTMLBody);
                 string message = string.Empty;
                 if (match.Success && match.Groups.Count > 1)
                 {
@@ -659,7 +659,7 @@ namespace MessageLock
                 }
                 else
                 {
-                    message = ((Outlook.MailItem)_mitem).HTMLBody;
+                    message = _mitem.HTMLBody;
                 }
 
                 ns = iw.MInspector.Session;
