@@ -1441,9 +1441,8 @@ namespace MessageLock
 
                 // Kept files are re-added before the finally block deletes the folder they were
                 // exported to.
-                foreach (string aP in notChanged)
+                foreach (string att in notChanged)
                 {
-                    string att = aP;
                     SmartAttachmentAdd(att);
                 }
 
@@ -2001,8 +2000,7 @@ namespace MessageLock
         {
             // Looks the item up through the Outlook session; the entry ID must come from an item
             // that has been saved.
-            object mailItem = Connect.app.Session.GetItemFromID(entryId);
-            return mailItem;
+            return Connect.app.Session.GetItemFromID(entryId);
         }
 
         public static string GetEntryIdByComItem(object item)

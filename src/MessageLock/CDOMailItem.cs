@@ -272,9 +272,7 @@ namespace MessageLock
 
         public override bool IsMailItem()
         {
-            bool isMailItem = false;
-            isMailItem = Helpers.IsMailItem(_safeMail.Item);
-            return isMailItem;
+            return Helpers.IsMailItem(_safeMail.Item);
         }
 
         public override void Delete()

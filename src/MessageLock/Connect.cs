@@ -71,8 +71,7 @@ namespace MessageLock
             }
             else
             {
-                SolterexStartupResult res = SolterexStartup();
-                e.Result = res;
+                e.Result = SolterexStartup();
             }
         }
 
@@ -768,8 +767,7 @@ namespace MessageLock
         /// </summary>
         public static BaseMailItem CreateMailItem(object item) 
         {
-            BaseMailItem baseMailItem = new CDOMailItem(item);
-            return baseMailItem;
+            return new CDOMailItem(item);
         }
 
         /// <summary>

@@ -140,12 +140,9 @@ namespace MessageLock
 
         private string[] ScanInboundItems()
         {
-            string[] res = null;
             Log.Debug("NewMailWatcher.ScanInboundItems");
             string[] items = ScanFolder(OlDefaultFolders.olFolderInbox);
-            res = ExcludeProcessedItems(items);
-
-            return res;
+            return ExcludeProcessedItems(items);
         }
 
         private string[] ExcludeNoWaitingItems(string[] items, bool clear_waiting)
@@ -177,12 +174,9 @@ namespace MessageLock
 
         private string[] ScanInboundWaitingItems(bool clear_waiting)
         {
-            string[] res = null;
             Log.Debug("NewMailWatcher.ScanInboundWaitingItems");
             string[] items = ScanInboundItems();
-            res = ExcludeNoWaitingItems(items, clear_waiting);
-
-            return res;
+            return ExcludeNoWaitingItems(items, clear_waiting);
         }
 
         public int ProccessItem(string item, bool flick_folder)
