@@ -1,7 +1,7 @@
 /*
  * Wraps one mail item for the add-in: abstract members supply item-specific access to recipients,
  * attachments, bodies and saving, and the shared code here runs the outbound and inbound
- * protection workflows on top of them. On send, ProccessOutboundItem checks authentication, the
+ * protection workflows on top of them. On send, ProcessOutboundItem checks authentication, the
  * X-EncryptedBy header, group sending and exclusions. It then either packs the whole message into
  * one archive (EncryptMessage) or encrypts or just compresses the attachments
  * (CompressAndAddAttachments), and finally stamps the header. On receipt, ExtractInEmail and
@@ -84,7 +84,7 @@ namespace MessageLock
         #region Private data
         /// <summary>
         /// Per-item protection choices (compress, encrypt attachments, encrypt message) read by
-        /// ProccessOutboundItem; the properties ending in P below read and write straight through
+        /// ProcessOutboundItem; the properties ending in P below read and write straight through
         /// to this object.
         /// </summary>
         private EMailSettings _settings = new EMailSettings();
@@ -388,7 +388,7 @@ namespace MessageLock
         {
             get
             {
-                // True for two or more recipients; ProccessOutboundItem uses it to decide whether
+                // True for two or more recipients; ProcessOutboundItem uses it to decide whether
                 // to offer a per-recipient split, and the decompression calls pass it on to
                 // DecompressFiles.
                 return RecipientCount > 1;
@@ -441,7 +441,7 @@ namespace MessageLock
         public abstract void DoDispose();
 
         /// <summary>
-        /// Thrown to abort a send. ProccessOutboundItem turns it into Cancel = true, and SendCopyTo
+        /// Thrown to abort a send. ProcessOutboundItem turns it into Cancel = true, and SendCopyTo
         /// saves the original item before passing it on.
         /// </summary>
         public sealed class CancelSendException : Exception
@@ -454,7 +454,7 @@ namespace MessageLock
 
         /// <summary>
         /// Raised by CreateMessageFromFiles on any failure; ExtractInEmail rethrows it unchanged,
-        /// and ProccessOutboundItem turns it into Cancel = true.
+        /// and ProcessOutboundItem turns it into Cancel = true.
         /// </summary>
         public sealed class CancelPassException : Exception
         {
@@ -506,7 +506,7 @@ namespace MessageLock
                 // With several recipients, the first resolved recipient wins and the To line is
                 // the fallback. With one recipient or none, the To line wins, and Recipient(1) is
                 // tried only if a recipient exists. Example: no recipients and a null To give
-                // null, which makes ProccessOutboundItem log and return without changes.
+                // null, which makes ProcessOutboundItem log and return without changes.
                 string ret = null;
 
                 if (this.RecipientCount > 1) {
@@ -523,7 +523,7 @@ namespace MessageLock
 
         public virtual void Sync()
         {
-            // The base version only saves; ProccessOutboundItem calls Sync before reading
+            // The base version only saves; ProcessOutboundItem calls Sync before reading
             // recipients and settings.
             Save();
         }
@@ -598,7 +598,7 @@ namespace MessageLock
                     send.SmartAttachmentAdd(f);
                 }
 
-                send.ProccessOutboundItem(ref autodelete);
+                send.ProcessOutboundItem(ref autodelete);
                 if (autodelete)
                     throw new MessageLock.BaseMailItem.CancelSendException();
                 
@@ -607,7 +607,7 @@ namespace MessageLock
             catch (MessageLock.BaseMailItem.CancelPassException)
             {
                 // Cancels are first saved on the original and then rethrown, so GroupSend and,
-                // above it, ProccessOutboundItem stop the whole send.
+                // above it, ProcessOutboundItem stop the whole send.
                 Save();
                 throw;
             }
@@ -1765,7 +1765,7 @@ namespace MessageLock
             }
         }
 
-        public void ProccessOutboundItem(ref bool Cancel)
+        public void ProcessOutboundItem(ref bool Cancel)
         {
             // Send pipeline for this item; setting Cancel to true stops the send. When the user is
             // not authenticated, or the item already carries X-EncryptedBy, it returns before any
@@ -1773,7 +1773,7 @@ namespace MessageLock
             // exclusions, and then fully encrypted, attachment-encrypted or attachment-compressed,
             // in that order of priority. The header is stamped only after a pass that reached the
             // end.
-            Log.Debug("BaseMailItem.ProccessOutboundItem");
+            Log.Debug("BaseMailItem.ProcessOutboundItem");
             Log.Debug("Item Send Event >>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>");
             
             if (!Users.IsAuthenticated) 
@@ -1952,8 +1952,8 @@ namespace MessageLock
         public void DoItemSend(ref bool Cancel)
         {
             Log.Debug("BaseMailItem.DoItemSend");
-            // Item send event handler; all the work happens in ProccessOutboundItem.
-            ProccessOutboundItem(ref Cancel);
+            // Item send event handler; all the work happens in ProcessOutboundItem.
+            ProcessOutboundItem(ref Cancel);
         }
 
         #region MS Outlook X-Header MAPI Functionality

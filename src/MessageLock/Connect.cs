@@ -993,7 +993,7 @@ namespace MessageLock
         /// </summary>
         private void Items_ItemAdd(RDOMail Item)
 		{
-            _mailWatcher.ProccessItem(Item.EntryID, (OLVersion.OL2007 > olVersion));
+            _mailWatcher.ProcessItem(Item.EntryID, (OLVersion.OL2007 > olVersion));
 		}
 
 		private void app_NewMail()

@@ -1,7 +1,7 @@
 /*
  * Polls the default Outlook inbox every two seconds on a thread-pool thread and passes each
  * message it has not handled yet, by entry ID, to Connect.DoProcessInboundMessage. Start queues
- * ProcessLoop, which keeps calling ScanAndProccessInboundItems until Stop sets _doneEvent and then
+ * ProcessLoop, which keeps calling ScanAndProcessInboundItems until Stop sets _doneEvent and then
  * waits on _exitEvent for the loop to end. Entry IDs go from ScanFolder through
  * ExcludeProcessedItems and, when only added items are wanted, through ExcludeNoWaitingItems,
  * which keeps only IDs that AddItem queued earlier. Callers and the worker share both ID lists,
@@ -29,7 +29,7 @@ namespace MessageLock
         /// </summary>
         private readonly List<string> _waiting_items = new List<string>(100);
         /// <summary>
-        /// Every entry ID already given to ProccessItems, whether or not processing succeeded; the
+        /// Every entry ID already given to ProcessItems, whether or not processing succeeded; the
         /// list grows for the life of the watcher and keeps those IDs out of later scans.
         /// </summary>
         private readonly List<string> _processed_items = new List<string>(100);
@@ -49,7 +49,7 @@ namespace MessageLock
         private Object _internal_lock = new Object();
 
         /// <summary>
-        /// Passed to ScanAndProccessInboundItems as only_waiting; when true, only IDs added through
+        /// Passed to ScanAndProcessInboundItems as only_waiting; when true, only IDs added through
         /// AddItem are processed.
         /// </summary>
         private bool _only_added = true;
@@ -107,7 +107,7 @@ namespace MessageLock
                 // event.
                 while (!_doneEvent.WaitOne(2000, true))
                 {
-                    ScanAndProccessInboundItems(_only_added, true);
+                    ScanAndProcessInboundItems(_only_added, true);
                 }
             }
             catch (System.Exception e)
@@ -179,10 +179,10 @@ namespace MessageLock
             return ExcludeNoWaitingItems(items, clear_waiting);
         }
 
-        public int ProccessItem(string item, bool flick_folder)
+        public int ProcessItem(string item, bool flick_folder)
         {
             string[] items = { item };
-            return ProccessItems(items, flick_folder);
+            return ProcessItems(items, flick_folder);
         }
 
         /// <summary>
@@ -191,17 +191,17 @@ namespace MessageLock
         /// from Connect.FlikFolder at most once, on the first encrypted message when flick_folder
         /// is set, and is handed back to Connect.FlikFolder in finally even if the loop fails.
         /// </summary>
-        public int ProccessItems(IEnumerable<string> items, bool flick_folder)
+        public int ProcessItems(IEnumerable<string> items, bool flick_folder)
         {
             int res = 0;
             MAPIFolder folder = null;
 
-            Log.Debug("NewMailWatcher.ProccessItems");
+            Log.Debug("NewMailWatcher.ProcessItems");
             try
             {
                 foreach (string item in items)
                 {
-                    Log.Debug("NewMailWatcher.ProccessItems: item - " + item);
+                    Log.Debug("NewMailWatcher.ProcessItems: item - " + item);
                     BaseMailItem mailItem = null;
                     try
                     {
@@ -252,10 +252,10 @@ namespace MessageLock
         /// <summary>
         /// If scanning throws, the error is reported and the count is 0.
         /// </summary>
-        private int ScanAndProccessInboundItems(bool only_waiting, bool flick_folder)
+        private int ScanAndProcessInboundItems(bool only_waiting, bool flick_folder)
         {
             int res = 0;
-            Log.Debug("NewMailWatcher.ScanAndProccessInboundItems");
+            Log.Debug("NewMailWatcher.ScanAndProcessInboundItems");
             try
             {
                 string[] items;
@@ -263,7 +263,7 @@ namespace MessageLock
                     items = ScanInboundWaitingItems(true);
                 else
                     items = ScanInboundItems();
-                res = ProccessItems(items, flick_folder);
+                res = ProcessItems(items, flick_folder);
             }
             catch (System.Exception e)
             {
