@@ -426,10 +426,10 @@ namespace MessageLock
             set { this._settings.CompressAttachments = value; }
         }
 
-        public bool EncrytptAttachmentsP
+        public bool EncryptAttachmentsP
         {
-            get { return _settings.EncrrypAttachments; }
-            set { this._settings.EncrrypAttachments = value; }
+            get { return _settings.EncryptAttachments; }
+            set { this._settings.EncryptAttachments = value; }
         }
 
         public bool EncryptMessageP
@@ -1225,7 +1225,7 @@ namespace MessageLock
                 // Both flags are forced on so CompressAttachments neither returns early nor keeps
                 // ignored-extension or small files out of the archive.
                 settings.CompressAttachments = true;
-                settings.EncrrypAttachments = true;
+                settings.EncryptAttachments = true;
 
                 // Settings for the inner attachment zip: only the method is set (AES128); every
                 // other value, including IsSFX, keeps its EncryptionSettings default.
@@ -1397,11 +1397,11 @@ namespace MessageLock
                     // only embedded attachments can stay out, and only when exclude_embeded is
                     // set.
                     if (Const.preferences.UseFileExtensionExclusions &&
-                        DB.IsIgnoredExtension(filename) && !settings.EncrrypAttachments)
+                        DB.IsIgnoredExtension(filename) && !settings.EncryptAttachments)
                     {
                         notChanged.Add(filename);
                     }
-                    else if (!settings.EncrrypAttachments && DB.IsSmallFileSize(filename))
+                    else if (!settings.EncryptAttachments && DB.IsSmallFileSize(filename))
                     {
                         notChanged.Add(filename);
                     }
@@ -1435,7 +1435,7 @@ namespace MessageLock
                     CompressionEngine compEngine = new CompressionEngine();
                     // Encryption applies when either attachment or whole-message encryption is on;
                     // otherwise the zip is plain.
-                    automatedAttachment = compEngine.CompressFiles(listToCompress.ToArray(), settings.EncrrypAttachments || settings.EncryptMessage, showProgress, e_settings, filepathzip);
+                    automatedAttachment = compEngine.CompressFiles(listToCompress.ToArray(), settings.EncryptAttachments || settings.EncryptMessage, showProgress, e_settings, filepathzip);
                     automatedAttachment = wrapIfNeeded(automatedAttachment, e_settings, automatedFilesFolder);
                 }
 
@@ -1797,7 +1797,7 @@ namespace MessageLock
                 // After a per-recipient split only the first recipient remains, so
                 // MultipleRecipients is false for the calls below; with one email for all it stays
                 // true.
-                if ((Settings.EncrrypAttachments || Settings.EncryptMessage) && MultipleRecipients)
+                if ((Settings.EncryptAttachments || Settings.EncryptMessage) && MultipleRecipients)
                 {
                     GroupSend();
                 }
@@ -1818,7 +1818,7 @@ namespace MessageLock
                 {
                     return;
                 }
-                else if (!Settings.EncrrypAttachments && !Settings.EncryptMessage && !Settings.CompressAttachments)
+                else if (!Settings.EncryptAttachments && !Settings.EncryptMessage && !Settings.CompressAttachments)
                 { // nothing to do
                     return;
                 }
@@ -1850,7 +1850,7 @@ namespace MessageLock
                     // A cancelled pass leaves the item unstamped, so the next send processes it.
                     if (Cancel) return;
                 }
-                else if (Settings.EncrrypAttachments)
+                else if (Settings.EncryptAttachments)
                 {
 
                     EncryptionSettings e_settings = Password.GetEncryptionSettings(recEmail, EmailDirection.Outbound, MultipleRecipients, false, EmailDirection.Unknown);

@@ -6,11 +6,11 @@ namespace MessageLock
 {
     public class EMailSettings
     {
-        bool bEncrytptMessage = false;      	// encrypt message             
+        bool bEncryptMessage = false;      	// encrypt message             
         public bool EncryptMessage
         {
-            get{return bEncrytptMessage;}
-            set{bEncrytptMessage = value;}
+            get{return bEncryptMessage;}
+            set{bEncryptMessage = value;}
         }
         bool bCompressAttachments = false;     	// compress/zip email attachments 
         public bool CompressAttachments
@@ -18,18 +18,18 @@ namespace MessageLock
             get{return bCompressAttachments;}
             set{bCompressAttachments = value;}
         }
-        bool bEncrrypAttachments = false;		// encrypt email attachments       
-        public bool EncrrypAttachments
+        bool bEncryptAttachments = false;		// encrypt email attachments       
+        public bool EncryptAttachments
         {
-            get {return bEncrrypAttachments;}
-            set { bEncrrypAttachments = value;}
+            get {return bEncryptAttachments;}
+            set { bEncryptAttachments = value;}
         }
 
         public bool AnyOperations
         {
             // True when at least one flag is set, so settings that are all false mean there is
             // nothing to do.
-            get { return bEncrytptMessage || bCompressAttachments || bEncrrypAttachments;}
+            get { return bEncryptMessage || bCompressAttachments || bEncryptAttachments;}
         }
     }
 }

@@ -251,7 +251,7 @@ namespace MessageLock
                 if (gItem != null)
                 {
                     mailItem.EncryptMessageP = false;
-                    mailItem.EncrytptAttachmentsP = false;
+                    mailItem.EncryptAttachmentsP = false;
                     mailItem.CompressAttachmentsP = false;
                 }
 

@@ -166,7 +166,7 @@ namespace MessageLock
             m_gItem.Settings.CompressAttachments = Const.preferences.CompressAttachments;
 
             wrapperEncryptAttachments.state = Const.preferences.EncryptAttachments;
-            m_gItem.Settings.EncrrypAttachments = Const.preferences.EncryptAttachments;
+            m_gItem.Settings.EncryptAttachments = Const.preferences.EncryptAttachments;
 
             wrapperEncryptMessage.state = Const.preferences.EncryptMessages;
             m_gItem.Settings.EncryptMessage = Const.preferences.EncryptMessages;
@@ -326,7 +326,7 @@ namespace MessageLock
 				if (wrapperCompressFile.state)
 				{
 					wrapperEncryptAttachments.state = false;
-					m_gItem.EncrytptAttachmentsP = false;
+					m_gItem.EncryptAttachmentsP = false;
 
 					wrapperEncryptMessage.state = false;
 					m_gItem.EncryptMessageP = false;
@@ -336,7 +336,7 @@ namespace MessageLock
 				UpdateMLButtons();
                 // The companion add-in is told only while some option is on; for example,
                 // switching compression off with nothing else on sends no message.
-                if (m_gItem.EncryptMessageP || m_gItem.EncrytptAttachmentsP || m_gItem.CompressAttachmentsP) notifyPDFPostmanAbout(m_gItem);
+                if (m_gItem.EncryptMessageP || m_gItem.EncryptAttachmentsP || m_gItem.CompressAttachmentsP) notifyPDFPostmanAbout(m_gItem);
 			}
 			catch (System.Exception ex)
 			{
@@ -379,7 +379,7 @@ namespace MessageLock
 			{
 				bool state = !(wrapperEncryptAttachments.button.State == MsoButtonState.msoButtonDown);
 				wrapperEncryptAttachments.state = state;
-				m_gItem.EncrytptAttachmentsP = state;
+				m_gItem.EncryptAttachmentsP = state;
 
 				if (wrapperEncryptAttachments.state)
 				{
@@ -391,7 +391,7 @@ namespace MessageLock
 				}
 
 				UpdateMLButtons();
-                if (m_gItem.EncryptMessageP || m_gItem.EncrytptAttachmentsP || m_gItem.CompressAttachmentsP) notifyPDFPostmanAbout(m_gItem);
+                if (m_gItem.EncryptMessageP || m_gItem.EncryptAttachmentsP || m_gItem.CompressAttachmentsP) notifyPDFPostmanAbout(m_gItem);
 			}
 			catch (System.Exception ex)
 			{
@@ -441,11 +441,11 @@ namespace MessageLock
 					m_gItem.CompressAttachmentsP = false;
 
 					wrapperEncryptAttachments.state = false;
-					m_gItem.EncrytptAttachmentsP = false;
+					m_gItem.EncryptAttachmentsP = false;
 				}
 
 				UpdateMLButtons();
-                if (m_gItem.EncryptMessageP || m_gItem.EncrytptAttachmentsP || m_gItem.CompressAttachmentsP) notifyPDFPostmanAbout(m_gItem);
+                if (m_gItem.EncryptMessageP || m_gItem.EncryptAttachmentsP || m_gItem.CompressAttachmentsP) notifyPDFPostmanAbout(m_gItem);
 			}
 			catch (System.Exception ex)
 			{
@@ -607,7 +607,7 @@ namespace MessageLock
             if (m_gItem != null)
             {
                 m_gItem.EncryptMessageP = false;
-                m_gItem.EncrytptAttachmentsP = false;
+                m_gItem.EncryptAttachmentsP = false;
                 m_gItem.CompressAttachmentsP = false;
             }
 

@@ -161,17 +161,17 @@ namespace MessageLock.Classes.GUI
             if (null == InspWrapper) return;
             // clear the previous identifiers
             InspWrapper.mailItem.EncryptMessageP = false;
-            InspWrapper.mailItem.EncrytptAttachmentsP = false;
+            InspWrapper.mailItem.EncryptAttachmentsP = false;
             InspWrapper.mailItem.CompressAttachmentsP = false;
             if (control.Id == "EncryptMessage")
                 InspWrapper.mailItem.EncryptMessageP = isPressed;
             else if (control.Id == "EncryptAttachment")
-                InspWrapper.mailItem.EncrytptAttachmentsP = isPressed;
+                InspWrapper.mailItem.EncryptAttachmentsP = isPressed;
             else if (control.Id == "CompressAttachment")
                 InspWrapper.mailItem.CompressAttachmentsP = isPressed;
             InvalidateRibbon();
             if (InspWrapper.mailItem.EncryptMessageP ||
-                InspWrapper.mailItem.EncrytptAttachmentsP ||
+                InspWrapper.mailItem.EncryptAttachmentsP ||
                 InspWrapper.mailItem.CompressAttachmentsP)
                 notifyPDFPostmanAbout(InspWrapper.mailItem);
         }
@@ -238,14 +238,14 @@ namespace MessageLock.Classes.GUI
             {
                 InspWrapper._isFRun = false;
                 InspWrapper.mailItem.EncryptMessageP = Const.preferences.EncryptMessages;
-                InspWrapper.mailItem.EncrytptAttachmentsP = Const.preferences.EncryptAttachments;
+                InspWrapper.mailItem.EncryptAttachmentsP = Const.preferences.EncryptAttachments;
                 InspWrapper.mailItem.CompressAttachmentsP = Const.preferences.CompressAttachments;
             }
             // Unknown control IDs read as unpressed.
             if (control.Id == "EncryptMessage")
                 return InspWrapper.mailItem.EncryptMessageP;
             else if (control.Id == "EncryptAttachment")
-                return InspWrapper.mailItem.EncrytptAttachmentsP;
+                return InspWrapper.mailItem.EncryptAttachmentsP;
             else if (control.Id == "CompressAttachment")
                 return InspWrapper.mailItem.CompressAttachmentsP;
             return false;
