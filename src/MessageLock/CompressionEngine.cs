@@ -113,7 +113,7 @@ namespace MessageLock
             // "mail.eml.zip" becomes "mail.eml.zip.twofish".
             if (EncryptionMethods.AES256_ML == e_settings.Method)
             {
-                outputFile = FileNamer.RemoveLastExtention(outputFile);
+                outputFile = FileNamer.RemoveLastExtension(outputFile);
                 
             }
             outputFile += ext;

@@ -64,7 +64,7 @@ namespace MessageLock
 
                 // Matching is case-insensitive. For example, "msg.eml.ML256" becomes
                 // "msg.eml.zip", while "data.zip.aes" becomes "data.zip".
-                string decryptedFileName = FileNamer.RemoveLastExtention(encryptedFileName);
+                string decryptedFileName = FileNamer.RemoveLastExtension(encryptedFileName);
                 if (encryptedFileName.ToLower().EndsWith(".ml256"))
                 {
                     decryptedFileName += ".zip";

@@ -151,7 +151,7 @@ namespace MessageLock
         /// Cuts at the last dot, so "a.b.zip" gives "a.b". The path must contain a dot, or
         /// LastIndexOf returns −1 and Substring throws.
         /// </summary>
-        internal static string RemoveLastExtention(string filepath)
+        internal static string RemoveLastExtension(string filepath)
         {
             return filepath.Substring(0, filepath.LastIndexOf("."));
         }

@@ -366,7 +366,7 @@ namespace MessageLock
                 UpdateEmailPasswords();
                 UpdateExcludedDomains();
                 UpdateExcludedFileExtensions();
-                UpdatExcludedEmails();
+                UpdateExcludedEmails();
             }
             catch (Exception wtf)
             {
@@ -514,7 +514,7 @@ namespace MessageLock
         /// <summary>
         /// Same change-only save as UpdateEmailPasswords, against the ExcludedEmails table.
         /// </summary>
-        internal void UpdatExcludedEmails()
+        internal void UpdateExcludedEmails()
         {
             try
             {

@@ -47,7 +47,7 @@ namespace MessageLock.Forms.PreferencesTabs
             // Const.preferences lists and are committed by these three calls.
             Const.preferences.UpdateExcludedDomains();
             Const.preferences.UpdateExcludedFileExtensions();
-            Const.preferences.UpdatExcludedEmails();
+            Const.preferences.UpdateExcludedEmails();
         }
 
         /// <summary>
