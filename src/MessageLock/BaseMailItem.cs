@@ -101,7 +101,7 @@ namespace MessageLock
         /// Set only at the end of Dispose and checked at its start, so the release steps run at
         /// most once after a successful pass.
         /// </summary>
-        private bool _isDesposed = false;
+        private bool _isDisposed = false;
         /// <summary>
         /// COM item handed to Redemption's SafeMailItem by SetXHeader and GetXHeader; while it is
         /// null, those methods skip the header and return early.
@@ -112,7 +112,7 @@ namespace MessageLock
         #region Public properties
         public bool IsDisposed
         {
-            get { return _isDesposed; }
+            get { return _isDisposed; }
         }
         #endregion
 
@@ -126,12 +126,12 @@ namespace MessageLock
             // if a release step throws, the wrapper still reports not disposed and a later call
             // runs the steps again.
             Log.Debug("BaseMailItem.Dispose");
-            if (_isDesposed) return;
+            if (_isDisposed) return;
             _inspector = null;
             UnbindItem();
             DoDispose();
             GC.Collect();
-            _isDesposed = true;
+            _isDisposed = true;
         }
 
         public abstract bool Sent { get; }
@@ -1014,7 +1014,7 @@ namespace MessageLock
                     }
                     // The unsafe bundle is created inside out_folder, so it must be attached
                     // before the finally block deletes that folder.
-                    string NewAtt = this.CreateUnsafeAttacheArch(lst, out_folder);
+                    string NewAtt = this.CreateUnsafeAttachmentsArchive(lst, out_folder);
                     if (!String.IsNullOrEmpty(NewAtt)) attachsForSend.Add(NewAtt);
                     foreach(string file in attachsForSend)
                     {
@@ -1060,7 +1060,7 @@ namespace MessageLock
                             SmartAttachmentAdd(file);
                         }
                     }
-                    string newatt = CreateUnsafeAttacheArch(lst, folder);
+                    string newatt = CreateUnsafeAttachmentsArchive(lst, folder);
                     if (!String.IsNullOrEmpty(newatt)) SmartAttachmentAdd(newatt);
                     mi.UnRead = false;
                     mi.Delete();
@@ -1084,18 +1084,18 @@ namespace MessageLock
            
             try
             {
-                List<string> unsafeatachments = new List<string>();
-                bool fisitMsgImported = false;
+                List<string> unsafeAttachments = new List<string>();
+                bool firstMsgImported = false;
                 string body = string.Empty;
                 int i = 0;
                 while (i < extractedFiles.Count)
                 {
                     string ext = System.IO.Path.GetExtension(extractedFiles[i]).ToLower();
 
-                    if (isMLMessage && Regex.IsMatch(extractedFiles[i], @"secure-message-[\d\w]*\.(msg)$", RegexOptions.IgnoreCase) && isEncrypted && !fisitMsgImported)
+                    if (isMLMessage && Regex.IsMatch(extractedFiles[i], @"secure-message-[\d\w]*\.(msg)$", RegexOptions.IgnoreCase) && isEncrypted && !firstMsgImported)
                     {
                         Log.Debug("MSG file import");
-                        fisitMsgImported = true;
+                        firstMsgImported = true;
                         ImportMsgFile(extractedFiles[i],  out body);
                     }
                     else if (isMLMessage && (".zip" == ext) 
@@ -1109,7 +1109,7 @@ namespace MessageLock
                         // others are attached at once.
                         if (Const.isExcludedExtesion(System.IO.Path.GetExtension(extractedFiles[i])))
                         {
-                            unsafeatachments.Add(extractedFiles[i]);
+                            unsafeAttachments.Add(extractedFiles[i]);
                         }
                         else
                         {
@@ -1119,7 +1119,7 @@ namespace MessageLock
                  
                     ++i;
                 }
-                string att = CreateUnsafeAttacheArch(unsafeatachments, tempFolder);
+                string att = CreateUnsafeAttachmentsArchive(unsafeAttachments, tempFolder);
                 if (!string.IsNullOrEmpty(att)) SmartAttachmentAdd(att);
                 if (isMLMessage)
                 {
@@ -1174,7 +1174,7 @@ namespace MessageLock
             
         }
 
-        private void RemoveAttchmentsWithCID()
+        private void RemoveAttachmentsWithCID()
         {
             // Walks from the last attachment down so deletions never shift an index still to be
             // visited. Example: [a.doc, img1 with CID, img2 with CID] deletes 3, then 2, and keeps
@@ -1189,7 +1189,7 @@ namespace MessageLock
         public void EncryptMessage(ref bool cancelSend, EMailSettings settings, EncryptionSettings e_settings)
         {
             // Packs the whole message into one protected archive. Attachments are compressed first
-            // while embedded ones are kept, because exclude_embeded is true. The body is then
+            // while embedded ones are kept, because exclude_embedded is true. The body is then
             // saved while the remaining attachments are still on the item, and only afterwards are
             // inline images removed and the body replaced by the sign template. Failures are shown
             // and become CancelSendException.
@@ -1239,7 +1239,7 @@ namespace MessageLock
                 string messageFile = SaveBody(e_settings.MessageType, tempFolder);
                 // Runs after SaveBody so the saved copy still contains the inline images its body
                 // refers to.
-                RemoveAttchmentsWithCID();
+                RemoveAttachmentsWithCID();
                 HTMLBody = GetSignMail(e_settings.Method);
               
                 // The outer archive name is built from the subject, the first recipient, the SFX
@@ -1338,7 +1338,7 @@ namespace MessageLock
             }
         }
 
-        public string CompressAttachments(bool showProgress, EMailSettings settings, EncryptionSettings e_settings, bool exclude_embeded)
+        public string CompressAttachments(bool showProgress, EMailSettings settings, EncryptionSettings e_settings, bool exclude_embedded)
         {
             // Replaces the item's attachments with one archive and returns its path for the caller
             // to attach. It returns null without touching anything when there are no attachments
@@ -1394,7 +1394,7 @@ namespace MessageLock
                     }
                     // Example with encryption off: a preference-ignored .jpg and a small .txt stay
                     // unchanged while a large .docx goes into the archive. With encryption on,
-                    // only embedded attachments can stay out, and only when exclude_embeded is
+                    // only embedded attachments can stay out, and only when exclude_embedded is
                     // set.
                     if (Const.preferences.UseFileExtensionExclusions &&
                         DB.IsIgnoredExtension(filename) && !settings.EncryptAttachments)
@@ -1406,7 +1406,7 @@ namespace MessageLock
                         notChanged.Add(filename);
                     }
                     // if exclude and embeded
-                    else if (exclude_embeded && !String.IsNullOrEmpty(AttachmentCID(i)))
+                    else if (exclude_embedded && !String.IsNullOrEmpty(AttachmentCID(i)))
                     {
                         notChanged.Add(filename);
                     }
@@ -1571,7 +1571,7 @@ namespace MessageLock
                     }
                 }
 
-                List<string> unsafeatachments = new List<string>();
+                List<string> unsafeAttachments = new List<string>();
 
                 // Contents are added only after the loop, so new attachments are never revisited
                 // as archives.
@@ -1582,13 +1582,13 @@ namespace MessageLock
                     {
                         if (Const.isExcludedExtesion(System.IO.Path.GetExtension(f)))
                         {
-                            unsafeatachments.Add(f);
+                            unsafeAttachments.Add(f);
                         }
                         else
                             SmartAttachmentAdd(f);
                     }
                 }
-                String att = CreateUnsafeAttacheArch(unsafeatachments, tempFolder);
+                String att = CreateUnsafeAttachmentsArchive(unsafeAttachments, tempFolder);
                 if (!String.IsNullOrEmpty(att))
                     SmartAttachmentAdd(att);
             
@@ -1607,7 +1607,7 @@ namespace MessageLock
             return true;
         }        
 
-        private string CreateUnsafeAttacheArch(List<string> unsafeattachs, string tempFolder)
+        private string CreateUnsafeAttachmentsArchive(List<string> unsafeattachs, string tempFolder)
         {
             // Bundles excluded-extension files into an unencrypted unsafeattachment.zip in
             // tempFolder. An empty list returns an empty string, which callers treat as nothing to

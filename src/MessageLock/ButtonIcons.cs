@@ -39,7 +39,7 @@ namespace MessageLock
         public Bitmap src_on, src_off;
         public Bitmap on, off;
         public Bitmap mask_on, mask_off;
-        public Bitmap backgroud;
+        public Bitmap background;
 
 		public void Dispose()
 		{
@@ -49,7 +49,7 @@ namespace MessageLock
 			}
 			if (on != null) on.Dispose();
 			if (off != null) off.Dispose();
-			if (backgroud != null) backgroud.Dispose();
+			if (background != null) background.Dispose();
 		}
 
 		public ButtonIcons(CommandBarButton Ctrl, 
@@ -70,7 +70,7 @@ namespace MessageLock
 					Ctrl.CopyFace();
 					// GetData returns null when the clipboard holds no bitmap, and the fallback
 					// below covers that case too.
-					backgroud = (Bitmap)Clipboard.GetData(DataFormats.Bitmap);
+					background = (Bitmap)Clipboard.GetData(DataFormats.Bitmap);
 				}
 			}
 			catch (TargetInvocationException)
@@ -79,7 +79,7 @@ namespace MessageLock
 			}
 			// The composites below need a background to size against, so the fallback is a blank
 			// 16 by 16 bitmap.
-			if (null == backgroud) backgroud = new Bitmap(16, 16);
+			if (null == background) background = new Bitmap(16, 16);
 
 			CreateIcon(src_on, out on);
 			CreateIcon(src_off, out off);
@@ -137,12 +137,12 @@ namespace MessageLock
 		{
 			// The result has the background's size, with the source drawn at the origin over it;
 			// with a 16 by 16 background, a larger source is cut to its top-left 16 by 16.
-			bmpDestination = new Bitmap(backgroud.Size.Width, backgroud.Size.Height);
+			bmpDestination = new Bitmap(background.Size.Width, background.Size.Height);
 			Graphics gDest = Graphics.FromImage(bmpDestination);
 			try
 			{
 				gDest.CompositingMode = CompositingMode.SourceOver;
-				gDest.DrawImage(backgroud, default(Point));
+				gDest.DrawImage(background, default(Point));
 				gDest.DrawImage(src, default(Point));
 			}
 			finally

@@ -914,7 +914,7 @@ namespace MessageLock
 			if (!IsStarted)
 				return;
 
-			if (m_eventsSwtch.Enabled)
+			if (m_eventsSwitch.Enabled)
 			{
 				Log.DebugFormat("OnDisConnection Mode: {0}, instance: {1}", disconnectMode);
 			}
@@ -932,7 +932,7 @@ namespace MessageLock
 			if (!IsStarted)
 				return;
 
-			if (m_eventsSwtch.Enabled)
+			if (m_eventsSwitch.Enabled)
 			{
 				Log.Debug("Addin update");
 			}
@@ -952,7 +952,7 @@ namespace MessageLock
 
 			try
 			{
-				if (m_eventsSwtch.Enabled)
+				if (m_eventsSwitch.Enabled)
 				{
 					Log.Debug("start up complete");
 				}
@@ -1174,7 +1174,7 @@ namespace MessageLock
 		/// Configured through the application's diagnostics switches; when enabled, lifecycle
 		/// events are logged.
 		/// </summary>
-		private static System.Diagnostics.BooleanSwitch m_eventsSwtch = new System.Diagnostics.BooleanSwitch("Events", "Events Sequence");
+		private static System.Diagnostics.BooleanSwitch m_eventsSwitch = new System.Diagnostics.BooleanSwitch("Events", "Events Sequence");
 
         public static System.Collections.Hashtable itemButtons = new System.Collections.Hashtable(7); 
 

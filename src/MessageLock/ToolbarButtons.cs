@@ -147,7 +147,7 @@ namespace MessageLock
                     CreateNewEmailButtons(ctrlCmdBarML);
                     break;
                 case BaseMailItem.MailItemReason.Forward:
-                    CreateForwardEmaiButtons(ctrlCmdBarML);
+                    CreateForwardEmailButtons(ctrlCmdBarML);
                     break;
                 case BaseMailItem.MailItemReason.Read:
                     CreateReadEmailButtons(ctrlCmdBarML);
@@ -206,7 +206,7 @@ namespace MessageLock
             CreateBuyButton(ctrlCmdBarML);
         }
 
-		private void CreateForwardEmaiButtons(CommandBarControls ctrlCmdBarML)
+		private void CreateForwardEmailButtons(CommandBarControls ctrlCmdBarML)
 		{
 			CreateOptionsButton(ctrlCmdBarML);
 			CreateCompressFilesButton(ctrlCmdBarML);
