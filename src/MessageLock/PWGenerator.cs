@@ -130,23 +130,23 @@ namespace MessageLock
                 if (minLength <= 0 || maxLength <= 0 || minLength > maxLength)
                     return null;
 
-                char[] randomCharPool = PASSWORD_CHARS_LCASE.ToCharArray();
-                char[] randomCharPool1 = PASSWORD_CHARS_UCASE.ToCharArray();
-                char[] randomCharPool2 = PASSWORD_CHARS_NUMERIC.ToCharArray();
-                char[] randomCharPool3 = PASSWORD_CHARS_SPECIAL.ToCharArray();
+                char[] lowerCaseChars = PASSWORD_CHARS_LCASE.ToCharArray();
+                char[] upperCaseChars = PASSWORD_CHARS_UCASE.ToCharArray();
+                char[] numericChars = PASSWORD_CHARS_NUMERIC.ToCharArray();
+                char[] specialChars = PASSWORD_CHARS_SPECIAL.ToCharArray();
 
                 // The pool is built in the order lower, upper, digits, special;
                 // AddCharactersToArray appends only characters its binary search does not find
                 // among those already gathered.
                 char[] chars = new char[0];
                 if (IncludeLowerCase)
-                    chars = AddCharactersToArray(chars, randomCharPool);
+                    chars = AddCharactersToArray(chars, lowerCaseChars);
                 if (IncludeUpperCase)
-                    chars = AddCharactersToArray(chars, randomCharPool1);
+                    chars = AddCharactersToArray(chars, upperCaseChars);
                 if (IncludeNumbers)
-                    chars = AddCharactersToArray(chars, randomCharPool2);
+                    chars = AddCharactersToArray(chars, numericChars);
                 if (IncludeSpecialChars)
-                    chars = AddCharactersToArray(chars, randomCharPool3);
+                    chars = AddCharactersToArray(chars, specialChars);
 
                 // Every chosen character lands in this one group, so leftGroupsOrder is {0} and
                 // lastLeftGroupsOrderIdx stays 0; the group choice in the loop always takes group
@@ -155,11 +155,11 @@ namespace MessageLock
 
                 // Use this array to track the number of unused characters in each
                 // character group.
-                int[] pozzarr = new int[charGroups.Length];
+                int[] charsLeftInGroup = new int[charGroups.Length];
 
                 // Initialize the count to be the length of each array.
-                for (int i = 0; i < pozzarr.Length; i++)
-                    pozzarr[i] = charGroups[i].Length;
+                for (int i = 0; i < charsLeftInGroup.Length; i++)
+                    charsLeftInGroup[i] = charGroups[i].Length;
 
                 // Use this array to track (iterate through) the unused character 
                 // groups.
@@ -214,7 +214,7 @@ namespace MessageLock
                     nextGroupIdx = leftGroupsOrder[nextLeftGroupsOrderIdx];
 
                     // Get the index of the last unprocessed characters in this group.
-                    lastCharIdx = pozzarr[nextGroupIdx] - 1;
+                    lastCharIdx = charsLeftInGroup[nextGroupIdx] - 1;
 
                     // If only one unprocessed character is left, pick it; otherwise,
                     // get a random character from the unused character list.
@@ -228,7 +228,7 @@ namespace MessageLock
 
                     // If we processed the last character in this group, start over.
                     if (lastCharIdx == 0)
-                        pozzarr[nextGroupIdx] = charGroups[nextGroupIdx].Length;
+                        charsLeftInGroup[nextGroupIdx] = charGroups[nextGroupIdx].Length;
                     // There are more unprocessed characters left.
                     else
                     {
@@ -237,7 +237,7 @@ namespace MessageLock
                         // this group.
                         if (lastCharIdx != nextCharIdx)
                         {
-                            // Together with the count in pozzarr, this swap draws without
+                            // Together with the count in charsLeftInGroup, this swap draws without
                             // replacement: a picked character moves past the unprocessed range, so
                             // no character repeats until the whole pool is used. With a
                             // 9-character pool the first pick is among 9, the next among 8, and
@@ -249,7 +249,7 @@ namespace MessageLock
                         }
                         // Decrement the number of unprocessed characters in
                         // this group.
-                        pozzarr[nextGroupIdx]--;
+                        charsLeftInGroup[nextGroupIdx]--;
                     }
                     // If we processed the last group, start all over.
                     if (lastLeftGroupsOrderIdx == 0)
