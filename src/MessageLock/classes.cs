@@ -30,7 +30,7 @@ namespace MessageLock
     /// </summary>
     internal class Preferences
     { 
-        private string mUserStringFileName;
+        private string mUserSignFileName;
         private bool m_booCompressAttachments;
         private bool m_booExtractAttachments;
         private bool m_booEncryptAttachments;
@@ -60,11 +60,11 @@ namespace MessageLock
         {
             get
             {
-                return mUserStringFileName;
+                return mUserSignFileName;
             }
             set
             {
-                mUserStringFileName = value;
+                mUserSignFileName = value;
             }
         }
         private string mPrefPassword;
@@ -368,9 +368,9 @@ namespace MessageLock
                 UpdateExcludedFileExtensions();
                 UpdateExcludedEmails();
             }
-            catch (Exception wtf)
+            catch (Exception ex)
             {
-                MessageLock.Classes.Utility.Helpers.ShowException(wtf, true);
+                MessageLock.Classes.Utility.Helpers.ShowException(ex, true);
             }
         }
         /// <summary>
@@ -457,26 +457,25 @@ namespace MessageLock
             }
         }
         /// <summary>
-        /// Same change-only save as UpdateEmailPasswords, against the ExcludedFileExtensions table;
-        /// the local variable names keep the passwords wording.
+        /// Same change-only save as UpdateEmailPasswords, against the ExcludedFileExtensions table.
         /// </summary>
         internal void UpdateExcludedFileExtensions()
         {
             try
             {
-                System.Data.OleDb.OleDbCommand passwordsCommand = null;
-                System.Data.OleDb.OleDbDataAdapter passwordsAdapter = null;
-                System.Data.OleDb.OleDbCommandBuilder passwordsBuilder = null;
-                System.Data.DataTable passwordsTable = Const.preferences.ExcludedFileExtensions.ExcludedFileExtensions.GetChanges();
-                if (passwordsTable == null)
+                System.Data.OleDb.OleDbCommand extensionsCommand = null;
+                System.Data.OleDb.OleDbDataAdapter extensionsAdapter = null;
+                System.Data.OleDb.OleDbCommandBuilder extensionsBuilder = null;
+                System.Data.DataTable extensionsTable = Const.preferences.ExcludedFileExtensions.ExcludedFileExtensions.GetChanges();
+                if (extensionsTable == null)
                     return;
-                if (passwordsTable.Rows.Count < 1)
+                if (extensionsTable.Rows.Count < 1)
                     return;
-                passwordsCommand = new System.Data.OleDb.OleDbCommand("SELECT * FROM ExcludedFileExtensions", DBConn);
-                passwordsAdapter = new System.Data.OleDb.OleDbDataAdapter(passwordsCommand);
-                passwordsBuilder = new System.Data.OleDb.OleDbCommandBuilder(passwordsAdapter);
-                passwordsAdapter.ContinueUpdateOnError = true;
-                passwordsAdapter.Update(passwordsTable);
+                extensionsCommand = new System.Data.OleDb.OleDbCommand("SELECT * FROM ExcludedFileExtensions", DBConn);
+                extensionsAdapter = new System.Data.OleDb.OleDbDataAdapter(extensionsCommand);
+                extensionsBuilder = new System.Data.OleDb.OleDbCommandBuilder(extensionsAdapter);
+                extensionsAdapter.ContinueUpdateOnError = true;
+                extensionsAdapter.Update(extensionsTable);
                 Const.preferences.ExcludedFileExtensions.AcceptChanges();
             }
             catch (Exception ex)
@@ -491,19 +490,19 @@ namespace MessageLock
         {
             try
             {
-                System.Data.OleDb.OleDbCommand passwordsCommand = null;
-                System.Data.OleDb.OleDbDataAdapter passwordsAdapter = null;
-                System.Data.OleDb.OleDbCommandBuilder passwordsBuilder = null;
-                System.Data.DataTable passwordsTable = Const.preferences.ExcludedDomains.ExcludedDomains.GetChanges();
-                if (passwordsTable == null)
+                System.Data.OleDb.OleDbCommand domainsCommand = null;
+                System.Data.OleDb.OleDbDataAdapter domainsAdapter = null;
+                System.Data.OleDb.OleDbCommandBuilder domainsBuilder = null;
+                System.Data.DataTable domainsTable = Const.preferences.ExcludedDomains.ExcludedDomains.GetChanges();
+                if (domainsTable == null)
                     return;
-                if (passwordsTable.Rows.Count < 1)
+                if (domainsTable.Rows.Count < 1)
                     return;
-                passwordsCommand = new System.Data.OleDb.OleDbCommand("SELECT * FROM ExcludedDomains", DBConn);
-                passwordsAdapter = new System.Data.OleDb.OleDbDataAdapter(passwordsCommand);
-                passwordsBuilder = new System.Data.OleDb.OleDbCommandBuilder(passwordsAdapter);
-                passwordsAdapter.ContinueUpdateOnError = true;
-                passwordsAdapter.Update(passwordsTable);
+                domainsCommand = new System.Data.OleDb.OleDbCommand("SELECT * FROM ExcludedDomains", DBConn);
+                domainsAdapter = new System.Data.OleDb.OleDbDataAdapter(domainsCommand);
+                domainsBuilder = new System.Data.OleDb.OleDbCommandBuilder(domainsAdapter);
+                domainsAdapter.ContinueUpdateOnError = true;
+                domainsAdapter.Update(domainsTable);
                 Const.preferences.ExcludedDomains.AcceptChanges();
             }
             catch (Exception ex)
@@ -518,19 +517,19 @@ namespace MessageLock
         {
             try
             {
-                System.Data.OleDb.OleDbCommand passwordsCommand = null;
-                System.Data.OleDb.OleDbDataAdapter passwordsAdapter = null;
-                System.Data.OleDb.OleDbCommandBuilder passwordsBuilder = null;
-                System.Data.DataTable passwordsTable = Const.preferences.ExcludedEmails.ExcludedEmails.GetChanges();
-                if (passwordsTable == null)
+                System.Data.OleDb.OleDbCommand emailsCommand = null;
+                System.Data.OleDb.OleDbDataAdapter emailsAdapter = null;
+                System.Data.OleDb.OleDbCommandBuilder emailsBuilder = null;
+                System.Data.DataTable emailsTable = Const.preferences.ExcludedEmails.ExcludedEmails.GetChanges();
+                if (emailsTable == null)
                     return;
-                if (passwordsTable.Rows.Count < 1)
+                if (emailsTable.Rows.Count < 1)
                     return;
-                passwordsCommand = new System.Data.OleDb.OleDbCommand("SELECT * FROM ExcludedEmails", DBConn);
-                passwordsAdapter = new System.Data.OleDb.OleDbDataAdapter(passwordsCommand);
-                passwordsBuilder = new System.Data.OleDb.OleDbCommandBuilder(passwordsAdapter);
-                passwordsAdapter.ContinueUpdateOnError = true;
-                passwordsAdapter.Update(passwordsTable);
+                emailsCommand = new System.Data.OleDb.OleDbCommand("SELECT * FROM ExcludedEmails", DBConn);
+                emailsAdapter = new System.Data.OleDb.OleDbDataAdapter(emailsCommand);
+                emailsBuilder = new System.Data.OleDb.OleDbCommandBuilder(emailsAdapter);
+                emailsAdapter.ContinueUpdateOnError = true;
+                emailsAdapter.Update(emailsTable);
                 Const.preferences.ExcludedEmails.AcceptChanges();
             }
             catch (Exception ex)
@@ -866,13 +865,13 @@ namespace MessageLock
         {
             System.Data.OleDb.OleDbCommand oleCmdex = null;
             System.Data.OleDb.OleDbDataAdapter oleDaex = null;
-            System.Data.DataTable tblPassTable = null;
+            System.Data.DataTable extensionsTable = null;
 
             oleCmdex = new System.Data.OleDb.OleDbCommand("SELECT * FROM ExcludedFileExtensions", DBConn);
             oleDaex = new System.Data.OleDb.OleDbDataAdapter(oleCmdex);
-            tblPassTable = Const.preferences.ExcludedFileExtensions.ExcludedFileExtensions;
-            tblPassTable.Clear();
-            oleDaex.Fill(tblPassTable);
+            extensionsTable = Const.preferences.ExcludedFileExtensions.ExcludedFileExtensions;
+            extensionsTable.Clear();
+            oleDaex.Fill(extensionsTable);
         }
         /// <summary>
         /// Same Clear-then-Fill load as LoadExcludedFileExtensions, for the ExcludedDomains table.
@@ -881,13 +880,13 @@ namespace MessageLock
         {
             System.Data.OleDb.OleDbCommand oleCmdex = null;
             System.Data.OleDb.OleDbDataAdapter oleDaex = null;
-            System.Data.DataTable tblPassTable = null;
+            System.Data.DataTable domainsTable = null;
 
             oleCmdex = new System.Data.OleDb.OleDbCommand("SELECT * FROM ExcludedDomains", DBConn);
             oleDaex = new System.Data.OleDb.OleDbDataAdapter(oleCmdex);
-            tblPassTable = Const.preferences.ExcludedDomains.ExcludedDomains; 
-            tblPassTable.Clear();
-            oleDaex.Fill(tblPassTable);
+            domainsTable = Const.preferences.ExcludedDomains.ExcludedDomains; 
+            domainsTable.Clear();
+            oleDaex.Fill(domainsTable);
         }
         /// <summary>
         /// Same Clear-then-Fill load as LoadExcludedFileExtensions, for the ExcludedEmails table.
@@ -896,13 +895,13 @@ namespace MessageLock
         {
             System.Data.OleDb.OleDbCommand oleCmdex = null;
             System.Data.OleDb.OleDbDataAdapter oleDaex = null;
-            System.Data.DataTable tblPassTable = null;
+            System.Data.DataTable emailsTable = null;
 
             oleCmdex = new System.Data.OleDb.OleDbCommand("SELECT * FROM ExcludedEmails", DBConn);
             oleDaex = new System.Data.OleDb.OleDbDataAdapter(oleCmdex);
-            tblPassTable = Const.preferences.ExcludedEmails.ExcludedEmails; 
-            tblPassTable.Clear();
-            oleDaex.Fill(tblPassTable);
+            emailsTable = Const.preferences.ExcludedEmails.ExcludedEmails; 
+            emailsTable.Clear();
+            oleDaex.Fill(emailsTable);
         }
         /// <summary>
         /// Runs AddCExtraColumns first so that InvertExtension and MessageType exist before the
