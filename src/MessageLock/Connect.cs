@@ -560,7 +560,7 @@ namespace MessageLock
                     return;
                 }
 
-                RecipientsList testlist = new RecipientsList();
+                RecipientsList recipientList = new RecipientsList();
                 // Outlook collections are 1-based, hence j + 1.
                 for (int j = 0; j < recs.Count; j++)
                 {
@@ -583,7 +583,7 @@ namespace MessageLock
                     {
                         email = rec.Address;
                     }
-                    testlist.Add(new WelneVik.Impl.AddressEntryEx(rec.Name, email));
+                    recipientList.Add(new WelneVik.Impl.AddressEntryEx(rec.Name, email));
                     addressEntry = null;
                     rec = null;
                     GC.Collect();
@@ -591,14 +591,14 @@ namespace MessageLock
                 // This string is both the recipient list sent to the service and the key for saved
                 // passwords, so a password is reused only for the same recipients in the same
                 // form.
-                string emailAddresses = testlist.ToString();
+                string emailAddresses = recipientList.ToString();
                 
-                string passphrase1 = string.Empty;
+                string messagePassphrase = string.Empty;
                 bool sendInvite = false;
                 bool messagingEnabled = false;
                 // When the service reports messaging is enabled for these recipients, no password
-                // is asked for and passphrase1 stays empty.
-                messagingEnabled = SolterexUtility.CheckMessagingEnabled(testlist, settings.SolterexUsername, settings.SolterexPassword);
+                // is asked for and messagePassphrase stays empty.
+                messagingEnabled = SolterexUtility.CheckMessagingEnabled(recipientList, settings.SolterexUsername, settings.SolterexPassword);
                 if (!messagingEnabled)
                 {
                     WelneVik.PasswordEntry entry = settings.FindEntryForEmail(emailAddresses);
@@ -609,16 +609,16 @@ namespace MessageLock
                         // Cancel in the password dialog aborts the whole send.
                         if (dlg.ShowDialog(SolterexUtility.GetOutlookWindowHandle(iw.MInspector)) == System.Windows.Forms.DialogResult.OK)
                         {
-                            passphrase1 = dlg.Password;
+                            messagePassphrase = dlg.Password;
                             sendInvite = dlg.Invite;
                             // A password is remembered for these recipients only when no invite is
                             // sent; with an invite it is used for this message alone.
                             if (!sendInvite)
                             {
-                                WelneVik.PasswordEntry temp = new WelneVik.PasswordEntry();
-                                temp.EmailAddress = emailAddresses;
-                                temp.Password = passphrase1;
-                                Settings.Entries.Add(temp);
+                                WelneVik.PasswordEntry newEntry = new WelneVik.PasswordEntry();
+                                newEntry.EmailAddress = emailAddresses;
+                                newEntry.Password = messagePassphrase;
+                                Settings.Entries.Add(newEntry);
                                 Settings.Save();
                             }
                         }
@@ -629,7 +629,7 @@ namespace MessageLock
                     }
                     else
                     {
-                        passphrase1 = entry.Password;
+                        messagePassphrase = entry.Password;
                     }
                 }
 
@@ -666,7 +666,7 @@ namespace MessageLock
                 // item's From field.
                 sender = ns.CurrentUser;
 
-                WelneVik.Impl.SendParams sendParam = new WelneVik.Impl.SendParams(sender.Name, emailAddresses, passphrase1, message,
+                WelneVik.Impl.SendParams sendParam = new WelneVik.Impl.SendParams(sender.Name, emailAddresses, messagePassphrase, message,
                 "CIPHER_ID_PLACEHOLDER|1", _mitem.Subject, filesCreated, settings.SolterexUsername, settings.SolterexPassword, frmSendSolterex, manualResetEvent,
                 _mitem.ReadReceiptRequested, sendInvite);
                 // Stored in a static field, so the upload code can reach the inspector of the
@@ -774,9 +774,9 @@ namespace MessageLock
         /// New items get an RDOMailItem except on Outlook 2000; every other reason, and Outlook
         /// 2000, use CDOMailItem.
         /// </summary>
-        public static BaseMailItem CreateMailItem(string entryId, BaseMailItem.MailItemReason reson)
+        public static BaseMailItem CreateMailItem(string entryId, BaseMailItem.MailItemReason reason)
         {
-            if (BaseMailItem.MailItemReason.New == reson
+            if (BaseMailItem.MailItemReason.New == reason
                 && (OLVersion.OL2000 != olVersion)
                 )
                 return new RDOMailItem(entryId);
@@ -972,12 +972,12 @@ namespace MessageLock
 		/// </summary>
 		private void CheckUnwrappedInspectors(object o)
 		{
-			InspectorWrapper inspWrapperOtherThread;
+			InspectorWrapper existingWrapper;
 
 			foreach (Outlook.Inspector insp in oInspectors)
 			{
-				inspWrapperOtherThread = Context.FindInspectorByComHandler(insp);
-                if (inspWrapperOtherThread == null)
+				existingWrapper = Context.FindInspectorByComHandler(insp);
+                if (existingWrapper == null)
                 {
 					Inspectors_NewInspector(insp);
                 }
