@@ -91,7 +91,7 @@ namespace MessageLock
 
             // These versions take the source and mask bitmaps directly; the composites are used
             // only on the clipboard path.
-            if (Connect.version_2 == "12" || Connect.version_2 == "14" || Connect.version_2 == "15" || Connect.olVersion >= Connect.OLVersion.OL2007)
+            if (Connect.versionMajor == "12" || Connect.versionMajor == "14" || Connect.versionMajor == "15" || Connect.olVersion >= Connect.OLVersion.OL2007)
             {
                 btn.Picture = MyPictureHost.GetIPictureDispFromPicture(state ? src_on : src_off);
                 btn.Mask = MyPictureHost.GetIPictureDispFromPicture(state ? mask_on : mask_off);

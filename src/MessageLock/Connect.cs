@@ -127,7 +127,7 @@ namespace MessageLock
 		/// Holds the first two characters of Outlook's version string, for example "15" from
 		/// "15.0.4569"; initOLVersion and HasRibbon read it.
 		/// </summary>
-		public static string version_2 = null;
+		public static string versionMajor = null;
 		//バージョン文字列 初期化
 
         private static bool _evaluation = false;
@@ -237,7 +237,7 @@ namespace MessageLock
 
 				// Takes only the major version, for example "12" from "12.0.6423"; a version such
 				// as "9.0..." yields "9.", which initOLVersion tests by its first character.
-				version_2 = app.Version.Substring(0, 2);//バジョン文字列取得
+				versionMajor = app.Version.Substring(0, 2);//バジョン文字列取得
                 oVersionFull = app.Version;
 				Log.Debug(string.Format(Resources.strOutlookVer, app.Version));
 				// Must run before InitAddin and the OL2000 check below, since both depend on
@@ -1028,17 +1028,17 @@ namespace MessageLock
 			// Only the first character is tested for 9, since Outlook 2000's string starts "9.";
 			// "15" gives OL2013, and unlisted majors such as "13" or "16" keep the previous value,
 			// by default OL2002.
-			if ('9' == version_2[0])
+			if ('9' == versionMajor[0])
 				olVersion = OLVersion.OL2000;
-			else if ("10" == version_2.Substring(0, 2))
+			else if ("10" == versionMajor.Substring(0, 2))
 				olVersion = OLVersion.OL2002;
-			else if ("11" == version_2.Substring(0, 2))
+			else if ("11" == versionMajor.Substring(0, 2))
 				olVersion = OLVersion.OL2003;
-			else if ("12" == version_2.Substring(0, 2))
+			else if ("12" == versionMajor.Substring(0, 2))
 				olVersion = OLVersion.OL2007;
-			else if ("14" == version_2.Substring(0, 2))
+			else if ("14" == versionMajor.Substring(0, 2))
                 olVersion = OLVersion.OL2010;
-            else if ("15" == version_2.Substring(0, 2))
+            else if ("15" == versionMajor.Substring(0, 2))
                 olVersion = OLVersion.OL2013;
 
 			Log.Debug("Connect.initOLVersion: olVersion == " + olVersion.ToString());
@@ -1151,7 +1151,7 @@ namespace MessageLock
 				{
 					// Ribbon support means Outlook 12 (2007) or newer. Example: "14" parses to 14
 					// and gives true, while "9." fails to parse and gives false through the catch.
-					return 12 <= int.Parse(version_2);
+					return 12 <= int.Parse(versionMajor);
 				}
 				catch
 				{

@@ -138,12 +138,12 @@ namespace MessageLock
                 // Version "10" uses the 2002 helper only with a Word-based editor; version "10"
                 // with the plain editor, and any version other than "10" or "11", fall through to
                 // the 2007 helper.
-                if (Connect.version_2 == "10"                        // check OL version -> its important for Office13 support
+                if (Connect.versionMajor == "10"                        // check OL version -> its important for Office13 support
                     && m_inspector.IsWordMail())                     // check if we can get word inspector
                 {
                     mi_helper = new MailItemButtonHelper_2002();
                 }
-                else if (Connect.version_2 == "11")            // office 2003
+                else if (Connect.versionMajor == "11")            // office 2003
                 {
                     mi_helper = new MailItemButtonHelper_2003();
                 }
