@@ -252,7 +252,7 @@ namespace MessageLock
             }
             else
             {
-                string _htmlbody = null;
+                string htmlBody = null;
                 try
                 {
                     mi = new RDOMailItem((dynamic)Connect.app.CreateItemFromTemplate(file));
@@ -261,12 +261,12 @@ namespace MessageLock
                 {
                     RDOMail pmi =
            Connect.rdoSession.GetMessageFromMsgFile(file, false);
-                    _htmlbody = pmi.HTMLBody;
+                    htmlBody = pmi.HTMLBody;
                 }                
                 if (null == mi)
                 {
                     mi = Import(file);
-                    mi.HTMLBody = _htmlbody;
+                    mi.HTMLBody = htmlBody;
                     mi.Save();
                 }
             }
@@ -286,22 +286,22 @@ namespace MessageLock
             System.Net.Mail.MailAddress ret = null;
             try
             {
-                string s = null;
+                string accountField = null;
                 if (Connect.OLVersion.OL2007 == Connect.olVersion || Connect.OLVersion.OL2010 == Connect.olVersion || Connect.OLVersion.OL2013 == Connect.olVersion)
                 {
-                    s = this.GetField(0x801B001E) as string;
+                    accountField = this.GetField(0x801B001E) as string;
                 }
                 else if (Connect.OLVersion.OL2003 == Connect.olVersion || Connect.OLVersion.OL2002 == Connect.olVersion)
                 {
-                    s = this.GetField(0x8052001E) as string;
+                    accountField = this.GetField(0x8052001E) as string;
                 }
 
-                if (!String.IsNullOrEmpty(s))
+                if (!String.IsNullOrEmpty(accountField))
                 {
                     // The value must split on the character with code 1 into exactly two tokens;
                     // any other count, such as a value without that character, leaves ret null.
                     char[] delimiters = new char[] { (char)0x1 };
-                    string[] tokens = s.Split(delimiters);
+                    string[] tokens = accountField.Split(delimiters);
                     if (2 == tokens.Length)
                     {
 
@@ -887,14 +887,14 @@ namespace MessageLock
                 // A changed path means an SFX package was opened: the export folder is deleted at
                 // once and the extracted file's folder takes its place, so the finally block
                 // removes that one instead.
-                string filename2 = unwrapIfNeeded(filename, senderEmailAddr);
-                if (filename2 != filename)
+                string unwrappedFile = unwrapIfNeeded(filename, senderEmailAddr);
+                if (unwrappedFile != filename)
                 {
                     //cleanup temporary EXE folder
                     Files.DeleteTempFolder(tempFolder);
                     //correct filename to realy encrypted file
-                    tempFolder = Path.GetDirectoryName(filename2);
-                    filename = filename2;
+                    tempFolder = Path.GetDirectoryName(unwrappedFile);
+                    filename = unwrappedFile;
                     isEncryptedMail = true;
                 }
 
@@ -936,10 +936,10 @@ namespace MessageLock
                 Log.Debug("BaseMailItem.ExtractInEmail: cancel");
                 throw;
             }
-            catch (System.Exception ex3)
+            catch (System.Exception ex)
             {
                 MessageBox.Show("Unexpected error ocurred. Operation can not be completed. If error persists contact support.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                Log.Debug(ex3.Message);
+                Log.Debug(ex.Message);
             }
             finally
             {
@@ -993,7 +993,7 @@ namespace MessageLock
 
             DecompressionEngine de = new DecompressionEngine();
 
-            List<string> lst = new List<string>();
+            List<string> unsafeFiles = new List<string>();
             List<string> attachsForSend = new List<string>();
             String out_folder = de.DecompressFiles(ref filename, SenderEmailAddress, false, false, Direction);
             try
@@ -1005,7 +1005,7 @@ namespace MessageLock
                     {
                         if (Const.isExcludedExtesion(Path.GetExtension(file)))
                         {
-                            lst.Add(file);
+                            unsafeFiles.Add(file);
                         }
                         else
                         {
@@ -1014,8 +1014,8 @@ namespace MessageLock
                     }
                     // The unsafe bundle is created inside out_folder, so it must be attached
                     // before the finally block deletes that folder.
-                    string NewAtt = this.CreateUnsafeAttachmentsArchive(lst, out_folder);
-                    if (!String.IsNullOrEmpty(NewAtt)) attachsForSend.Add(NewAtt);
+                    string unsafeArchive = this.CreateUnsafeAttachmentsArchive(unsafeFiles, out_folder);
+                    if (!String.IsNullOrEmpty(unsafeArchive)) attachsForSend.Add(unsafeArchive);
                     foreach(string file in attachsForSend)
                     {
                         SmartAttachmentAdd(file);
@@ -1046,22 +1046,22 @@ namespace MessageLock
                 try
                 {
                     body = mi.HTMLBody;
-                    List<string> lst = new List<string>();
+                    List<string> unsafeFiles = new List<string>();
                     for (int i = 1; i <= mi.AttachmentCount; i++)
                     {
                         string file = Path.Combine(folder, Path.GetFileName(mi.AttachmentName(i)));
                         mi.AttachmentSaveAs(i, file);
                         if (Const.isExcludedExtesion(Path.GetExtension(file)))
                         {
-                            lst.Add(file);
+                            unsafeFiles.Add(file);
                         }
                         else
                         {
                             SmartAttachmentAdd(file);
                         }
                     }
-                    string newatt = CreateUnsafeAttachmentsArchive(lst, folder);
-                    if (!String.IsNullOrEmpty(newatt)) SmartAttachmentAdd(newatt);
+                    string unsafeArchive = CreateUnsafeAttachmentsArchive(unsafeFiles, folder);
+                    if (!String.IsNullOrEmpty(unsafeArchive)) SmartAttachmentAdd(unsafeArchive);
                     mi.UnRead = false;
                     mi.Delete();
                     ret = true;
@@ -1229,12 +1229,12 @@ namespace MessageLock
 
                 // Settings for the inner attachment zip: only the method is set (AES128); every
                 // other value, including IsSFX, keeps its EncryptionSettings default.
-                EncryptionSettings UnknExtSett = new EncryptionSettings();
-                UnknExtSett.Method = EncryptionMethods.AES128;
+                EncryptionSettings attachmentZipSettings = new EncryptionSettings();
+                attachmentZipSettings.Method = EncryptionMethods.AES128;
 
                 // Returns the attachment zip path, or null when there were no attachments; the
                 // zip's folder is deleted in the finally block.
-                zipFolder = CompressAttachments(true, settings, UnknExtSett, true);
+                zipFolder = CompressAttachments(true, settings, attachmentZipSettings, true);
 
                 string messageFile = SaveBody(e_settings.MessageType, tempFolder);
                 // Runs after SaveBody so the saved copy still contains the inline images its body
@@ -1468,15 +1468,15 @@ namespace MessageLock
             // e_settings asks for it, then deletes the archive's temp folder. It returns false
             // when no archive was produced, leaving the attachments as CompressAttachments left
             // them.
-            string noobyzip = CompressAttachments(showProgress, settings, e_settings, true);
+            string archive = CompressAttachments(showProgress, settings, e_settings, true);
 
-            if (!String.IsNullOrEmpty(noobyzip))
+            if (!String.IsNullOrEmpty(archive))
             {
                 if (e_settings != null)
                     if (e_settings.InvertExtension)
-                        noobyzip = Files.InvertExtension(noobyzip);
-                AttachmentAdd(noobyzip);
-                Files.DeleteTempFolder(Path.GetDirectoryName(noobyzip));
+                        archive = Files.InvertExtension(archive);
+                AttachmentAdd(archive);
+                Files.DeleteTempFolder(Path.GetDirectoryName(archive));
                 return true;
             }
             else
@@ -1612,13 +1612,13 @@ namespace MessageLock
             // Bundles excluded-extension files into an unencrypted unsafeattachment.zip in
             // tempFolder. An empty list returns an empty string, which callers treat as nothing to
             // attach.
-            String NewAtt = "";
+            String archive = "";
             if (unsafeattachs.Count > 0)
             {
-                CompressionEngine de = new CompressionEngine();
-                NewAtt = de.CompressFiles(unsafeattachs.ToArray(), false, false, null, Path.Combine(tempFolder, @"unsafeattachment.zip"));
+                CompressionEngine compEngine = new CompressionEngine();
+                archive = compEngine.CompressFiles(unsafeattachs.ToArray(), false, false, null, Path.Combine(tempFolder, @"unsafeattachment.zip"));
             }
-            return NewAtt;
+            return archive;
         }
 
 
@@ -1781,10 +1781,10 @@ namespace MessageLock
             
             // Both an empty string (no bound item) and null (no header value) count as not yet
             // processed.
-            string str = GetXHeader("X-EncryptedBy");
-            if (!string.IsNullOrEmpty(str))
+            string encryptedBy = GetXHeader("X-EncryptedBy");
+            if (!string.IsNullOrEmpty(encryptedBy))
             {
-                Log.Debug(String.Format("Can not process item during send because item are already encrypted. X-Header \"X-EncryptedBy\" have value \"{0}\"", str));
+                Log.Debug(String.Format("Can not process item during send because item are already encrypted. X-Header \"X-EncryptedBy\" have value \"{0}\"", encryptedBy));
                 return;
             }
             
@@ -2027,11 +2027,11 @@ namespace MessageLock
         #endregion
 
 
-        public RDOAddressEntry GetRDOAddressEntry(string ma)
+        public RDOAddressEntry GetRDOAddressEntry(string accountName)
         {
-            // Finds the Redemption account whose Name equals ma exactly and resolves that name in
-            // the address book. Outlook 2000, no match or any error gives null, and errors are
-            // logged.
+            // Finds the Redemption account whose Name equals accountName exactly and resolves
+            // that name in the address book. Outlook 2000, no match or any error gives null, and
+            // errors are logged.
             RDOAddressEntry ret = null;
             try
             {
@@ -2040,7 +2040,7 @@ namespace MessageLock
                     RDOAccounts accs = Connect.rdoSession.Accounts;
                     for (int i = 1; i <= accs.Count; i++)
                     {
-                        if (ma == accs[i].Name)
+                        if (accountName == accs[i].Name)
                         {
                             ret = Connect.rdoSession.AddressBook.ResolveName(accs[i].Name);
                             break;
