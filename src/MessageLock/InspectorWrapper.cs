@@ -317,8 +317,8 @@ namespace MessageLock
             Stopwatch sw = new Stopwatch();
             // IM: command bar is visible only for 2007 or 2010
             Microsoft.Office.Core.CommandBars wBars = null;
-            Microsoft.Office.Core.CommandBar ctrlMS365 = null;
-            Microsoft.Office.Core.CommandBarControls controlsMS365 = null;
+            Microsoft.Office.Core.CommandBar cmdBar = null;
+            Microsoft.Office.Core.CommandBarControls cmdBarControls = null;
 
             try
             {
@@ -331,28 +331,28 @@ namespace MessageLock
                         // With the 2002 and 2003 helpers this always throws BarNotFoundException,
                         // so each window goes on to add its own numbered bar; with the 2007 helper
                         // it returns the shared bar when it exists.
-                        ctrlMS365 = mi_helper.FindCmdBar(wBars, "MessageLock");
+                        cmdBar = mi_helper.FindCmdBar(wBars, "MessageLock");
                     }
 
-                    controlsMS365 = ctrlMS365.Controls;
+                    cmdBarControls = cmdBar.Controls;
 
                     try
                     {
                         using (new ScopedStopWatch(sw, "Finding Buttons", TraceIW))
                         {
-                            mi_helper.FindButtons(controlsMS365, buttons);
+                            mi_helper.FindButtons(cmdBarControls, buttons);
                         }
 
                         using (new ScopedStopWatch(sw, "Creating Conrols", TraceIW))
                         {
-                            buttons.Create(controlsMS365);
+                            buttons.Create(cmdBarControls);
                         }
                     }
                     catch (ButtonNotFoundException exc)
                     {
                         using (new ScopedStopWatch(sw, "Creating Conrols", TraceIW))
                         {
-                            buttons.Create(controlsMS365);
+                            buttons.Create(cmdBarControls);
                         }
                     }
                 }
@@ -362,14 +362,14 @@ namespace MessageLock
                     {
                         // The 2007 helper adds a bar under the plain name; the others add name-N
                         // with their own instance number.
-                        ctrlMS365 = mi_helper.AddCommandBar(wBars, "MessageLock");
+                        cmdBar = mi_helper.AddCommandBar(wBars, "MessageLock");
                     }
 
-                    controlsMS365 = ctrlMS365.Controls;
+                    cmdBarControls = cmdBar.Controls;
 
                     using (new ScopedStopWatch(sw, "Creating Conrols", TraceIW))
                     {
-                        buttons.Create(controlsMS365);
+                        buttons.Create(cmdBarControls);
                     }
                 }
 
@@ -398,15 +398,15 @@ namespace MessageLock
             {
                 // Releases the controls, then the bar, then the bar collection, each only if it
                 // was obtained, so a failure at any step still frees what came before.
-                if (controlsMS365 != null)
+                if (cmdBarControls != null)
                 {
-                    ManagedOffice.COMWrapper.Release(controlsMS365);
-                    controlsMS365 = null;
+                    ManagedOffice.COMWrapper.Release(cmdBarControls);
+                    cmdBarControls = null;
                 }
-                if (ctrlMS365 != null)
+                if (cmdBar != null)
                 {
-                    ManagedOffice.COMWrapper.Release(ctrlMS365);
-                    ctrlMS365 = null;
+                    ManagedOffice.COMWrapper.Release(cmdBar);
+                    cmdBar = null;
                 }
                 if (wBars != null)
                 {
@@ -535,21 +535,21 @@ namespace MessageLock
             // for example name-0 and name-1 left by earlier windows, then throws
             // BarNotFoundException. That exception is also thrown if the enumeration raises
             // TargetInvocationException.
-            Microsoft.Office.Core.CommandBar ctrlMS365 = null;
+            Microsoft.Office.Core.CommandBar cmdBar = null;
 
             try
             {
-                ctrlMS365 = null;
+                cmdBar = null;
                 foreach (object o in wBars)
                 {
-                    ctrlMS365 = (Microsoft.Office.Core.CommandBar)o;
-                    if (ctrlMS365.Name.StartsWith(name))
+                    cmdBar = (Microsoft.Office.Core.CommandBar)o;
+                    if (cmdBar.Name.StartsWith(name))
                     {
-                        ctrlMS365.Visible = false;
-                        ctrlMS365.Enabled = false;
+                        cmdBar.Visible = false;
+                        cmdBar.Enabled = false;
                     }
                     // Each enumerated bar is released whether it matched or not.
-                    ManagedOffice.COMWrapper.Release(ctrlMS365);
+                    ManagedOffice.COMWrapper.Release(cmdBar);
                 }
                 throw new BarNotFoundException();
             }
@@ -591,14 +591,14 @@ namespace MessageLock
         {
             try
             {
-                Microsoft.Office.Core.CommandBar ctrlMS365 = null;
+                Microsoft.Office.Core.CommandBar cmdBar = null;
                 // The indexer throws TargetInvocationException when no bar has this name; that
                 // exception is turned into BarNotFoundException below.
-                ctrlMS365 = wBars[name];
+                cmdBar = wBars[name];
                 // Shown and enabled again in case an earlier call hid it.
-                ctrlMS365.Visible = true;
-                ctrlMS365.Enabled = true;
-                return ctrlMS365;
+                cmdBar.Visible = true;
+                cmdBar.Enabled = true;
+                return cmdBar;
             }
             catch (TargetInvocationException e)
             {
@@ -613,15 +613,15 @@ namespace MessageLock
 
         public Microsoft.Office.Core.CommandBar AddCommandBar(Microsoft.Office.Core.CommandBars wBars, string name)
         {
-            Microsoft.Office.Core.CommandBar ctrlMS365 = null;
+            Microsoft.Office.Core.CommandBar cmdBar = null;
             // Placed at the top, not as a menu bar, and temporary.
-            ctrlMS365 = wBars.Add(name,
+            cmdBar = wBars.Add(name,
                         Microsoft.Office.Core.MsoBarPosition.msoBarTop,
                         false,
                         true);
-            ctrlMS365.Visible = true;
-            ctrlMS365.Enabled = true;
-            return ctrlMS365;
+            cmdBar.Visible = true;
+            cmdBar.Enabled = true;
+            return cmdBar;
         }
 
         public CommandBarButton CreateButton(CommandBarControls ctrlCmdBarML,
@@ -668,18 +668,18 @@ namespace MessageLock
 
         public Microsoft.Office.Core.CommandBar AddCommandBar(Microsoft.Office.Core.CommandBars wBars, string name)
         {
-            Microsoft.Office.Core.CommandBar ctrlMS365 = null;
+            Microsoft.Office.Core.CommandBar cmdBar = null;
             // For example, name "X" with my_num 3 gives the bar "X-3".
-            ctrlMS365 = wBars.Add(String.Format("{0}-{1}",name,my_num.ToString()),
+            cmdBar = wBars.Add(String.Format("{0}-{1}",name,my_num.ToString()),
                         Microsoft.Office.Core.MsoBarPosition.msoBarTop,
                         false,
                         true);
-            ctrlMS365.Visible = true;
-            ctrlMS365.Enabled = true;
+            cmdBar.Visible = true;
+            cmdBar.Enabled = true;
             // The Id is read only for the debug log.
-            int id = ctrlMS365.Id;
+            int id = cmdBar.Id;
             Log.Debug (string.Format("Created cmd bar with id {0}", id));
-            return ctrlMS365;
+            return cmdBar;
         }
 
         public void FindButtons(Microsoft.Office.Core.CommandBarControls controlsMessageLock, ToolbarButtons buttons)
@@ -726,14 +726,14 @@ namespace MessageLock
 
         public Microsoft.Office.Core.CommandBar AddCommandBar(Microsoft.Office.Core.CommandBars wBars, string name)
         {
-            Microsoft.Office.Core.CommandBar ctrlMS365 = null;
-            ctrlMS365 = wBars.Add(String.Format("{0}-{1}",name,my_num),
+            Microsoft.Office.Core.CommandBar cmdBar = null;
+            cmdBar = wBars.Add(String.Format("{0}-{1}",name,my_num),
                         Microsoft.Office.Core.MsoBarPosition.msoBarTop,
                         false,
                         true);
-            ctrlMS365.Visible = true;
-            ctrlMS365.Enabled = true;
-            return ctrlMS365;
+            cmdBar.Visible = true;
+            cmdBar.Enabled = true;
+            return cmdBar;
         }
 
         public void FindButtons(Microsoft.Office.Core.CommandBarControls controlsMessageLock, ToolbarButtons buttons)
