@@ -459,10 +459,10 @@ namespace MessageLock
             // Saves the message, releases the current COM object and opens the message again by
             // entry ID, so later reads see what was stored. The ID is captured first because
             // DoDispose clears _rdoMail.
-            string EntryId = _rdoMail.EntryID;
+            string entryId = _rdoMail.EntryID;
             _rdoMail.Save();
             DoDispose();
-            _rdoMail = Connect.rdoSession.GetMessageFromID(EntryId);
+            _rdoMail = Connect.rdoSession.GetMessageFromID(entryId);
         }
 
         public override void Move(Outlook.OlDefaultFolders folder)
