@@ -837,7 +837,6 @@ namespace MessageLock
 
 			try
 			{
-				// PCR390.start
 				if (!Const.preferences.DecryptMessages && !Const.preferences.ExtractAttachments)
 				{
 					return;
@@ -875,7 +874,6 @@ namespace MessageLock
 
 					Log.Debug("ML UnzipAttahmentMessage:" + done);
 				}
-				// PCR390.end
 			}
 			catch (BaseMailItem.CancelPassException)
 			{
