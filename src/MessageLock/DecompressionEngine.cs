@@ -49,14 +49,14 @@ namespace MessageLock
                 // The lookup is inbound, for a single recipient, not a send operation, with the UI
                 // direction unknown. Null settings or an empty password return string.Empty before
                 // any file is touched, and so does a wrong password.
-                EncryptionSettings e = Password.GetEncryptionSettings(
+                EncryptionSettings settings = Password.GetEncryptionSettings(
                             senderAddress,  //senderAddress
                             EmailDirection.Inbound,  // dbDirection
                             false, // multipleRecipients
                             false, // Send Operation
                             EmailDirection.Unknown);
-                if (e == null) return string.Empty;
-                if (string.IsNullOrEmpty(e.Password)) return string.Empty;
+                if (settings == null) return string.Empty;
+                if (string.IsNullOrEmpty(settings.Password)) return string.Empty;
 
                 Encryptor encryption = Helpers.CreateEncryptionClass(type);
                 
@@ -69,7 +69,7 @@ namespace MessageLock
                 {
                     decryptedFileName += ".zip";
                 }
-                if (!encryption.Decrypt(encryptedFileName, decryptedFileName, e.Password)) return string.Empty;
+                if (!encryption.Decrypt(encryptedFileName, decryptedFileName, settings.Password)) return string.Empty;
 
                 try
                 {
@@ -103,11 +103,11 @@ namespace MessageLock
             // set on the zip, and decrypting switches the header to decryption text.
             if (IsZipEncrypted(zip))
             {
-                EncryptionSettings e = Password.GetEncryptionSettings(senderAddress, dbDirection, multipleRecipients,
+                EncryptionSettings settings = Password.GetEncryptionSettings(senderAddress, dbDirection, multipleRecipients,
                                                                     IS_SEND_OPERATION, uiDirection);
-                if (e == null) return;
+                if (settings == null) return;
 
-                password = e.Password;
+                password = settings.Password;
                 if (string.IsNullOrEmpty(password))
                 {
                     skipFile = true;
@@ -183,14 +183,14 @@ namespace MessageLock
         private void zip_InvalidPassword(string sFilename, ref string sNewPassword, ref bool bRetry)
         {
             
-            EncryptionSettings e = null;
+            EncryptionSettings settings = null;
 
             try
             {
                 // The lookup is made as a send operation with an inbound UI direction. Either
                 // cancel exception turns off retrying and aborts currentZip. Any other exception
                 // propagates.
-                e = Password.GetEncryptionSettings(sender, m_direction, m_multiple, true, EmailDirection.Inbound);
+                settings = Password.GetEncryptionSettings(sender, m_direction, m_multiple, true, EmailDirection.Inbound);
             }
             catch (BaseMailItem.CancelPassException)
             {
@@ -206,10 +206,10 @@ namespace MessageLock
 
             // Only a non-empty password triggers a retry with that password. Otherwise bRetry
             // keeps whatever value it already had.
-            if (e != null)
-                if (!string.IsNullOrEmpty(e.Password))
+            if (settings != null)
+                if (!string.IsNullOrEmpty(settings.Password))
                 {
-                    sNewPassword = e.Password;
+                    sNewPassword = settings.Password;
                     bRetry = true;
                 }
         }
