@@ -227,12 +227,12 @@ namespace MessageLock
 
         /// <summary>
         /// Fallback import path: a new Outlook mail item is created, wrapped as CDOMailItem, and
-        /// the file is passed to the abstract Import with type 3.
+        /// the file is passed to the abstract Import as an MSG file.
         /// </summary>
         private BaseMailItem Import(string file)
         {
             BaseMailItem mi = new CDOMailItem((dynamic)Connect.app.CreateItem(Ol.OlItemType.olMailItem));
-            mi.Import(file, 3);
+            mi.Import(file, (int)Ol.OlSaveAsType.olMSG);
             return mi;
         }
 
