@@ -634,7 +634,7 @@ namespace MessageLock
                 }
 
                 SolterexProgress frmSendSolterex = new SolterexProgress();
-                frmSendSolterex.SwitcToProgress();
+                frmSendSolterex.SwitchToProgress();
 
                 // Created unset and passed to the upload thread inside SendParams; nothing else
                 // uses it here.

@@ -32,7 +32,7 @@ namespace MessageLock
 
         private void btnSolterexReceiveMessages_Click(object sender, ref bool CancelDefault)
         {
-            Connect.CurrentInstance.InboxProgress.SwitcToProgress();
+            Connect.CurrentInstance.InboxProgress.SwitchToProgress();
             Thread thread = new Thread(new ParameterizedThreadStart(WelneVik.Impl.InboxLogic.Instance.SynchronizeInbox));
             thread.Start(Connect.CurrentInstance.InboxProgress);
             Connect.CurrentInstance.InboxProgress.ShowDialog(WelneVik.Impl.SolterexUtility.GetOutlookMainWindowHandle());

@@ -1,6 +1,6 @@
 /*
  * Progress window of a secure send: status text, progress bar and a Cancel/Close button. The upload thread
- * calls SetStatusString, UpdateProgress and SwitcToFinish, also before the window has a handle: the values
+ * calls SetStatusString, UpdateProgress and SwitchToFinish, also before the window has a handle: the values
  * are kept in fields and shown on the window's own thread.
  */
 using System;
@@ -36,7 +36,7 @@ namespace WelneVik.GUI
             InitializeComponent();
         }
 
-        public void SwitcToProgress()
+        public void SwitchToProgress()
         {
             _canceled = false;
             _finished = false;
@@ -45,7 +45,7 @@ namespace WelneVik.GUI
             ShowState();
         }
 
-        public void SwitcToFinish()
+        public void SwitchToFinish()
         {
             _finished = true;
             ShowState();

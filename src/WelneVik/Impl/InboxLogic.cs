@@ -521,7 +521,7 @@ namespace WelneVik.Impl
 					if (progressListener != null)
 					{
 						progressListener.SetStatusString("Your solterex account is not configured please configure your solterex account by clicking on Options button, Encryption item and Solterex Settings tab.");
-						progressListener.SwitcToFinish();
+						progressListener.SwitchToFinish();
 					}
 					return;
 				}
@@ -549,7 +549,7 @@ namespace WelneVik.Impl
                         if (progressListener != null)
                         {
                             progressListener.SetStatusString("No new messages.");
-                            progressListener.SwitcToFinish();
+                            progressListener.SwitchToFinish();
                         }
                         return;
                     }
@@ -558,7 +558,7 @@ namespace WelneVik.Impl
                         if (progressListener != null)
                         {
                             progressListener.SetStatusString(indexResult.Message);
-                            progressListener.SwitcToFinish();
+                            progressListener.SwitchToFinish();
                         }
                         return;
                     }                    
@@ -581,7 +581,7 @@ namespace WelneVik.Impl
                         if (progressListener != null)
                         {
                             progressListener.SetStatusString("No new messages.");
-                            progressListener.SwitcToFinish();
+                            progressListener.SwitchToFinish();
                         }
                         return;
                     }
@@ -590,7 +590,7 @@ namespace WelneVik.Impl
                         if (progressListener != null)
                         {
                             progressListener.SetStatusString(unreadIdsResponse.Message);
-                            progressListener.SwitcToFinish();
+                            progressListener.SwitchToFinish();
                         }
                         return;
                     }
@@ -845,7 +845,7 @@ namespace WelneVik.Impl
                     }
 
                     if (progressListener != null)
-                        progressListener.SwitcToFinish();
+                        progressListener.SwitchToFinish();
 
                     this._synchInProgress = false;
                 }

@@ -213,7 +213,7 @@ namespace WelneVik.Impl
                     _inspector = null;
                     mail = null;
                     GC.Collect();
-                    _progressListener.SwitcToFinish();
+                    _progressListener.SwitchToFinish();
                 }
             }
             
@@ -716,7 +716,7 @@ namespace WelneVik.Impl
                     }
                     else if (error)
                     {
-                        sendParams.ProgressListener.SwitcToFinish();
+                        sendParams.ProgressListener.SwitchToFinish();
                         sendParams.ProgressListener.SetStatusString(_statusString);
                     }
                     // Set on every outcome, after the flags and status above, so a thread waiting

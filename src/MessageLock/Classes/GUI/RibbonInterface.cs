@@ -132,7 +132,7 @@ namespace MessageLock.Classes.GUI
                 // The sync runs on a worker thread because ShowDialog blocks this thread until the
                 // progress form closes; the form itself is passed as the thread parameter. It is
                 // switched to progress mode before the worker starts, so a quick run's outcome stays.
-                Connect.CurrentInstance.InboxProgress.SwitcToProgress();
+                Connect.CurrentInstance.InboxProgress.SwitchToProgress();
                 System.Threading.Thread InboxSyncThread = new System.Threading.Thread(new System.Threading.ParameterizedThreadStart(WelneVik.Impl.InboxLogic.Instance.SynchronizeInbox));
                 InboxSyncThread.Start(Connect.CurrentInstance.InboxProgress);
                 Connect.CurrentInstance.InboxProgress.ShowDialog(WelneVik.Impl.SolterexUtility.GetOutlookMainWindowHandle());
