@@ -164,7 +164,7 @@ namespace WelneVik.Impl
         /// Gets unread recipient ids and their total size
         /// </summary>
         /// <param name="recptIdsCSV">comma separated recipient ids</param>
-        private ClientRequestResult<MessagesList> GetReptIds(string recptIdsCSV, string acctUsername, string acctPassword)
+        private ClientRequestResult<MessagesList> GetUnreadRecipientIds(string recptIdsCSV, string acctUsername, string acctPassword)
         {
             // Returns null on any exception, unlike the other fetch methods, and SynchronizeInbox
             // treats that null as there being no new messages.
@@ -280,12 +280,12 @@ namespace WelneVik.Impl
         /// </summary>
         public string GetAttachment(long messageID, uint attachmentID, 
 			string acctUsername, string acctPassword,
-            SolterexInboxProgress progressListener, ref long transferedCount, ref long bytesTotal)
+            SolterexInboxProgress progressListener, ref long transferredCount, ref long bytesTotal)
         {
             
             // Streams one attachment into a temp folder and returns the saved path. Any exception,
             // including the ApplicationExceptions thrown below, is logged and ends in a null
-            // return. transferedCount is shared with the caller by ref and keeps growing across
+            // return. transferredCount is shared with the caller by ref and keeps growing across
             // attachments and messages, so the progress bar advances over the whole run.
             try
             {
@@ -362,13 +362,13 @@ namespace WelneVik.Impl
                             // Reads in 10 KB blocks. The count grows by each block's real length,
                             // and the listener is told before the block is written. For example, a
                             // 25,000-byte file gives reads of 10240, 10240 and 4520, taking
-                            // transferedCount from 0 to 25000.
+                            // transferredCount from 0 to 25000.
                             while ((readBytes = respStr.Read(buff, 0, buff.Length)) > 0)
                             {
-                                transferedCount += readBytes;
+                                transferredCount += readBytes;
                                 if (progressListener != null)
                                 {
-                                    progressListener.UpdateProgress(transferedCount, bytesTotal);
+                                    progressListener.UpdateProgress(transferredCount, bytesTotal);
                                 }
                                 writeStream.Write(buff, 0, readBytes);
                             }                                                        
@@ -571,7 +571,7 @@ namespace WelneVik.Impl
                     string idsToDownloadCSV = ToCsv(idsToDownload);
                     // Sends every ID missing locally; the reply lists those still unread and their
                     // combined size.
-                    ClientRequestResult<MessagesList> unreadIdsResponse = GetReptIds( 
+                    ClientRequestResult<MessagesList> unreadIdsResponse = GetUnreadRecipientIds( 
                         idsToDownloadCSV,
                         globalSettings.SolterexUsername, globalSettings.SolterexPassword);
                     
@@ -605,8 +605,8 @@ namespace WelneVik.Impl
                                 "There are {0} messages in your inbox.", 
                                 unreadIdsResponse.Data.RecipientIds.Count));
 
-                        int nResCount = 1;
-                        long transferedCount = 0;
+                        int messageNumber = 1;
+                        long transferredCount = 0;
 
                         // A Redemption session is opened only when there is something to download.
                         // It is bound to Outlook's current MAPI session through its MAPIOBJECT
@@ -629,20 +629,20 @@ namespace WelneVik.Impl
                             if (progressListener != null)
                             {
                                 progressListener.SetStatusString(string.Format("Downloading message {0}/{1}.",
-                                    nResCount, unreadIdsResponse.Data.RecipientIds.Count));
-                                progressListener.UpdateProgress(transferedCount, bytesTotal);
+                                    messageNumber, unreadIdsResponse.Data.RecipientIds.Count));
+                                progressListener.UpdateProgress(transferredCount, bytesTotal);
                             }
 
                             ClientRequestResult<MessageClientWrapper> cliMsgResponse = GetClientMessage(recptID, 
                                 globalSettings.SolterexUsername, globalSettings.SolterexPassword);
 
                             // A failed fetch still adds the recipient ID to the index, so that
-                            // message is not requested on later runs. nResCount still advances, so
-                            // the "n/total" display stays aligned.
+                            // message is not requested on later runs. messageNumber still advances,
+                            // so the "n/total" display stays aligned.
                             if (cliMsgResponse != null && !cliMsgResponse.Success)
                             {
                                 clientInboxIndex.IDs.Add(recptID);
-                                nResCount++;
+                                messageNumber++;
                                 continue;
                             }
 
@@ -654,16 +654,16 @@ namespace WelneVik.Impl
                                     string.Format("Message with recipient id {0} could not be retrieved. Please try to view your message using web application. ",
                                         recptID));
                                 clientInboxIndex.IDs.Add(recptID);
-                                nResCount++;
+                                messageNumber++;
                                 continue;
                             }
                             // Counts the 2 KB budgeted for this body in bytesTotal, now that the
                             // body has arrived.
-                            transferedCount += 2 * 1024;
+                            transferredCount += 2 * 1024;
 
                             if (progressListener != null)
                             {
-                                progressListener.UpdateProgress(transferedCount, bytesTotal);
+                                progressListener.UpdateProgress(transferredCount, bytesTotal);
                             }
                             
                             // The destination folder ID is looked up again for every message and
@@ -693,7 +693,7 @@ namespace WelneVik.Impl
                                 {
                                     filename = GetAttachment(
                                         cliMsgResponse.Data.MessageID, attId,
-                                            globalSettings.SolterexUsername, globalSettings.SolterexPassword, progressListener, ref transferedCount,
+                                            globalSettings.SolterexUsername, globalSettings.SolterexPassword, progressListener, ref transferredCount,
                                         ref bytesTotal);
                                 }
                                 catch (System.ApplicationException ex)
@@ -766,8 +766,8 @@ namespace WelneVik.Impl
                             mapiMessage.Save();
                             
 
-                            NameSpace mapiApp = Connect.app.GetNamespace("MAPI");
-                            object mailItem = mapiApp.GetItemFromID(mapiMessage.EntryID, null);                                                                             
+                            NameSpace mapiNamespace = Connect.app.GetNamespace("MAPI");
+                            object mailItem = mapiNamespace.GetItemFromID(mapiMessage.EntryID, null);                                                                             
                             MailItem olMail = (MailItem)mailItem;
                             Connect.SetUserProperty(olMail, Connect.USE_SOLTEREX_PROP_NAME, "Yes");
                             olMail.Save();
@@ -803,7 +803,7 @@ namespace WelneVik.Impl
                             }
                             
                             clientInboxIndex.IDs.Add(recptID);
-                            nResCount++;
+                            messageNumber++;
                         }
 
 
