@@ -155,8 +155,7 @@ namespace WelneVik.Impl
             catch (System.Exception ex)
             {
                 Log.Error(ex.Message, ex);
-				ClientRequestResult<InboxIndex> solterexMessageResult = new ClientRequestResult<InboxIndex>(null, false, ex.Message);
-				return solterexMessageResult;
+				return new ClientRequestResult<InboxIndex>(null, false, ex.Message);
             }          
         }
 
@@ -261,9 +260,7 @@ namespace WelneVik.Impl
                 }
                 // CopyTo leaves the copy positioned at its end, so it is rewound before parsing.
                 responseStream.Position = 0;
-                ClientRequestResult<MessageClientWrapper> messageContainer = 
-                    SerializationHelper.XmlStreamToObject<ClientRequestResult<MessageClientWrapper>>(responseStream);
-                return messageContainer;
+                return SerializationHelper.XmlStreamToObject<ClientRequestResult<MessageClientWrapper>>(responseStream);
 
             }
             catch (System.Exception ex)
@@ -767,8 +764,7 @@ namespace WelneVik.Impl
                             
 
                             NameSpace mapiNamespace = Connect.app.GetNamespace("MAPI");
-                            object mailItem = mapiNamespace.GetItemFromID(mapiMessage.EntryID, null);                                                                             
-                            MailItem olMail = (MailItem)mailItem;
+                            MailItem olMail = (MailItem)mapiNamespace.GetItemFromID(mapiMessage.EntryID, null);
                             Connect.SetUserProperty(olMail, Connect.USE_SOLTEREX_PROP_NAME, "Yes");
                             olMail.Save();
                                                 
