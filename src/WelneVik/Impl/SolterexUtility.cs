@@ -130,14 +130,14 @@ namespace WelneVik.Impl
             // find _inspector already cleared by the finally block.
             while (!succeeded)
             {
-                Microsoft.Office.Interop.Outlook._Application _App = null;
+                Microsoft.Office.Interop.Outlook._Application app = null;
                 Microsoft.Office.Interop.Outlook.MailItem mail = null;
 
                 try
                 {
                     try
                     {
-                        _App = MessageLock.Connect.app;
+                        app = MessageLock.Connect.app;
                         mail = _inspector.mailItem.wrapMailItem;
                         // The sent copy is made first, while the draft still exists. If it throws,
                         // the delete and close below are skipped for this pass.
@@ -148,7 +148,7 @@ namespace WelneVik.Impl
                         // Only when the Outlook version string starts with 15 is the item shown,
                         // messages pumped, saved and closed with discard before the delete.
                         // Failures in this block are logged and the pass continues.
-                        if (_App.Version.StartsWith("15"))
+                        if (app.Version.StartsWith("15"))
                         {
                             try
                             {
@@ -665,9 +665,9 @@ namespace WelneVik.Impl
                 if (!sendParams.Canceled)
                 {
                     WebResponse response = request.GetResponse();
-                    Stream stream2 = response.GetResponseStream();
-                    StreamReader reader2 = new StreamReader(stream2);
-                    string responseData = reader2.ReadToEnd();
+                    Stream responseStream = response.GetResponseStream();
+                    StreamReader reader = new StreamReader(responseStream);
+                    string responseData = reader.ReadToEnd();
                     response.Close();
              
                     // A reply starting with ERROR marks failure and takes its second non-empty
@@ -755,7 +755,7 @@ namespace WelneVik.Impl
         /// total 1,328. Any change to the templates or write order must be repeated here, or the
         /// byte count will not match.
         /// </summary>
-        static long CalculateLength(string formdataTemplate, string[] files, NameValueCollection postParams, int boundryLength, string headerTemplate)
+        static long CalculateLength(string formdataTemplate, string[] files, NameValueCollection postParams, int boundaryLength, string headerTemplate)
         {
             long length = 0;
             foreach (string key in postParams.Keys)
@@ -766,7 +766,7 @@ namespace WelneVik.Impl
                 byte[] formItemBytes = Encoding.UTF8.GetBytes(formItem);
                 length += formItemBytes.Length;
             }
-            length += boundryLength;
+            length += boundaryLength;
             for (int i = 0; i < files.Length; i++)
             {
                 FileInfo fi = new FileInfo(files[i]);
@@ -774,7 +774,7 @@ namespace WelneVik.Impl
                 string header = string.Format(headerTemplate, "file" + i, files[i]);
                 byte[] headerbytes = System.Text.Encoding.UTF8.GetBytes(header);
                 length += headerbytes.Length;
-                length += boundryLength;
+                length += boundaryLength;
             }
             return length;
         }
@@ -1062,7 +1062,7 @@ namespace WelneVik.Impl
             string dstPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Microsoft\\Outlook\\solterexStore.pst";
 
             Microsoft.Office.Interop.Outlook.NameSpace outlookNamespace = null;
-            string path = null;
+            string folderId = null;
 
             Interop.Redemption.RDOFolder parent = null;
             Interop.Redemption.RDOFolders folders = null;
@@ -1105,7 +1105,7 @@ namespace WelneVik.Impl
                         {
                             Log.Debug("Folder found");
                             found = true;
-                            path = folder.EntryID;
+                            folderId = folder.EntryID;
                         }
 
                         ManagedOffice.COMWrapper.Release(folder);
@@ -1116,16 +1116,16 @@ namespace WelneVik.Impl
                         Log.Debug("Folder not found creating folder");
                         //Create the folder
                         folderToReturn = folders.Add(folderName, (folderName == "Inbox") ? Interop.Redemption.rdoDefaultFolders.olFolderInbox : Interop.Redemption.rdoDefaultFolders.olFolderSentMail);
-                        path = folderToReturn.EntryID;
+                        folderId = folderToReturn.EntryID;
                     }
                 }
                 else
                 {
                     //Create the folder
                     folderToReturn = folders.Add(folderName, (folderName == "Inbox") ? Interop.Redemption.rdoDefaultFolders.olFolderInbox : Interop.Redemption.rdoDefaultFolders.olFolderSentMail);
-                    path = folderToReturn.EntryID;
+                    folderId = folderToReturn.EntryID;
                 }
-                return path;
+                return folderId;
             }
             catch (Exception err)
             {
