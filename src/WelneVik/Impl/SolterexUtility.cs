@@ -229,9 +229,6 @@ namespace WelneVik.Impl
         {
 
 
-            Microsoft.Office.Interop.Outlook.Application app = null;
-            app = MessageLock.Connect.app;
-
             Interop.Redemption.RDOFolder sentMessagesFolder = null;
             Interop.Redemption.RDOAttachments attachments = null;
 
@@ -272,8 +269,7 @@ namespace WelneVik.Impl
                 orgItem.CopyTo(sendItem);
                 attachments = sendItem.Attachments;
 
-                int a = attachments.Count;
-                Log.DebugFormat("Attachments count in sent messages copy item: {0}", a);
+                Log.DebugFormat("Attachments count in sent messages copy item: {0}", attachments.Count);
                
                 // Marks the copy as sent at the current local time and as read, so the folder
                 // shows it as a sent message rather than a draft.
@@ -441,7 +437,7 @@ namespace WelneVik.Impl
                         // TryParse writes its out value even on failure, so a non-numeric fourth
                         // line sets profileVersion to 0. Without a fourth line, the caller's value
                         // is kept.
-                        bool success = Int32.TryParse(responseParams[3], out profileVersion);
+                        Int32.TryParse(responseParams[3], out profileVersion);
                     }
                     return true;
                 }
