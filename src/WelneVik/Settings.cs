@@ -39,8 +39,8 @@ namespace WelneVik
 		{
 			lock (_lock) 
 			{
-				string co = System.Environment.GetFolderPath( System.Environment.SpecialFolder.ApplicationData );
-				string fullPathToDirectory = Path.Combine(co, "Zaltenor, LLC", "SolterexAddIn");
+				string appDataFolder = System.Environment.GetFolderPath( System.Environment.SpecialFolder.ApplicationData );
+				string fullPathToDirectory = Path.Combine(appDataFolder, "Zaltenor, LLC", "SolterexAddIn");
 
 				DirectoryInfo d = new DirectoryInfo(fullPathToDirectory);
 				if (!d.Exists)
@@ -108,8 +108,8 @@ namespace WelneVik
 			Settings value = null;
 			try 
 			{
-				string co = System.Environment.GetFolderPath( System.Environment.SpecialFolder.ApplicationData );
-				string fullPathToDirectory = Path.Combine(co, "Zaltenor, LLC", "SolterexAddIn");
+				string appDataFolder = System.Environment.GetFolderPath( System.Environment.SpecialFolder.ApplicationData );
+				string fullPathToDirectory = Path.Combine(appDataFolder, "Zaltenor, LLC", "SolterexAddIn");
 
 				DirectoryInfo d = new DirectoryInfo(fullPathToDirectory);
 				if (!d.Exists)
@@ -138,8 +138,8 @@ namespace WelneVik
 			{
 				try
 				{
-					string co = System.Environment.GetFolderPath( System.Environment.SpecialFolder.ApplicationData );
-					string file = co + "\\settings_ml.dat";
+					string appDataFolder = System.Environment.GetFolderPath( System.Environment.SpecialFolder.ApplicationData );
+					string file = appDataFolder + "\\settings_ml.dat";
                     using (System.IO.FileStream fs = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.None))
                     {
                         BinaryFormatter bf = new BinaryFormatter();
