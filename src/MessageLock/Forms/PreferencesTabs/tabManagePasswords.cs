@@ -59,9 +59,9 @@ namespace MessageLock.Forms.PreferencesTabs
 
         private void dgwManagePasswords_DefaultValuesNeeded(object sender, DataGridViewRowEventArgs e)
         {
-            e.Row.Cells[3].Value = (Const.preferences.DefaultEncryptionMethod);
+            e.Row.Cells[Algorithm].Value = (Const.preferences.DefaultEncryptionMethod);
             e.Row.Cells[EmailType].Value = ("MSG");
-            e.Row.Cells[0].Value = ("someone");
+            e.Row.Cells[EMail].Value = ("someone");
         }
 
         #endregion DefValues
@@ -134,7 +134,7 @@ namespace MessageLock.Forms.PreferencesTabs
             string newValue = e.FormattedValue.ToString();
             foreach (DataGridViewRow r in dgwManagePasswords.Rows)
             {
-                string cellValue = r.Cells[0].FormattedValue.ToString();
+                string cellValue = r.Cells[EMail].FormattedValue.ToString();
                 if ((cellValue == newValue) && (irow != r.Index) && !String.IsNullOrEmpty(cellValue))
                 {
                     return "Emails should be different";
@@ -190,7 +190,7 @@ namespace MessageLock.Forms.PreferencesTabs
             try
             {
                 string snd = sender.ToString();
-                if (e.ColumnIndex == 3)
+                if (e.ColumnIndex == Algorithm)
                 {
                     if (!e.Value.Equals(System.DBNull.Value))
                     {
