@@ -131,7 +131,6 @@ namespace MessageLock.Forms.PreferencesTabs
             // becomes true and the character is dropped; control characters such as Backspace
             // always pass.
             bool isValidChar = true;
-            string txt = textBoxUseThis.Text;
 
             if (Char.IsControl(e.KeyChar))
             {

@@ -38,7 +38,6 @@ namespace MessageLock.Forms.PreferencesTabs
         {
             // Validate data
             int ind = e.RowIndex;
-            int max = dataGridViewExcludedDomains.RowCount;
             if (dataGridViewExcludedDomains.Columns[e.ColumnIndex].Name == "domainNameDataGridViewTextBoxColumn")
             {
                 foreach (DataGridViewRow r in dataGridViewExcludedDomains.Rows)

@@ -35,7 +35,6 @@ namespace MessageLock.Forms.PreferencesTabs
         {
             // Validate data
             int ind = e.RowIndex;
-            int max = dataGridViewExcludedExtensions.RowCount;
             if (dataGridViewExcludedExtensions.Columns[e.ColumnIndex].Name == "fileExtensionDataGridViewTextBoxColumn")
             {
                 foreach (DataGridViewRow r in dataGridViewExcludedExtensions.Rows)

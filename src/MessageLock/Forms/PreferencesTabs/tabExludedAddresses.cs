@@ -35,7 +35,6 @@ namespace MessageLock.Forms.PreferencesTabs
         {
             // Validate data
             int ind = e.RowIndex;
-            int max = dataGridExcludedEmails.RowCount;
             if (dataGridExcludedEmails.Columns[e.ColumnIndex].Name == "emailAddressDataGridViewTextBoxColumn")
             {
                 foreach (DataGridViewRow r in dataGridExcludedEmails.Rows)

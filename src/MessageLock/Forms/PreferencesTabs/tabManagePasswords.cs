@@ -76,7 +76,6 @@ namespace MessageLock.Forms.PreferencesTabs
         private void dgwManagePasswords_CellValidating(object sender, DataGridViewCellValidatingEventArgs e)
         {
             int irow = e.RowIndex;
-            int total = dgwManagePasswords.RowCount;
             string s = null; // the error message to display
 
             if (dgwManagePasswords.Columns[e.ColumnIndex].Name == "dataGridViewTextBoxColumn1")
@@ -189,12 +188,10 @@ namespace MessageLock.Forms.PreferencesTabs
 
             try
             {
-                string snd = sender.ToString();
                 if (e.ColumnIndex == Algorithm)
                 {
                     if (!e.Value.Equals(System.DBNull.Value))
                     {
-                        string inValue = (e.Value.ToString());
                         EncryptionMethods algorithm = (EncryptionMethods)(Enum.Parse(typeof(EncryptionMethods), e.Value.ToString()));
                         e.Value = EnumHelper.GetDescription(algorithm);
                     }
