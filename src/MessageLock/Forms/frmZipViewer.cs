@@ -241,12 +241,12 @@ namespace MessageLock.Forms
                 TopMost = true;
 
                 // Initialize Columns
-                System.Windows.Forms.ColumnHeader ch1 = listView1.Columns.Add(@"File Name", (int)(30f * listView1.Font.SizeInPoints), HorizontalAlignment.Left);
+                listView1.Columns.Add(@"File Name", (int)(30f * listView1.Font.SizeInPoints), HorizontalAlignment.Left);
                 // Column widths scale with the list font: with an 8.25-point font, File Name gets
                 // (int)(30 × 8.25) = 247 pixels, and Size and Ratio get (int)(10 × 8.25) = 82.
-                System.Windows.Forms.ColumnHeader ch2 = listView1.Columns.Add(@"Compressed Size", (int)(20f * listView1.Font.SizeInPoints), HorizontalAlignment.Left);
-                System.Windows.Forms.ColumnHeader ch3 = listView1.Columns.Add(@"Size", (int)(10f * listView1.Font.SizeInPoints), HorizontalAlignment.Left);
-                System.Windows.Forms.ColumnHeader ch4 = listView1.Columns.Add(@"Ratio", (int)(10f * listView1.Font.SizeInPoints), HorizontalAlignment.Left);
+                listView1.Columns.Add(@"Compressed Size", (int)(20f * listView1.Font.SizeInPoints), HorizontalAlignment.Left);
+                listView1.Columns.Add(@"Size", (int)(10f * listView1.Font.SizeInPoints), HorizontalAlignment.Left);
+                listView1.Columns.Add(@"Ratio", (int)(10f * listView1.Font.SizeInPoints), HorizontalAlignment.Left);
 
                 // When LoadFileList reports failure, the form closes at once and the title is
                 // never set.
