@@ -76,7 +76,7 @@ namespace MessageLock.Forms
             this.BringToFront();
 		} // frmZipViewer() constructor
 
-        internal static void Show(BaseMailItem m_gItem)
+        internal static void Show(BaseMailItem mailItem)
         {
             try
             {
@@ -84,7 +84,7 @@ namespace MessageLock.Forms
                 // there are no attachments, so the temporary folder is always removed.
                 using (frmZipViewer form = new frmZipViewer())
                 {
-                    form.oMailItem = m_gItem;
+                    form.oMailItem = mailItem;
                     form.InitAttachmentList();
                 
                     // InitAttachmentList must run before this check, because attachmentList is
@@ -95,13 +95,13 @@ namespace MessageLock.Forms
                         return;
                     } 
            
-                    WelneVik.Impl.Windows.WindowWrapper ow = WelneVik.Impl.SolterexUtility.GetOutlookWindowHandle(m_gItem.Inspector.MInspector);
+                    WelneVik.Impl.Windows.WindowWrapper ownerWindow = WelneVik.Impl.SolterexUtility.GetOutlookWindowHandle(mailItem.Inspector.MInspector);
                     
-                    form.ShowDialog(ow);
+                    form.ShowDialog(ownerWindow);
 
                     // The inspector is closed only after the modal dialog returns; an exception
                     // anywhere above skips this step and is shown by the catch below.
-                    m_gItem.Inspector.Close(true);
+                    mailItem.Inspector.Close(true);
                     
                 } // using
             }
@@ -302,14 +302,14 @@ namespace MessageLock.Forms
                     btnExtern.Enabled = false;
                 }
 
-                System.Windows.Forms.ListViewItem item1 = new System.Windows.Forms.ListViewItem(sFilename, 0);
+                System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem(sFilename, 0);
 
-                item1.SubItems.Add(MessageLock.Utils.Strings.FileBytesToString(lCompressedSize));
-                item1.SubItems.Add(MessageLock.Utils.Strings.FileBytesToString(lSize));
+                item.SubItems.Add(MessageLock.Utils.Strings.FileBytesToString(lCompressedSize));
+                item.SubItems.Add(MessageLock.Utils.Strings.FileBytesToString(lSize));
                 // The ratio is shown as given: 42 becomes "42 % ".
-                item1.SubItems.Add(nCompressionRatio + @" % ");
+                item.SubItems.Add(nCompressionRatio + @" % ");
                 
-                this.listView1.Items.Add(item1);
+                this.listView1.Items.Add(item);
                 this.Refresh();
             }catch(Exception ex) {
                 MessageLock.Classes.Utility.Helpers.ShowException(ex, true);
