@@ -193,13 +193,12 @@ namespace MessageLock.Forms.PreferencesTabs
             using (frmImportExpordPwdDlg dlg = new frmImportExpordPwdDlg())
             {
                 string path;
-                // Despite its name this is a save dialog, since export writes a new file.
-                SaveFileDialog openFileDlg = new SaveFileDialog();
-                openFileDlg.Title = Resources.strSelectExportFileLocation;
-                openFileDlg.Filter = @"Excel Workbook(*.csv)|*.csv";
-                openFileDlg.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-                openFileDlg.AddExtension = true;
-                dlg.curDialog = openFileDlg;
+                SaveFileDialog saveFileDlg = new SaveFileDialog();
+                saveFileDlg.Title = Resources.strSelectExportFileLocation;
+                saveFileDlg.Filter = @"Excel Workbook(*.csv)|*.csv";
+                saveFileDlg.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+                saveFileDlg.AddExtension = true;
+                dlg.curDialog = saveFileDlg;
                 dlg.uniqueChkBox.Visible = false;
                 dlg.clearChkBox.Visible = false;
                 // Two option check boxes are hidden, so the dialog shrinks by twice one check
@@ -211,11 +210,11 @@ namespace MessageLock.Forms.PreferencesTabs
                 dlg.dlgGroupBox.Text = Resources.strExportSettings;
                 if (dlg.ShowDialog() == DialogResult.Cancel)
                 {
-                    openFileDlg.Dispose();
+                    saveFileDlg.Dispose();
                     return;
                 } // Canceled
                 path = dlg.FilePath;
-                openFileDlg.Dispose();
+                saveFileDlg.Dispose();
                 if (String.IsNullOrEmpty(path))
                 {
                     return;

@@ -76,27 +76,27 @@ namespace MessageLock.Forms.PreferencesTabs
         private void dgwManagePasswords_CellValidating(object sender, DataGridViewCellValidatingEventArgs e)
         {
             int irow = e.RowIndex;
-            string s = null; // the error message to display
+            string error = null; // the error message to display
 
             if (dgwManagePasswords.Columns[e.ColumnIndex].Name == "dataGridViewTextBoxColumn1")
             {
-                s = CheckEmails(e);
+                error = CheckEmails(e);
             }
 
             if (dgwManagePasswords.Columns[e.ColumnIndex].Name == "dataGridViewTextBoxColumn4")
             {
-                s = CheckInboundPwd(e);
+                error = CheckInboundPwd(e);
             }
 
             if (dgwManagePasswords.Columns[e.ColumnIndex].Name == "dataGridViewTextBoxColumn5")
             {
-                s = CheckOutboundPwd(e);
+                error = CheckOutboundPwd(e);
             }
 
-            if (!String.IsNullOrEmpty(s))
+            if (!String.IsNullOrEmpty(error))
             {
                 dgwManagePasswords.RowHeadersWidth = 40;
-                dgwManagePasswords.Rows[irow].ErrorText = s;
+                dgwManagePasswords.Rows[irow].ErrorText = error;
                 e.Cancel = true;
             }
             else
