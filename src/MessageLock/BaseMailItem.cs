@@ -1003,7 +1003,7 @@ namespace MessageLock
                     List<string> files = new List<string>(Directory.GetFiles(out_folder));
                     foreach (string file in files)
                     {
-                        if (Const.isExcludedExtesion(Path.GetExtension(file)))
+                        if (Const.isExcludedExtension(Path.GetExtension(file)))
                         {
                             unsafeFiles.Add(file);
                         }
@@ -1051,7 +1051,7 @@ namespace MessageLock
                     {
                         string file = Path.Combine(folder, Path.GetFileName(mi.AttachmentName(i)));
                         mi.AttachmentSaveAs(i, file);
-                        if (Const.isExcludedExtesion(Path.GetExtension(file)))
+                        if (Const.isExcludedExtension(Path.GetExtension(file)))
                         {
                             unsafeFiles.Add(file);
                         }
@@ -1107,7 +1107,7 @@ namespace MessageLock
                     {
                         // Files with excluded extensions are collected for one unsafe bundle; all
                         // others are attached at once.
-                        if (Const.isExcludedExtesion(System.IO.Path.GetExtension(extractedFiles[i])))
+                        if (Const.isExcludedExtension(System.IO.Path.GetExtension(extractedFiles[i])))
                         {
                             unsafeAttachments.Add(extractedFiles[i]);
                         }
@@ -1580,7 +1580,7 @@ namespace MessageLock
                     string[] files = Directory.GetFiles(fol);
                     foreach (string f in files)
                     {
-                        if (Const.isExcludedExtesion(System.IO.Path.GetExtension(f)))
+                        if (Const.isExcludedExtension(System.IO.Path.GetExtension(f)))
                         {
                             unsafeAttachments.Add(f);
                         }

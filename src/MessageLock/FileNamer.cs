@@ -96,7 +96,7 @@ namespace MessageLock
 
                 // Invalid characters are replaced across the whole name, including the address
                 // part and the extension.
-                return(Files.replaceInvaliCharsInFile( fileName.ToString()));
+                return(Files.replaceInvalidCharsInFile( fileName.ToString()));
             }
             catch (Exception exception)
             {

@@ -36,7 +36,7 @@ namespace MessageLock
             // Path.GetExtension keeps the leading dot, for example ".txt" for "notes.txt". A
             // zero-size entry sets the flag whatever its extension, and nothing here clears the
             // flag again.
-            if (lSize == 0 || Const.isExcludedExtesion(Path.GetExtension(sFilename)))
+            if (lSize == 0 || Const.isExcludedExtension(Path.GetExtension(sFilename)))
                 nested = true;
         }
     }

@@ -68,7 +68,7 @@ namespace MessageLock.Forms
             // Already open (an opener reached the window ShowPrefs shows): nothing more to show.
             if (Visible)
                 return DialogResult.None;
-            if (!Password.TryAccesToPreferences())
+            if (!Password.TryAccessToPreferences())
                 return DialogResult.Cancel;
             try
             {

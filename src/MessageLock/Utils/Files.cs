@@ -20,7 +20,7 @@ namespace MessageLock.Utils {
 		/// </summary>
 		private const String _TempSubFolder = "MessageLock Temporary Data";
 
-		public static string replaceInvaliCharsInFile(string source) {
+		public static string replaceInvalidCharsInFile(string source) {
 			// Each character Windows forbids in a file name becomes a hyphen, so "a:b?c" yields
 			// "a-b-c".
 			string ret = replaceCharsWith(source, Path.GetInvalidFileNameChars(), '-');

@@ -25,7 +25,7 @@ namespace MessageLock.Utils {
 		/// Static, so one grant covers every later caller in the process until CloseWindow clears
 		/// it.
 		/// </summary>
-		static private bool hasAccesToPrefs = false;	//do not store the password as long as the user has to enter it
+		static private bool hasAccessToPrefs = false;	//do not store the password as long as the user has to enter it
 		/// <summary>
 		/// When true, CloseWindow keeps the granted preferences access instead of revoking it.
 		/// </summary>
@@ -75,10 +75,10 @@ namespace MessageLock.Utils {
 			return destAddr;
 		}
 
-		static public bool TryAccesToPreferences() {
+		static public bool TryAccessToPreferences() {
 			// Once unlocked, access stays granted without prompting until CloseWindow clears the
 			// flag.
-			if ( hasAccesToPrefs ) { return true; } //if user already entered the password, every next access is allowed
+			if ( hasAccessToPrefs ) { return true; } //if user already entered the password, every next access is allowed
 
 			// Without loaded preferences access is refused; with no preferences password set it is
 			// granted without prompting and without setting the flag.
@@ -109,7 +109,7 @@ namespace MessageLock.Utils {
 				}
 			};
 
-			hasAccesToPrefs = true;  //if user-input pwd matched, allow all next pwd accesses
+			hasAccessToPrefs = true;  //if user-input pwd matched, allow all next pwd accesses
 			return true;
 		}
 
@@ -119,7 +119,7 @@ namespace MessageLock.Utils {
         static public void CloseWindow()
         {
             if (!storePassword)
-                hasAccesToPrefs = false;
+                hasAccessToPrefs = false;
         }
 
 		
@@ -171,7 +171,7 @@ namespace MessageLock.Utils {
 
 			es.InvertExtension = GetExtensionInversionFlag(emailRecipient);
 
-			es.MessageType = GetSendingMesssageType(emailRecipient);
+			es.MessageType = GetSendingMessageType(emailRecipient);
             }
 
 			return es;
@@ -357,12 +357,12 @@ namespace MessageLock.Utils {
 
 		#endregion
 
-		#region GetSendingMesssageType
+		#region GetSendingMessageType
 		/// <summary>
 		/// Gives MSG when the address has no row, the stored value is empty, or anything throws,
 		/// since every exception is swallowed here.
 		/// </summary>
-		static public MessageType GetSendingMesssageType(string emailAddress) {
+		static public MessageType GetSendingMessageType(string emailAddress) {
 			try {
 				DataTable dt = Const.preferences.EmailPasswords.EmailPasswords;
 

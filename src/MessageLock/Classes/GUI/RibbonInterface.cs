@@ -36,7 +36,7 @@ namespace MessageLock.Classes.GUI
         /// example, a misspelled name makes GetManifestResourceStream return null, the StreamReader
         /// constructor throws, and the caller gets an empty string.
         /// </summary>
-        public static string LoadResourseRibbonXML(string file_name)
+        public static string LoadResourceRibbonXML(string file_name)
         {
             string RibbonXML = string.Empty;
 
@@ -66,13 +66,13 @@ namespace MessageLock.Classes.GUI
             string strRibbonXml = string.Empty;
 
             if (Connect.IsStarted && RibbonID == "Microsoft.Outlook.Mail.Compose")
-                strRibbonXml = LoadResourseRibbonXML("MessageLock.resources.MLRibbon_Compose.xml");
+                strRibbonXml = LoadResourceRibbonXML("MessageLock.resources.MLRibbon_Compose.xml");
             else if (Connect.IsStarted && RibbonID == "Microsoft.Outlook.Mail.Read") 
-                strRibbonXml = LoadResourseRibbonXML("MessageLock.resources.MLRibbon_Read.xml");
+                strRibbonXml = LoadResourceRibbonXML("MessageLock.resources.MLRibbon_Read.xml");
             else if (Connect.IsStarted && RibbonID == "Microsoft.Outlook.Explorer" && Connect.Evaluation) 
-                strRibbonXml = LoadResourseRibbonXML("MessageLock.resources.MLRibbon_Mail_eval.xml");
+                strRibbonXml = LoadResourceRibbonXML("MessageLock.resources.MLRibbon_Mail_eval.xml");
             else if (Connect.IsStarted && RibbonID == "Microsoft.Outlook.Explorer") 
-                strRibbonXml = LoadResourseRibbonXML("MessageLock.resources.MLRibbon_Mail.xml");
+                strRibbonXml = LoadResourceRibbonXML("MessageLock.resources.MLRibbon_Mail.xml");
             return strRibbonXml;
         }
 

@@ -46,9 +46,9 @@ namespace MessageLock.Classes.Utility
                 //Rows
                 foreach (DataRow dRows in oDataTable.Rows)
                 {
-                    foreach (object colunmsItems in oDataTable.Columns)
+                    foreach (object columnItem in oDataTable.Columns)
                     {
-                        oDataColumn = ((DataColumn)(colunmsItems));
+                        oDataColumn = ((DataColumn)(columnItem));
                         // Append(object) uses the value's ToString, so a DBNull cell becomes an
                         // empty field.
                         sb.Append(dRows[oDataColumn.ColumnName]);

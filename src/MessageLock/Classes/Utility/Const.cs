@@ -52,7 +52,7 @@ namespace MessageLock.Classes.Utility
         /// <summary>
         /// extension keeps its dot, as Path.GetExtension returns it; case does not matter.
         /// </summary>
-        internal static bool isExcludedExtesion(string extension)
+        internal static bool isExcludedExtension(string extension)
         {
             return Array.IndexOf(unsafeExtensions, extension.ToLower()) >= 0;
         }
