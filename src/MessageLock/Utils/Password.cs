@@ -59,10 +59,10 @@ namespace MessageLock.Utils {
 				DataTable dtEncryptPasswords = Const.preferences.EmailPasswords.EmailPasswords;
 			
 				// Build the SQL string for the search
-				string s = string.Format("{0}='{1}'", "EmailAddress", EscapeFilterValue(destAddr));
+				string filter = string.Format("{0}='{1}'", "EmailAddress", EscapeFilterValue(destAddr));
 
 				// Exec query
-				DataRow[] rows = dtEncryptPasswords.Select(s);
+				DataRow[] rows = dtEncryptPasswords.Select(filter);
 
 				// Callers test the result by Length, so no match and any caught failure both come
 				// back as an empty string.
@@ -95,11 +95,11 @@ namespace MessageLock.Utils {
 			// user cancels the prompt, or the user declines to retry after a mismatch.
 			while (true){
 				// Prompt the user for their password to provide access to the preferences
-				string clickedPwd = frmPrefsPassword.AskPassword();
+				string enteredPwd = frmPrefsPassword.AskPassword();
 				// A nil is returned in the case where the user clicks the cancel button.
-				if (string.IsNullOrEmpty(clickedPwd)) {
+				if (string.IsNullOrEmpty(enteredPwd)) {
 					return false;
-				} else if (clickedPwd != prefsPwd ) {
+				} else if (enteredPwd != prefsPwd ) {
 					DialogResult res = MessageBox.Show( "Invalid password", Resources.MSGBOX_TITLE, MessageBoxButtons.RetryCancel, MessageBoxIcon.Error, MessageBoxDefaultButton.Button2);
 					// Only Retry reopens the prompt; Cancel, which is also the default button,
 					// ends with access denied.
@@ -237,10 +237,10 @@ namespace MessageLock.Utils {
 					// An empty address skips the lookup and goes straight to the prompt.
 					if(destAddress.Length != 0) {
 						// Build the SQL string for the search
-						string s = string.Format("{0}='{1}'", "EmailAddress", EscapeFilterValue(destAddress));
+						string filter = string.Format("{0}='{1}'", "EmailAddress", EscapeFilterValue(destAddress));
 
 						// Exec query
-						DataRow [] dRows = dtEncryptPasswords.Select(s);
+						DataRow [] dRows = dtEncryptPasswords.Select(filter);
 
 						// Test if the search returned anything in which case retrieve the corresponding encryption settings
 						if(dRows.Length > 0) {
@@ -271,7 +271,7 @@ namespace MessageLock.Utils {
 			// Display the encryption password dialog only if we did not find
 			// an existing password or if the user is retrying because they got 
 			// an invalid password.
-			IPasswordProvider ppd = null;
+			IPasswordProvider passwordProvider = null;
 			EncryptionSettings es;
 
 			// Outbound in the database: uiDir picks the form, so an Inbound uiDir shows the
@@ -279,14 +279,14 @@ namespace MessageLock.Utils {
 			// outbound password.
 			if(EmailDirection.Outbound == dbDir) {
 				if(EmailDirection.Inbound == uiDir) {
-					ppd = new frmInboundPasswordLight(Resources.strOutboundPasswordRequired, Resources.OUTBOUND_DECRYPT_TEXT, Resources.strMessageSender+emailAddress);
+					passwordProvider = new frmInboundPasswordLight(Resources.strOutboundPasswordRequired, Resources.OUTBOUND_DECRYPT_TEXT, Resources.strMessageSender+emailAddress);
 				} else {
-					ppd = new frmOutboundPasswordLight(emailAddress);
+					passwordProvider = new frmOutboundPasswordLight(emailAddress);
 				}
 
 				// A null dialog result leaves encryptPwd null for the caller; a non-empty password
 				// is saved together with the dialog's other settings as the outbound entry.
-				es = ppd.GetPassword();
+				es = passwordProvider.GetPassword();
 				
 				if(null != es) {
 				encryptPwd = es.Password;
@@ -294,7 +294,7 @@ namespace MessageLock.Utils {
 				// Add the new password to the database, if it isn't already there
 				if ( !string.IsNullOrEmpty( encryptPwd ))	UpdateEncryptionPassword(es, EmailDirection.Outbound, emailAddress);
 				}
-				ppd.Dispose();
+				passwordProvider.Dispose();
 				return encryptPwd;
 			} else {
 				string title, text, checkText = Resources.strMessageSender+emailAddress;
@@ -302,10 +302,10 @@ namespace MessageLock.Utils {
 				// request text.
 				if ( retry ) { title = Resources.strInvalidPassword;  text = Resources.strInvalidPasswordExplain; }
 				else { title = Resources.strInboundPassRequired; text = Resources.INBOUND_DECRYPT_TEXT; }
-				using ( frmInboundPasswordLight tempFrmInbPasswordEncry =
+				using ( frmInboundPasswordLight inboundForm =
                         new frmInboundPasswordLight( title, text, checkText ) ) {
 					// Prompt the user for their password and other encryption settings
-					es = tempFrmInbPasswordEncry.GetPassword();
+					es = inboundForm.GetPassword();
 					encryptPwd = es.Password;
 				}
 				// Only the password is carried into the saved settings; everything else comes from
@@ -370,21 +370,21 @@ namespace MessageLock.Utils {
 				#region if(destAddr.Length != 0)
 				if(destAddr.Length != 0) {
 				// Build the SQL string for the search
-					string s = string.Format("{0}='{1}'", "EmailAddress", EscapeFilterValue(destAddr));
+					string filter = string.Format("{0}='{1}'", "EmailAddress", EscapeFilterValue(destAddr));
 
 					// Exec query
-					DataRow [] dRows = dt.Select(s);
+					DataRow [] dRows = dt.Select(filter);
 
 					// CheckEmailAddr has just confirmed a match, so at least one row is present.
 					DataRow row = dRows[0];
 
-					string invert = row["MessageType"].ToString();
+					string messageType = row["MessageType"].ToString();
 
-					if(String.IsNullOrEmpty(invert)) { return MessageType.MSG; }
+					if(String.IsNullOrEmpty(messageType)) { return MessageType.MSG; }
 					else {
 						// The stored text must name a MessageType member; otherwise Enum.Parse
 						// throws and the MSG fallback applies.
-						return (MessageType)Enum.Parse(typeof(MessageType), invert);
+						return (MessageType)Enum.Parse(typeof(MessageType), messageType);
 					}
 				}
 				#endregion
@@ -410,10 +410,10 @@ namespace MessageLock.Utils {
 				// letter case; an empty value means false.
 				if(destAddr.Length != 0) {
 				// Build the SQL string for the search
-					string s = string.Format("{0}='{1}'", "EmailAddress", EscapeFilterValue(destAddr));
+					string filter = string.Format("{0}='{1}'", "EmailAddress", EscapeFilterValue(destAddr));
 
 					// Exec query
-					DataRow [] dRows = dt.Select(s);
+					DataRow [] dRows = dt.Select(filter);
 
 					DataRow row = dRows[0];
 
@@ -426,18 +426,18 @@ namespace MessageLock.Utils {
 				}
 				#endregion
 				else {
-					// No row for the address: the user is asked, and if ddfl comes back true the
+					// No row for the address: the user is asked, and if remember comes back true the
 					// choice is saved as a new outbound entry whose other values come from a fresh
 					// EncryptionSettings.
 					EncryptionSettings encSettings = new EncryptionSettings();
-					bool ivt = false, ddfl = false;
+					bool invert = false, remember = false;
 
-					frmAskInvert.AskInvert(ref ivt, ref ddfl);
-					encSettings.InvertExtension = ivt;
+					frmAskInvert.AskInvert(ref invert, ref remember);
+					encSettings.InvertExtension = invert;
 
-					if(ddfl) UpdateEncryptionPassword(encSettings, EmailDirection.Outbound, emailAddress);
+					if(remember) UpdateEncryptionPassword(encSettings, EmailDirection.Outbound, emailAddress);
 
-					return ivt;
+					return invert;
 				}
 			} catch(Exception ex) {
 				// Parse or dialog failures are reported and treated as no inversion.
@@ -475,10 +475,10 @@ namespace MessageLock.Utils {
 						recipient, es.StoreInDatabase ));
 
 					// Build the SQL string for the search
-					string s = string.Format("{0}='{1}'", "EmailAddress", EscapeFilterValue(recipient));
+					string filter = string.Format("{0}='{1}'", "EmailAddress", EscapeFilterValue(recipient));
 
 					// Exec query
-					DataRow [] dRows = dt.Select(s);
+					DataRow [] dRows = dt.Select(filter);
 
 					#region if(direction == EmailDirection.Inbound)
 					if(direction == EmailDirection.Inbound) {
