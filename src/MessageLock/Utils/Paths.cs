@@ -47,34 +47,33 @@ namespace MessageLock.Utils
                 regkey = Registry.LocalMachine.OpenSubKey("Software\\Zaltenor, LLC\\MessageLock");
                 if (regkey != null)
                 {
-                    string tmp = regkey.GetValue("Path").ToString();
+                    string installPath = regkey.GetValue("Path").ToString();
                     regkey.Close();
-                    cachedMessageLockFolder = tmp;
-                    return tmp;
+                    cachedMessageLockFolder = installPath;
+                    return installPath;
 
                 }
 
                 if (regkey == null) regkey = Registry.ClassesRoot.OpenSubKey("CLSID\\{F3D6707F-ADD0-4ADA-BB1C-E320CB7F3C9F}\\InprocServer32");
-                string temp = regkey.GetValue("").ToString();
+                string serverPath = regkey.GetValue("").ToString();
                 regkey.Close();
-                string temp2 = temp.Replace("MessageLock.dll", "").Replace("MLoderX64SU.dll", "").Replace("MLoderX64.dll", "").Replace("MLloader2.dll", "").Replace("MLloader2su.dll", "");
-                string ret = temp2.Replace("file:///", "");
-                cachedMessageLockFolder = ret;
-                return ret;
+                string folderUrl = serverPath.Replace("MessageLock.dll", "").Replace("MLoderX64SU.dll", "").Replace("MLoderX64.dll", "").Replace("MLloader2.dll", "").Replace("MLloader2su.dll", "");
+                string folder = folderUrl.Replace("file:///", "");
+                cachedMessageLockFolder = folder;
+                return folder;
             }
         }
 
         public static string ExecutableFolder {
             get {
-                // Ensures the install folder exists and also stores it in cachedDataFolder, so
-                // that field holds the install folder rather than DataFolder.
-                string temp = MessageLock.Utils.Paths.MessageLockFolder;
-                if (!Directory.Exists(temp)) Directory.CreateDirectory(temp);
-                cachedDataFolder = temp;
-                return cachedDataFolder;
+                // Ensures the install folder exists and also stores it in cachedExecutableFolder.
+                string folder = MessageLock.Utils.Paths.MessageLockFolder;
+                if (!Directory.Exists(folder)) Directory.CreateDirectory(folder);
+                cachedExecutableFolder = folder;
+                return cachedExecutableFolder;
 			}
         }
-        public static string cachedDataFolder = null;
+        public static string cachedExecutableFolder = null;
         
         
         /// <summary>
@@ -84,9 +83,9 @@ namespace MessageLock.Utils
             get {
                 // Per-user folder under the roaming application data path, created on access when
                 // missing and never cached.
-                string tmp = Path.Combine( Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MessageLock");
-                if(!Directory.Exists(tmp)) Directory.CreateDirectory(tmp);
-                return tmp;
+                string folder = Path.Combine( Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MessageLock");
+                if(!Directory.Exists(folder)) Directory.CreateDirectory(folder);
+                return folder;
             }
         }
         /// <summary>
