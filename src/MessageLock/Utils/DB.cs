@@ -47,8 +47,7 @@ namespace MessageLock.Utils
 			if (Conn == null)
 				Conn = new OleDbConnection();
 			string dataFile = Paths.GetDataFile();
-            var a = DB.Provider();
-            Conn.ConnectionString = a + dataFile + ";Persist Security Info=True;Jet OLEDB:Database Password=<database-password>";
+            Conn.ConnectionString = DB.Provider() + dataFile + ";Persist Security Info=True;Jet OLEDB:Database Password=<database-password>";
 
         }
 

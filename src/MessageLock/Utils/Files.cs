@@ -23,8 +23,7 @@ namespace MessageLock.Utils {
 		public static string replaceInvalidCharsInFile(string source) {
 			// Each character Windows forbids in a file name becomes a hyphen, so "a:b?c" yields
 			// "a-b-c".
-			string ret = replaceCharsWith(source, Path.GetInvalidFileNameChars(), '-');
-			return ret;
+			return replaceCharsWith(source, Path.GetInvalidFileNameChars(), '-');
 		}
 
 		/// <summary>

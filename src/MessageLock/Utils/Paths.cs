@@ -96,8 +96,7 @@ namespace MessageLock.Utils
             get {
                 // Same path as GetCommonDataFolder, but this getter neither creates nor caches the
                 // folder.
-                string tmp = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "MessageLock");
-                return tmp;
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "MessageLock");
             }
         }
 
@@ -115,8 +114,7 @@ namespace MessageLock.Utils
         public static string GetDataFileTemplate() {
             // All-users copy of the data file, meant as the template for a new per-user data file;
             // its existence is not checked.
-            string dataFile = Path.Combine(DataFolderAllUsers, "messagelock.mdb");
-            return dataFile;
+            return Path.Combine(DataFolderAllUsers, "messagelock.mdb");
         }
 
 

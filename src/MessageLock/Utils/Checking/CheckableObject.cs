@@ -111,8 +111,7 @@ namespace MessageLock.Utils.Checking
             }
             finally
             {
-                string x = result ? "OK" : "FAILED";
-                Log.Debug(x);
+                Log.Debug(result ? "OK" : "FAILED");
             }
             return result;
         }
@@ -145,12 +144,10 @@ namespace MessageLock.Utils.Checking
 
         public override bool CheckAndRepair()
         {
-            bool result = Check();
-            if(result)
+            if(Check())
                 return true;
 
-            result = Repair();
-            return result;
+            return Repair();
         }
 
 
