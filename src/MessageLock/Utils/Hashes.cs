@@ -16,17 +16,17 @@ namespace MessageLock.Utils {
 		static private SHA256 mSha;
 
 		static public string ComputeHash(string value) {
-			byte[] p = Strings.StrToByteArray(value);
-			byte[] q = sha.ComputeHash(p);
-			return System.Text.Encoding.UTF8.GetString(q);
+			byte[] bytes = Strings.StrToByteArray(value);
+			byte[] hash = sha.ComputeHash(bytes);
+			return System.Text.Encoding.UTF8.GetString(hash);
 		}
 
 		static public string ComputeHashNew(string value) {
-			byte[] p = Strings.StrToByteArray(value);
-			byte[] q = sha.ComputeHash(p);
+			byte[] bytes = Strings.StrToByteArray(value);
+			byte[] hash = sha.ComputeHash(bytes);
 
 			// This is better for storing in a UserProfile
-			return BitConverter.ToString(q, 0);
+			return BitConverter.ToString(hash, 0);
 		}
 
 		public static SHA256 sha {

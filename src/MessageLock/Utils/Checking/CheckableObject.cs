@@ -99,8 +99,8 @@ namespace MessageLock.Utils.Checking
                 // GetTypeFromCLSID returns a type even for an unregistered CLSID. The failure only
                 // appears when CreateInstance throws, and the empty catch turns that into false.
                 // The instance is released at once, since it only proves the class can be created.
-                Type m = Type.GetTypeFromCLSID(mGuid);
-                object com = Activator.CreateInstance(m);
+                Type comType = Type.GetTypeFromCLSID(mGuid);
+                object com = Activator.CreateInstance(comType);
 
                 ManagedOffice.COMWrapper.Release(com);
                 result = base.Check();
@@ -127,15 +127,15 @@ namespace MessageLock.Utils.Checking
                 return false;
             }
 
-            System.Diagnostics.Process p = new System.Diagnostics.Process();
-            p.StartInfo.FileName = "regsvr32.exe";
+            System.Diagnostics.Process process = new System.Diagnostics.Process();
+            process.StartInfo.FileName = "regsvr32.exe";
             // /s suppresses regsvr32 dialogs, and the path is quoted in case it contains spaces.
             // The exit code is not read; success is judged by the Check below, which must now be
             // able to create the class.
-            p.StartInfo.Arguments = "/s \"" + FileName + "\"";
-            p.Start();
-            p.WaitForExit();
-            p.Dispose();
+            process.StartInfo.Arguments = "/s \"" + FileName + "\"";
+            process.Start();
+            process.WaitForExit();
+            process.Dispose();
 
             Log.Debug("OK");
 
