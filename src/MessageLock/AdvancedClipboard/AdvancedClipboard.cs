@@ -48,22 +48,22 @@ namespace MessageLock.AdvancedClipboard
             while (e.MoveNext())
             {
 
-                DataClip q = e.Current;
+                DataClip clip = e.Current;
                 // GMEM_MOVEABLE | GMEM_DDESHARE
-                IntPtr hMem = Win32MemoryAPI.GlobalAlloc(0x2002u, q.Size);
+                IntPtr hMem = Win32MemoryAPI.GlobalAlloc(0x2002u, clip.Size);
                 IntPtr pMem = Win32MemoryAPI.GlobalLock(hMem);
                 // An empty clip still gets a block and is registered, so its format survives a
                 // round trip even with no bytes.
-                if ((int)(uint)q.Size > 0)
+                if ((int)(uint)clip.Size > 0)
                 {
 
-                    Marshal.Copy(q.Buffer, 0, pMem, q.Buffer.GetLength(0));
+                    Marshal.Copy(clip.Buffer, 0, pMem, clip.Buffer.GetLength(0));
 
                 }
                 Win32MemoryAPI.GlobalUnlock(hMem);
                 // Once SetClipboardData succeeds, the system owns hMem, which is why the block is
                 // not freed here.
-                Win32ClipboardAPI.SetClipboardData(q.Format, hMem);
+                Win32ClipboardAPI.SetClipboardData(clip.Format, hMem);
 
 
             }
@@ -93,11 +93,11 @@ namespace MessageLock.AdvancedClipboard
             while (e.MoveNext())
             {
 
-                XmlSerializer s = new XmlSerializer(typeof(DataClip));
+                XmlSerializer serializer = new XmlSerializer(typeof(DataClip));
                 using (StreamWriter sw = new StreamWriter(di.FullName + @"\" + index.ToString() + ".cli", false))
                 {
 
-                    s.Serialize(sw, e.Current);
+                    serializer.Serialize(sw, e.Current);
 
                 }
 
@@ -127,12 +127,12 @@ namespace MessageLock.AdvancedClipboard
                 for (int i = 0; i < fi.GetLength(0); i++)
                 {
 
-                    XmlSerializer s = new XmlSerializer(typeof(DataClip));
+                    XmlSerializer serializer = new XmlSerializer(typeof(DataClip));
                     FileInfo info = new FileInfo(di.FullName + @"\" + i.ToString() + ".cli");
                     using (FileStream fs = info.Open(FileMode.Open))
                     {
 
-                        tempList.Add((DataClip)s.Deserialize(fs));
+                        tempList.Add((DataClip)serializer.Deserialize(fs));
 
                     }
 
