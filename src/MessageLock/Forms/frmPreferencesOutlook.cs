@@ -144,7 +144,7 @@ namespace MessageLock.Forms
             this.tabPageRegistration.SuspendLayout();
             this.SuspendLayout();
             // 
-            // tabControl1
+            // uxTabs
             // 
             this.uxTabs.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this.uxTabs.Controls.Add(this.tabPageCompression);

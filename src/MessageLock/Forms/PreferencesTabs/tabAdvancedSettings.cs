@@ -49,7 +49,7 @@ namespace MessageLock.Forms.PreferencesTabs
         }
 
         /// <summary>
-        /// Update User Interface to prefileContein new values
+        /// Copies the preferences into the controls.
         /// </summary>
         public void UpdateUI()
         {
