@@ -310,7 +310,7 @@ namespace MessageLock.Forms.PreferencesTabs
             // 
             // button1
             // 
-            this.button1.Anchor = ((AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Right)));
+            this.button1.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             this.button1.AutoSize = true;
             this.button1.Location = new System.Drawing.Point(210, 264);
             this.button1.Name = "button1";
@@ -323,7 +323,7 @@ namespace MessageLock.Forms.PreferencesTabs
             // importPwdBtn
             // 
             this.importPwdBtn.AccessibleName = "Import Passwords";
-            this.importPwdBtn.Anchor = ((AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Right)));
+            this.importPwdBtn.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             this.importPwdBtn.AutoSize = true;
             this.importPwdBtn.Location = new System.Drawing.Point(92, 264);
             this.importPwdBtn.Name = "importPwdBtn";
