@@ -323,13 +323,14 @@ namespace MessageLock.Forms
         /// </summary>
         private void ExtractInEmail()
         {
-            Microsoft.Office.Interop.Outlook.MAPIFolder flik = null;
+            Microsoft.Office.Interop.Outlook.MAPIFolder previousFolder = null;
             try {
                 if(!string.IsNullOrEmpty(this.oMailItem.SenderEmailAddress))
                 {
-                    // The folder obtained here is handed back through the FlikFolder(flik)
-                    // overload in the finally block, even when extraction throws.
-                    flik = Connect.FlikFolder();
+                    // The folder obtained here is handed back through the
+                    // FlikFolder(previousFolder) overload in the finally block, even when
+                    // extraction throws.
+                    previousFolder = Connect.FlikFolder();
 
                     // Starts true so that inner attachments are still unzipped when ExtractInEmail
                     // returns false; after a successful extraction, the ExtractAttachments
@@ -359,7 +360,7 @@ namespace MessageLock.Forms
             }
             finally
             {
-                if (!(null == flik)) Connect.FlikFolder(flik);
+                if (!(null == previousFolder)) Connect.FlikFolder(previousFolder);
                 this.Close();
             }
         } // ExtractInEmail()
