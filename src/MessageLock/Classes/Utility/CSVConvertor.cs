@@ -32,9 +32,9 @@ namespace MessageLock.Classes.Utility
                 //Header
                 if (!isIgnoreHeader)
                 {
-                    foreach (object columns in oDataTable.Columns)
+                    foreach (object column in oDataTable.Columns)
                     {
-                        oDataColumn = ((DataColumn)(columns));
+                        oDataColumn = ((DataColumn)(column));
                         sb.Append(oDataColumn.ColumnName + delimiter);
                     }
                     // Every name is followed by the delimiter, and Substring drops the last one:
@@ -44,14 +44,14 @@ namespace MessageLock.Classes.Utility
                     sb.Length = 0;
                 }
                 //Rows
-                foreach (DataRow dRows in oDataTable.Rows)
+                foreach (DataRow row in oDataTable.Rows)
                 {
                     foreach (object columnItem in oDataTable.Columns)
                     {
                         oDataColumn = ((DataColumn)(columnItem));
                         // Append(object) uses the value's ToString, so a DBNull cell becomes an
                         // empty field.
-                        sb.Append(dRows[oDataColumn.ColumnName]);
+                        sb.Append(row[oDataColumn.ColumnName]);
                         sb.Append(delimiter);
                     }
                     sw.WriteLine(sb.ToString().Substring(0, sb.ToString().Length - 1));
