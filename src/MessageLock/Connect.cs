@@ -1063,9 +1063,9 @@ namespace MessageLock
 		/// The null argument binds to the MAPIFolder overload, because null does not convert to an
 		/// enum, so this toggles between Inbox and Outbox.
 		/// </summary>
-		public static Outlook.MAPIFolder FlikFolder()
+		public static Outlook.MAPIFolder FlickFolder()
 		{
-			return FlikFolder(null);
+			return FlickFolder(null);
 		}
 
 		/// <summary>
@@ -1073,14 +1073,14 @@ namespace MessageLock
 		/// explorer already shows the given default folder; otherwise it returns null and changes
 		/// nothing.
 		/// </summary>
-		public static Outlook.MAPIFolder FlikFolder(Outlook.OlDefaultFolders ifIs)
+		public static Outlook.MAPIFolder FlickFolder(Outlook.OlDefaultFolders ifIs)
 		{
 			Outlook.Explorer explorer = app.ActiveExplorer();
 			Outlook.MAPIFolder nowFolder = explorer.CurrentFolder;
 			Outlook.MAPIFolder inboxFolder = app.Session.GetDefaultFolder(ifIs);
 			Outlook.MAPIFolder retval = null;
 			if (nowFolder.EntryID == inboxFolder.EntryID)
-				retval = FlikFolder(null);
+				retval = FlickFolder(null);
 			return retval;
 		}
 
@@ -1089,7 +1089,7 @@ namespace MessageLock
 		/// Inbox; otherwise it goes to the given folder. The folder shown before the switch is
 		/// returned.
 		/// </summary>
-		public static Outlook.MAPIFolder FlikFolder(Outlook.MAPIFolder to)
+		public static Outlook.MAPIFolder FlickFolder(Outlook.MAPIFolder to)
 		{
 			Outlook.Explorer explorer = Connect.app.ActiveExplorer();
 			Outlook.MAPIFolder nowFolder = explorer.CurrentFolder;

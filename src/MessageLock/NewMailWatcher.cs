@@ -188,8 +188,8 @@ namespace MessageLock
         /// <summary>
         /// Returns how many items were attempted, not how many succeeded. A failure on one item is
         /// reported, but that item still counts and is still marked processed. The folder comes
-        /// from Connect.FlikFolder at most once, on the first encrypted message when flick_folder
-        /// is set, and is handed back to Connect.FlikFolder in finally even if the loop fails.
+        /// from Connect.FlickFolder at most once, on the first encrypted message when flick_folder
+        /// is set, and is handed back to Connect.FlickFolder in finally even if the loop fails.
         /// </summary>
         public int ProcessItems(IEnumerable<string> items, bool flick_folder)
         {
@@ -208,7 +208,7 @@ namespace MessageLock
                         mailItem = Connect.CreateMailItem(item, BaseMailItem.MailItemReason.New);
                         if (null == folder && flick_folder && mailItem.IsEncryptedMessage())
                         {
-                            folder = Connect.FlikFolder(OlDefaultFolders.olFolderInbox);
+                            folder = Connect.FlickFolder(OlDefaultFolders.olFolderInbox);
                         }
                         Connect.DoProcessInboundMessage(mailItem);
                     }
@@ -241,7 +241,7 @@ namespace MessageLock
                 {
                     try
                     {
-                        Connect.FlikFolder(folder);
+                        Connect.FlickFolder(folder);
                     }
                     catch{ }
                 }

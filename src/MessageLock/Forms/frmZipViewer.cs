@@ -328,9 +328,9 @@ namespace MessageLock.Forms
                 if(!string.IsNullOrEmpty(this.oMailItem.SenderEmailAddress))
                 {
                     // The folder obtained here is handed back through the
-                    // FlikFolder(previousFolder) overload in the finally block, even when
+                    // FlickFolder(previousFolder) overload in the finally block, even when
                     // extraction throws.
-                    previousFolder = Connect.FlikFolder();
+                    previousFolder = Connect.FlickFolder();
 
                     // Starts true so that inner attachments are still unzipped when ExtractInEmail
                     // returns false; after a successful extraction, the ExtractAttachments
@@ -360,7 +360,7 @@ namespace MessageLock.Forms
             }
             finally
             {
-                if (!(null == previousFolder)) Connect.FlikFolder(previousFolder);
+                if (!(null == previousFolder)) Connect.FlickFolder(previousFolder);
                 this.Close();
             }
         } // ExtractInEmail()
